@@ -1,0 +1,26 @@
+using UnityEngine;
+using ElriVex.Controller;
+using ElriVex.Shop;
+using ElriVex.Component;
+using ElriVex.Component.Audio;
+using ElriVex.Event.Concrete;
+using Core;
+using Gen;
+using ElriVex.Component.Formulae;
+using ElriVex;
+using Core.Event;
+using ElriVex.Event.Interface;
+using ElriVex.Controller.Avatar;
+
+namespace ElriVex.Arena {
+	/// <summary>
+	/// Values are implicit, so ARENA is 0 and the rest count up in order; insert new kinds at the
+	/// end to keep existing numbers.
+	/// </summary>
+	public enum BattleType {
+		ARENA,
+		LIBRARY,
+		ENCOUNTER,
+		WIZARD,
+	}
+}

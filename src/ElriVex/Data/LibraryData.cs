@@ -1,0 +1,12 @@
+using ElriVex.Command;
+
+namespace ElriVex.Data
+{
+    public class LibraryData : StadiumData
+    {
+        protected override int GetCreaturePointerElevation()
+        {
+            return 56;
+        }
+    }
+}

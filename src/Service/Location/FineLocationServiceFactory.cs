@@ -1,0 +1,21 @@
+using UnityEngine;
+
+namespace Service.Location
+{
+    class FineLocationServiceFactory
+    {
+        public FineLocationServiceFactory()
+        {
+        }
+
+        /// <summary>
+        /// Always returns the Android implementation, a new instance per call.
+        /// </summary>
+        public static FineLocationService GetService()
+        {
+            FineLocationService service = null;
+            service = new AndroidFineLocationService();
+            return service;
+        }
+    }
+}
