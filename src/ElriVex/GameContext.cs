@@ -8,7 +8,7 @@ using ElriVex.Component.Infrastructure;
 using ElriVex.Component.Localization;
 using ElriVex.Controller;
 using ElriVex.Controller.Quest;
-using ElriVex.Util;
+using Util;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SocialPlatforms;

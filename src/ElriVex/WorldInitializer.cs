@@ -1,6 +1,5 @@
 namespace ElriVex
 {
-  using Application.Base;
   using Command;
   using Main;
   using UnityEngine;

@@ -1,6 +1,6 @@
 using System;
 using ElriVex.Component.Audio;
-using ElriVex.Util;
+using Util;
 using UnityEngine;
 
 namespace ElriVex.Arena {

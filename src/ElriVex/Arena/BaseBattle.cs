@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 using ElriVex.Component.Audio;
 using ElriVex.Command;
-using ElriVex.Util;
+using Util;
 using UnityEngine;
 
 namespace ElriVex.Arena {

@@ -5,7 +5,7 @@ using ElriVex.Command;
 using ElriVex.Component;
 using ElriVex.Component.Marker;
 using ElriVex.Main;
-using ElriVex.Util;
+using Util;
 using Gen;
 using UnityEngine;
 using Random = System.Random;

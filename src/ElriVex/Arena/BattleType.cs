@@ -1,15 +1,10 @@
 using UnityEngine;
 using ElriVex.Controller;
-using ElriVex.Shop;
 using ElriVex.Component;
 using ElriVex.Component.Audio;
-using ElriVex.Event.Concrete;
 using Core;
 using Gen;
-using ElriVex.Component.Formulae;
 using ElriVex;
-using Core.Event;
-using ElriVex.Event.Interface;
 using ElriVex.Controller.Avatar;
 
 namespace ElriVex.Arena {

@@ -1,4 +1,4 @@
-using ElriVex.Util;
+using Util;
 using UnityEngine;
 using UnityEngine.UI;
 

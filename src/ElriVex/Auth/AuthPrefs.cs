@@ -1,5 +1,4 @@
 using UnityEngine;
-using Gen = ElriVex.Command.Gen;
 
 namespace ElriVex.Auth
 {

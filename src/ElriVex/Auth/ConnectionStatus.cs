@@ -1,12 +1,9 @@
 using UnityEngine;
-using ElriVex.Component.FacebookAuth;
 using ElriVex.Auth.GoogleNative;
 using ElriVex.Controller;
-using ElriVex.Controller.Dao;
 using ElriVex.Serializer;
 using Gen;
 using ElriVex.Component;
-using Core.Event;
 using Core;
 
 namespace ElriVex.Auth

@@ -40,7 +40,7 @@ namespace ElriVex.Auth
             // link.
             UpdateListeners(false);
             var currentAuthType = GameContext.i.auth.GetCurrentAuthData().authType;
-            DeviceIdLinkage.isOn = currentAuthType == Command.Gen.AuthType.DEVICE;
+            DeviceIdLinkage.isOn = currentAuthType == Gen.AuthType.DEVICE;
             if (DeviceIdLinkage.isOn)
             {
                 // The synthetic click goes to the active toggle, with its listeners already
@@ -48,13 +48,13 @@ namespace ElriVex.Auth
                 DeviceIdLinkage.OnPointerClick(new PointerEventData(EventSystem.current));
             }
 
-            FacebookLinkage.isOn = currentAuthType == Command.Gen.AuthType.FACEBOOK;
+            FacebookLinkage.isOn = currentAuthType == Gen.AuthType.FACEBOOK;
             if (FacebookLinkage.isOn)
             {
                 FacebookLinkage.OnPointerClick(new PointerEventData(EventSystem.current));
             }
 
-            GoogleLinkage.isOn = currentAuthType == Command.Gen.AuthType.GOOGLE;
+            GoogleLinkage.isOn = currentAuthType == Gen.AuthType.GOOGLE;
             if (GoogleLinkage.isOn)
             {
                 GoogleLinkage.OnPointerClick(new PointerEventData(EventSystem.current));
@@ -62,10 +62,10 @@ namespace ElriVex.Auth
 
             UpdateListeners(true);
 
-            deviceIdErrorRow.SetActive(currentAuthType == Command.Gen.AuthType.DEVICE);
+            deviceIdErrorRow.SetActive(currentAuthType == Gen.AuthType.DEVICE);
             // The device row is always hidden here.
             deviceAuthRow.SetActive(false);
-            logoutRow.SetActive(currentAuthType != Command.Gen.AuthType.DEVICE);
+            logoutRow.SetActive(currentAuthType != Gen.AuthType.DEVICE);
         }
 
         public void LinkToFacebook(bool isOn)
@@ -89,7 +89,7 @@ namespace ElriVex.Auth
         public void SignOut()
         {
             // A device account has nothing to sign out of.
-            if (GameContext.i.auth.GetCurrentAuthData().authType == Command.Gen.AuthType.DEVICE)
+            if (GameContext.i.auth.GetCurrentAuthData().authType == Gen.AuthType.DEVICE)
             {
                 Debug.Log("Ignore logout with auth type device");
                 return;

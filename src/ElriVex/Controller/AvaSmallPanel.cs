@@ -1,11 +1,9 @@
 using ElriVex.Command;
 using ElriVex.Component;
-using ElriVex.Component.Avatar;
-using ElriVex.Component.Map;
 using ElriVex.Component.Widget;
 using ElriVex.Main;
 using ElriVex.Screens;
-using ElriVex.Service;
+using Service;
 using ElriVex.UI;
 using Gen;
 using UnityEngine;

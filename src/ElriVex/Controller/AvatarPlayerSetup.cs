@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using ElriVex.Screens;
 using ElriVex.UI;
 using Service;
-using Util.ClientTracking;
+using static Util.ClientTracking;
 
 namespace ElriVex.Controller {
   public class AvatarPlayerSetup : MonoBehaviour {

@@ -4,7 +4,6 @@ using ElriVex.Command;
 using ElriVex.Component;
 using ElriVex.Data;
 using ElriVex.Main;
-using ElriVex.Service;
 using ElriVex.UI;
 using Gen;
 using UnityEngine;

@@ -4,7 +4,7 @@ using ElriVex.Component;
 using ElriVex.Component.Audio;
 using ElriVex.Data;
 using ElriVex.Main;
-using ElriVex.Service;
+using Service;
 using ElriVex.UI;
 using GoShared;
 using UnityEngine;

@@ -1,11 +1,9 @@
 using ElriVex.Command;
 using ElriVex.Component;
 using ElriVex.Main;
-using ElriVex.Service;
-using GameEngine;
+using Service;
 using UnityEngine.UI;
 using Gen;
-using ModestTree.Util;
 using UnityEngine;
 
 

@@ -4,9 +4,8 @@ using ElriVex.Command;
 using ElriVex.Component;
 using ElriVex.Component.Localization;
 using ElriVex.Main;
-using ElriVex.Service;
+using Service;
 using Gen;
-using ModestTree.Util;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -2,8 +2,6 @@
 
 using System;
 using System.Collections.Generic;
-using Controller.GameWindows.MyCreatureView;
-using Facebook.Unity;
 using ElriVex.Command;
 using Gen;
 using ElriVex.Component;
@@ -14,7 +12,6 @@ using ElriVex.Main;
 using ElriVex.Screens;
 using ElriVex.UI;
 using Service;
-using Service.Command;
 using UnityEngine;
 using UnityEngine.UI;
 using Util;

@@ -1,16 +1,11 @@
 using ElriVex.Screens;
-using Service.Command;
 using ElriVex.Command;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using Util;
-using Analytics.Ga;
-using ElriVex.Component.Map;
 using ElriVex.UI;
-using Service.Command.Geo;
 using ElriVex.Component.Localization;
-using Controller.PlayerView;
 using ElriVex.Component;
 using ElriVex.Main;
 

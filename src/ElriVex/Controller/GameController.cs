@@ -1,13 +1,11 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Assets.Scripts.src.service;
 using ElriVex.Command;
 using ElriVex.UI;
 using GoShared;
 using UnityEngine;
 using Util;
-using Gen = ElriVex.Command.Gen;
 
 namespace ElriVex.Controller {
     public class GameController : MonoBehaviour {
@@ -126,6 +124,8 @@ namespace ElriVex.Controller {
                 .OnSuccess(update => {
                     _lastResponseTime = Time.realtimeSinceStartup;
                     update.OnServerUpdate();
+                    if (GameContext.i.LoadingScreen != null) GameContext.i.LoadingScreen.UpdateReceived();
+                    Main.WorldContext.i.UpdateReceived = true;
                 })
                 .OnFail(error => {
                     if (error.cause == "USER_NOT_FOUND") {

@@ -1,7 +1,7 @@
 using ElriVex.Command;
 using ElriVex.Component.Localization;
 using ElriVex.Main;
-using ElriVex.Service;
+using Service;
 using ElriVex.UI;
 using Gen;
 using UnityEngine;

@@ -1,10 +1,8 @@
 using ElriVex.Command;
 using ElriVex.Component.Localization;
-using ElriVex.Item.Storage;
 using ElriVex.Main;
 using ElriVex.Screens;
 using ElriVex.UI;
-using UI.Components;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -6,7 +6,6 @@ using ElriVex.Component;
 using ElriVex.Component.Audio;
 using ElriVex.Data;
 using ElriVex.Main;
-using ElriVex.Main.Res;
 using ElriVex.UI;
 using GoShared;
 using UnityEngine;

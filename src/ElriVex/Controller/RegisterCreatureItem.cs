@@ -1,6 +1,5 @@
 using ElriVex.Component;
 using ElriVex.Main;
-using ElriVex.Main.Res;
 using UnityEngine;
 using UnityEngine.UI;
 using Gen;

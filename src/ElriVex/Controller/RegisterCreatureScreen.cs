@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using System;
 using ElriVex.Component;
 using ElriVex.Command;
-using ElriVex.Gen;
+using Gen;
 using ElriVex.Main;
 
 namespace ElriVex.Controller

@@ -5,7 +5,6 @@ namespace ElriVex.Controller
 	using System.Collections.Generic;
 	using Main;
 	using ElriVex.Component;
-	using ElriVex.Component.Controller;
 	using ElriVex.Data;
 	using ElriVex.Command;
 	using Component.Audio;

@@ -3,10 +3,9 @@ using ElriVex.Component;
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using ElriVex.Gen;
+using Gen;
 using ElriVex.UI;
 using ElriVex.UI.Magic;
-using ElriVex.UI.Tooltip;
 using UnityEngine.UI;
 using ElriVex.Component.Widget;
 using ElriVex.Component.Audio;
@@ -14,7 +13,7 @@ using System.Linq;
 using ElriVex.Component.Localization;
 using ElriVex.Data;
 using ElriVex.Main;
-using ElriVex.Util;
+using Util;
 
 namespace ElriVex.Controller
 {

@@ -3,9 +3,9 @@ using UnityEngine.UI;
 using ElriVex.UI;
 using ElriVex.Command;
 using ElriVex.Component.Localization;
-using ElriVex.Gen;
-using ElriVex.Util;
-using ElriVex.Service;
+using Gen;
+using Util;
+using Service;
 using ElriVex.Component.Audio;
 
 namespace ElriVex.Controller {

@@ -4,7 +4,7 @@ using ElriVex.Command;
 using ElriVex.Component;
 using ElriVex.Component.Audio;
 using ElriVex.Main;
-using ElriVex.Service;
+using Service;
 using ElriVex.UI;
 using UnityEngine;
 using UnityEngine.Events;

@@ -5,7 +5,7 @@ using ElriVex.Component;
 using ElriVex.Component.Audio;
 using ElriVex.Component.Localization;
 using ElriVex.Main;
-using ElriVex.Service;
+using Service;
 using ElriVex.UI;
 using Gen;
 using UnityEngine;

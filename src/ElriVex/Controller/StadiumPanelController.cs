@@ -10,7 +10,6 @@ using ElriVex.Component.Widget;
 using ElriVex.Controller.ActiveObjects;
 using ElriVex.Main;
 using ElriVex.UI;
-using Facebook.Unity;
 using Gen;
 using Service;
 using UnityEngine;

@@ -6,7 +6,7 @@ using ElriVex.Component;
 using ElriVex.Component.Localization;
 using ElriVex.Controller;
 using ElriVex.UI;
-using ElriVex.Util;
+using Util;
 using Gen;
 using Service;
 

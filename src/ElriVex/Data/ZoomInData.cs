@@ -5,10 +5,9 @@ using ElriVex.Component.Audio;
 using ElriVex.Component.Localization;
 using ElriVex.Controller;
 using ElriVex.UI;
-using ElriVex.Util;
+using Util;
 using Gen;
 using Service;
-using Environment = ElriVex.Component.Environment;
 
 namespace ElriVex.Data
 {

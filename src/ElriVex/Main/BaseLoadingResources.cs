@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using ElriVex.Controller;
-using ElriVex.Util;
+using Util;
 using MiniJSON;
 using UnityEngine;
 

@@ -6,7 +6,7 @@ using ElriVex.Component;
 using ElriVex.Controller.Avatar;
 using ElriVex.Controller.Extensions;
 using ElriVex.Main;
-using ElriVex.Util;
+using Util;
 using Gen;
 using UnityEngine;
 

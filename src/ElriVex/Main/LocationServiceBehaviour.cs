@@ -1,4 +1,4 @@
-using ElriVex.Service.Location;
+using Service.Location;
 using UnityEngine;
 
 namespace ElriVex.Main

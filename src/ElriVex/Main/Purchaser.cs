@@ -5,7 +5,7 @@ using UnityEngine.Purchasing;
 using System.Collections.Generic;
 using ElriVex.Main;
 using Facebook.Unity;
-using ElriVex.Gen;
+using Gen;
 
 namespace ElriVex.Main
 {

@@ -1,5 +1,5 @@
 using ElriVex.Component;
-using ElriVex.Gen;
+using Gen;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

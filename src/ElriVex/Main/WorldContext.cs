@@ -106,6 +106,11 @@ namespace ElriVex.Main
             // once per field.
             GetComponentInChildren<Assets.Core.Map_Builders.GOMapClient>().distanceToLoadTiles = UserProfile.config.distanceToLoadTiles;
             GetComponentInChildren<Assets.Core.Map_Builders.GOMapClient>().distanceToUnloadTiles = UserProfile.config.distanceToUnloadTiles;
+            GetComponentInChildren<Assets.Core.Map_Builders.GOMapClient>().OnTilesLoaded += (loaded, total) =>
+            {
+                if (GameContext.i.LoadingScreen != null) GameContext.i.LoadingScreen.UpdateLoadedTiles(loaded, total);
+                MapLoaded = loaded == total;
+            };
             // Starts the speed-warning timer in the past by the configured delay; with a delay of
             // 10 the value is 20, as if a warning had been shown at 20 seconds.
             lastTimeSpeedWarningShown = 30f - UserProfile.config.delayForCheckMaxSpeedToPlay;

@@ -2,7 +2,6 @@ using System;
 using ElriVex.Component;
 using ElriVex.Component.Audio;
 using ElriVex.Component.Localization;
-using ElriVex.Component.Scenes;
 using ElriVex.Command;
 using ElriVex.Controller;
 using ElriVex.Controller.Avatar;

@@ -3,7 +3,6 @@ using System.Collections;
 using ElriVex.Command;
 using ElriVex.Component;
 using ElriVex.Main;
-using ElriVex.Component.Scenes;
 using ElriVex.Controller;
 using Gen;
 using UnityEngine;

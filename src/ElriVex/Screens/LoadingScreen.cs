@@ -5,7 +5,7 @@ using ElriVex.Component.Localization;
 using ElriVex.Main;
 using ElriVex.UI;
 using Util;
-using Util.ClientTracking;
+using static Util.ClientTracking;
 
 namespace ElriVex.Screens
 {

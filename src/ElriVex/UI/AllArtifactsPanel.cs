@@ -12,7 +12,6 @@ using UnityEngine.UI;
 using ElriVex.Command;
 using ElriVex.Main.Model;
 using Service;
-using TMPro;
 
 namespace ElriVex.UI
 {

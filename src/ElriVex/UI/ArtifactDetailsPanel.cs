@@ -4,7 +4,6 @@ using ElriVex.Main;
 using Gen;
 using UnityEngine;
 using UnityEngine.UI;
-using TMPro;
 
 namespace ElriVex.UI
 {

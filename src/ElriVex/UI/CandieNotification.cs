@@ -8,7 +8,6 @@ using Gen;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
-using TMPro;
 using Util;
 
 namespace ElriVex.UI

@@ -4,6 +4,7 @@ using ElriVex.Component;
 using ElriVex.Component.Audio;
 using UnityEngine;
 using UnityEngine.UI;
+using Util;
 using Random = UnityEngine.Random;
 
 namespace ElriVex.UI

@@ -1,4 +1,4 @@
-using ElriVex.Service;
+using Service;
 using UnityEngine;
 
 namespace ElriVex.UI {
@@ -17,7 +17,7 @@ namespace ElriVex.UI {
 
     public void Notify(RequestStatus status) {
       // Take notice of 'send' and 'fail' to stop showing loading indicator
-      if (status == RequestStatus.SEND) {
+      if (status == RequestStatus.START) {
         child.SetActive(true);
         _startAt = Time.realtimeSinceStartup;
       } else if (status == RequestStatus.SUCCESS) {

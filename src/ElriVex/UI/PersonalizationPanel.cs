@@ -2,7 +2,7 @@ using ElriVex.Command;
 using ElriVex.Component.Localization;
 using ElriVex.Controller;
 using ElriVex.Main;
-using ElriVex.Service;
+using Service;
 using Gen;
 using Util;
 using UnityEngine;

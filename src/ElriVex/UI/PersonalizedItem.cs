@@ -1,7 +1,6 @@
 using ElriVex.Command;
-using ElriVex.Map;
 using Gen;
-using ElriVex.Service;
+using Service;
 using UnityEngine;
 using UnityEngine.UI;
 

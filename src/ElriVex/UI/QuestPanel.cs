@@ -3,8 +3,7 @@ using ElriVex.Component;
 using ElriVex.Component.Localization;
 using ElriVex.Controller;
 using ElriVex.Main;
-using ElriVex.Map;
-using ElriVex.Service;
+using Service;
 using UnityEngine;
 using Util;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using ElriVex.Community;
 
 namespace ElriVex.UI
 {

@@ -48,6 +48,12 @@ namespace UnityEngine
 		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Cloner.Clone(original, parent, worldPositionStays, null, null); }
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Cloner.Clone(original, null, false, position, rotation); }
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Cloner.Clone(original, parent, false, position, rotation); }
+		// The game's prefab handles (GameObjectAsset) convert to GameObject, and their callers use the copy as one.
+		public static GameObject Instantiate(GameObject original) { return Instantiate<GameObject>(original); }
+		public static GameObject Instantiate(GameObject original, Transform parent) { return Instantiate<GameObject>(original, parent); }
+		public static GameObject Instantiate(GameObject original, Transform parent, bool worldPositionStays) { return Instantiate<GameObject>(original, parent, worldPositionStays); }
+		public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation) { return Instantiate<GameObject>(original, position, rotation); }
+		public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation, Transform parent) { return Instantiate<GameObject>(original, position, rotation, parent); }
 		public static Object Instantiate(Object original) { return Cloner.Clone(original, null, false, null, null); }
 		public static Object Instantiate(Object original, Transform parent) { return Cloner.Clone(original, parent, false, null, null); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Clone(original, null, false, position, rotation); }

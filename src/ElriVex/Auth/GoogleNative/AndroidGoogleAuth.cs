@@ -1,4 +1,4 @@
-using ElriVex.Service.Native;
+using Service.Native;
 
 namespace ElriVex.Auth.GoogleNative 
 {

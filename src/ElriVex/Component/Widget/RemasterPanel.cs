@@ -5,7 +5,6 @@ using ElriVex.Main;
 using UnityEngine;
 using UnityEngine.UI;
 using ElriVex.Screens;
-using ElriVex.Tutorial;
 using System.Collections.Generic;
 using ElriVex.UI;
 using Gen;

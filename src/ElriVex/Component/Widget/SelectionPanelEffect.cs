@@ -1,5 +1,5 @@
 using ElriVex.Component.Audio;
-using ElriVex.Util;
+using Util;
 using UnityEngine;
 using UnityEngine.UI;
 

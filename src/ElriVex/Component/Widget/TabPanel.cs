@@ -3,7 +3,7 @@ using ElriVex.Main;
 using UnityEngine;
 using UnityEngine.UI;
 using Gen;
-using ElriVex.Service;
+using Service;
 using ElriVex.Service.DataMapper;
 using ElriVex.Screens;
 using ElriVex.Component.Audio;

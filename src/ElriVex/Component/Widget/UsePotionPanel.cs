@@ -9,8 +9,7 @@ using ElriVex.Screens;
 using ElriVex.UI;
 using UnityEngine;
 using UnityEngine.UI;
-using ElriVex.Util;
-using ElriVex.Tutorial;
+using Util;
 
 namespace ElriVex.Component.Widget
 {

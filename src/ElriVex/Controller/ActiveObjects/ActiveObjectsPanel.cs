@@ -3,7 +3,7 @@ using ElriVex.Command;
 using ElriVex.Component;
 using ElriVex.Component.Audio;
 using ElriVex.Component.Localization;
-using ElriVex.Component.Map;
+using Util;
 using ElriVex.Component.Widget;
 using ElriVex.Main;
 using ElriVex.UI;

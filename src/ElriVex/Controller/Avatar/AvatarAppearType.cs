@@ -1,8 +1,4 @@
 using Core;
-using Core.Animation;
-using ElriVex.Component.Animation;
-using Core.Event;
-using Core.Log;
 using ElriVex;
 using ElriVex.Component;
 using Gen;

@@ -3,7 +3,7 @@ using ElriVex.Component;
 using ElriVex.Component.Localization;
 using ElriVex.Main;
 using ElriVex.UI;
-using ElriVex.Util.ClientTracking;
+using static Util.ClientTracking;
 using Service.Native;
 using UnityEngine;
 

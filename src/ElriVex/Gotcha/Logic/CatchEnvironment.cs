@@ -1,8 +1,6 @@
 using UnityEngine;
 
-using ElriVex.Gotcha.UI;
-using ElriVex.Gotcha.Util;
-using ElriVex.Gotcha.Data;
+using Util;
 
 namespace ElriVex.Gotcha.Logic
 {

@@ -4,7 +4,7 @@ using ElriVex.Component.Audio;
 using ElriVex.Component.Localization;
 using ElriVex.Controller;
 using ElriVex.Main;
-using ElriVex.Service;
+using Service;
 using Gen;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace ElriVex.Component.Marker
+{
+    /// <summary>
+    /// Marks the container a SelectionPanel fills with rows.
+    /// </summary>
+    public class SelectionPanelLayoutMarker : MonoBehaviour
+    {
+    }
+}

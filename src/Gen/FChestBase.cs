@@ -1,0 +1,19 @@
+using ElriVex.Serializer;
+using ElriVex.Command;
+
+
+namespace Gen {
+public abstract class FChestBase : FObject {
+	public string id;
+	public GeoCoords coords;
+
+	public void ReadExternal(FInputStream stream) {
+		id = stream.ReadUtfString();
+		coords = (GeoCoords)stream.ReadDynamicObject();
+	}
+
+	public void WriteExternal(FOutputStream stream) {
+		stream.WriteUtfString(id);
+		stream.WriteDynamicObject(coords);
+	}
+}}

@@ -1,0 +1,11 @@
+namespace Service.Location
+{
+    public interface FineLocationService
+    {
+        void Start();
+
+        void Stop();
+
+        LocationUpdate GetLocation();
+    }
+}

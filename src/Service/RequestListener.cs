@@ -1,0 +1,7 @@
+namespace Service
+{
+    public interface RequestListener
+    {
+        void Notify(RequestStatus status);
+    }
+}
