@@ -37,7 +37,7 @@ public class SoundManager
 		}
 	}
 
-	public static void PlaySound (SoundResources[] reslist)
+	public static void PlaySound (params SoundResources[] reslist)
 	{
 		if (GameContext.i != null && GameContext.i.audioPlayer != null) {
 			// The integer Range excludes its upper bound, so any index is valid. The array must

@@ -7,12 +7,6 @@ using Util;
 using UnityEngine;
 
 namespace ElriVex.Arena {
-    public enum BattleType {
-        Arena,
-        Encounter,
-        Wizard
-    }
-
     /// <summary>
     /// Tracks the current attacker and defender by index and the damage each one takes in the
     /// current round. On a death, leave or timeout, that damage is saved as a fight item.

@@ -93,7 +93,7 @@ namespace ElriVex.Data
                                     {
                                         GameContext.i.ShowWorldScreen(true);
                                         GameContext.i.lootController.ShowLootResult(hatchUpdate.levelUpLoot);
-                                    });
+                                    }, true);
                             }, screen =>
                             {
 

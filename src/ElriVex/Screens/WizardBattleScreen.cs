@@ -112,7 +112,7 @@ namespace ElriVex.Screens
 
         public void StartBattle()
         {
-            Services.battle.FindWizardBattle(_selectedAttackers)
+            Services.battle.FindWizardBattle(_selectedAttackers.FindAll(id => id != null))
                 .OnSuccess(fu =>
                 {
                     CloseAttackersPanel();
@@ -278,6 +278,7 @@ namespace ElriVex.Screens
                 var index = creatures.userCreatures.Count + i;
                 tileController.Listener.onClick.RemoveAllListeners();
                 tileController.Listener.onClick.AddListener(() => OnCreatureClick(tileController, null, index));
+                _selectedAttackers.Add(null);
             }
         }
 

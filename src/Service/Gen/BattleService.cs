@@ -15,6 +15,8 @@ namespace Service.Gen
 
         public Async<FWizardBattleInfo> GetWizardBattleInfo() => new Async<FWizardBattleInfo>("BattleService", "GetWizardBattleInfo");
 
+        public Async<FArenaBattleResult> UpdateArenaBattle(FBuildingRequest arena, FFightRequest request) => new Async<FArenaBattleResult>("BattleService", "UpdateArenaBattle", arena, request);
+
         public Async<FWizardBattleInfo> EnhanceWizardLimit() => new Async<FWizardBattleInfo>("BattleService", "EnhanceWizardLimit");
 
         public Async<FFightUpdate> FindWizardBattle(List<string> attackerIds) => new Async<FFightUpdate>("BattleService", "FindWizardBattle", attackerIds);

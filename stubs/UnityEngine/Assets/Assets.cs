@@ -27,27 +27,18 @@ namespace UnityEngine
 
 	public sealed class Sprite : Object
 	{
-		public Texture2D texture { get; private set; }
-		public Rect rect { get; private set; }
-
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
-		{
-			return new Sprite { texture = texture, rect = rect, name = texture != null ? texture.name : "" };
-		}
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { name = texture != null ? texture.name : "" }; }
 	}
-
-	public sealed class Shader : Object { }
 
 	public class Material : Object
 	{
 		private readonly Dictionary<string, Color> _colors = new Dictionary<string, Color>();
 		private readonly Dictionary<string, Texture> _textures = new Dictionary<string, Texture>();
-		public Shader shader;
 
 		internal Material() { }
 		public Material(Material source)
 		{
-			name = source.name; shader = source.shader;
+			name = source.name;
 			_colors = new Dictionary<string, Color>(source._colors);
 			_textures = new Dictionary<string, Texture>(source._textures);
 		}
@@ -58,16 +49,13 @@ namespace UnityEngine
 		public void SetTexture(string name, Texture value) { _textures[name] = value; }
 	}
 
-	public sealed class Mesh : Object { }
 	public sealed class AudioClip : Object { }
-	public sealed class Font : Object { }
 
 	public class TextAsset : Object
 	{
 		private readonly byte[] _bytes;
+		internal TextAsset() : this(new byte[0]) { }
 		internal TextAsset(byte[] bytes) { _bytes = bytes; }
-		public TextAsset() : this(new byte[0]) { }
 		public string text { get { return Encoding.UTF8.GetString(_bytes); } }
-		public byte[] bytes { get { return _bytes; } }
 	}
 }

@@ -9,9 +9,6 @@ namespace UnityEngine.Events
 {
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
-	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-	public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-	public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
 	/// <summary>A listener wired in a prefab: a method of a target object, called with the event's
 	/// arguments when its parameters match them, else with the fixed argument, else with none.</summary>
@@ -59,7 +56,6 @@ namespace UnityEngine.Events
 		[NonSerialized] private List<Delegate> _listeners = new List<Delegate>();
 
 		protected void Add(Delegate d) { _listeners.Add(d); }
-		protected void Remove(Delegate d) { _listeners.Remove(d); }
 		public void RemoveAllListeners() { _listeners.Clear(); }
 
 		/// <summary>Calls the persistent listeners and returns the runtime ones to call next; an exception stops the rest.</summary>
@@ -74,7 +70,6 @@ namespace UnityEngine.Events
 	public class UnityEvent : UnityEventBase
 	{
 		public void AddListener(UnityAction call) { Add(call); }
-		public void RemoveListener(UnityAction call) { Remove(call); }
 		public void Invoke() { foreach (UnityAction a in Raise()) a(); }
 	}
 
@@ -82,7 +77,6 @@ namespace UnityEngine.Events
 	public class UnityEvent<T0> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0> call) { Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { Remove(call); }
 		public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in Raise(arg0)) a(arg0); }
 	}
 }

@@ -62,7 +62,7 @@ namespace UnityEngine
 		private static string PathOf(GameObject go) { return go.transform.parent == null ? go.name : PathOf(go.transform.parent.gameObject) + "/" + go.name; }
 
 		/// <summary>A click on the object: its (or its nearest parent's) IPointerClickHandlers, so a Button's onClick if interactable,
-		/// a Toggle's flip. False when nothing took it (not found, no handler, or the event system disabled).</summary>
+		/// a Toggle's flip. False when nothing took it (not found, no handler, not interactable, or the event system disabled).</summary>
 		public static bool Tap(string path)
 		{
 			var go = Find(path);
@@ -73,20 +73,24 @@ namespace UnityEngine
 				var handlers = t.GetComponents<IPointerClickHandler>().Where(h => !(h is Behaviour) || ((Behaviour)h).isActiveAndEnabled).ToArray();
 				if (handlers.Length == 0) continue;
 				var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, pointerPress = t.gameObject };
-				foreach (var h in handlers) h.OnPointerClick(data);
-				return true;
+				var s = t.GetComponent<Selectable>();
+				foreach (var h in handlers)
+					try { h.OnPointerClick(data); }
+					catch (Exception e) { Debug.LogException(e); }
+				return s == null || s.IsInteractable();
 			}
 			return false;
 		}
 
-		/// <summary>Types into the InputField on (or under) the object: its text, onValueChanged, then onEndEdit.</summary>
+		/// <summary>Types into the InputField on (or under) the object: its text, onValueChanged, then onEndEdit.
+		/// Exceptions in the handlers are logged, as Unity's event system does.</summary>
 		public static bool Type(string path, string text)
 		{
 			var go = Find(path);
 			var field = go == null ? null : go.GetComponentInChildren<InputField>();
 			if (field == null || !field.IsActive() || !field.interactable || EventSystem.blocked) return false;
-			field.text = text;
-			field.onEndEdit.Invoke(field.text);
+			try { field.text = text; field.onEndEdit.Invoke(field.text); }
+			catch (Exception e) { Debug.LogException(e); }
 			return true;
 		}
 

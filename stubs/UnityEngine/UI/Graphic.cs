@@ -5,11 +5,10 @@ namespace UnityEngine
 {
 	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 
+	/// <summary>Draws nothing, so a fade changes nothing on the printed screen.</summary>
 	public sealed class CanvasRenderer : Component
 	{
-		private float _alpha = 1f;
-		public void SetAlpha(float alpha) { _alpha = alpha; }
-		public float GetAlpha() { return _alpha; }
+		public void SetAlpha(float alpha) { }
 	}
 
 	public sealed class Canvas : Behaviour
@@ -27,7 +26,6 @@ namespace UnityEngine.UI
 		public bool raycastTarget = true;
 		public virtual Color color { get { return m_Color; } set { m_Color = value; } }
 		public RectTransform rectTransform { get { return (RectTransform)transform; } }
-		public CanvasRenderer canvasRenderer { get { return GetComponent<CanvasRenderer>(); } }
 		public virtual void SetNativeSize() { }
 	}
 
@@ -44,7 +42,8 @@ namespace UnityEngine.UI
 	public class Image : MaskableGraphic
 	{
 		public Sprite sprite;
-		[System.NonSerialized] public Sprite overrideSprite;
+		[System.NonSerialized] private Sprite _override;
+		public Sprite overrideSprite { get { return _override != null ? _override : sprite; } set { _override = value; } }
 		public float fillAmount = 1f;
 	}
 

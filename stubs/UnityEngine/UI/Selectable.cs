@@ -12,7 +12,7 @@ namespace UnityEngine.UI
 		[SerializeField] private bool m_Interactable = true;
 		public Graphic targetGraphic;
 		public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-		public Image image { get { return targetGraphic as Image; } set { targetGraphic = value; } }
+		public Image image { get { return targetGraphic as Image; } }
 		public virtual bool IsInteractable() { return m_Interactable; }
 	}
 

@@ -5,6 +5,7 @@ using ElriVex.Main;
 using ElriVex.UI;
 using static Util.ClientTracking;
 using Service.Native;
+using Widget = ElriVex.Component.Widget;
 using UnityEngine;
 
 namespace ElriVex.Gotcha.Logic

@@ -101,7 +101,7 @@ namespace ElriVex.Gotcha.Logic
                 if (Input.GetMouseButtonDown(0) && !ScreenHelper.IsPointerOverUI())
                 {
                     RaycastHit raycast;
-                    if (Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out raycast, LayerMask.NameToLayer("GotchaRaycast")))
+                    if (Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out raycast, Mathf.Infinity, 1 << LayerMask.NameToLayer("GotchaRaycast")))
                     {
                         Util.EventBus
                             .GOTCHA_CREATURE_DRAG.Dispatch(true);
