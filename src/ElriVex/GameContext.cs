@@ -11,7 +11,6 @@ using ElriVex.Controller.Quest;
 using Util;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
 using ElriVex.Screens;
 using Service;

@@ -22,6 +22,11 @@ namespace ElriVex
             return type.ToString().StartsWith("POTION_RESURRECTION_");
         }
 
+        public static bool IsIncubator(this ItemType type)
+        {
+            return type.ToString().StartsWith("INCUBATOR_");
+        }
+
         public static bool IsRune(this ItemType type)
         {
             return type.ToString().StartsWith("RUNE_");

@@ -182,7 +182,7 @@ namespace ElriVex.Controller {
 
             var tileController = myCreatureTile.GetComponent<CreatureTileController> ();
             
-            tileController.Configure(lockInBattle: true, lockIfAsPotion: true);
+            tileController.Configure(battleMode: true, showBorder: true);
             tileController.SetModel(cr);
 
             // The tile is reused across choices, so old listeners are removed to avoid stacking

@@ -519,8 +519,8 @@ namespace ElriVex.Controller
 		            tile.RefreshHp(healTile.UserCreature.hp);
                 },
                 _selectedAttackers, 
-                selectedCreaturesCountLimit: true, 
-                setFilterShortCuts: false,
+                tileBattleMode: true, 
+                showBorder: false,
                 sortOrderStorageTag: sortOrderStorageTag);
 	    }
 

@@ -3,7 +3,6 @@ using ElriVex.Component;
 using ElriVex.Component.Localization;
 using ElriVex.Main;
 using ElriVex.UI;
-using ElriVex.UI.QuickAction;
 using Gen;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -89,7 +88,7 @@ namespace ElriVex.Data
                 Destroy(lureParticlesObject);
             }
 
-            if (newBuilding.type == BuildingType.NORMAL_STOP || newBuilding.type == BuildingType.DUNGEON_STOP)
+            if (newBuilding.type == BuildingType.STOP || newBuilding.type == BuildingType.DUNGEON_STOP)
             {
                 if (newBuilding.pitstop != null)
                 {
@@ -110,13 +109,13 @@ namespace ElriVex.Data
 
         private void UpdateBuildingType(BuildingType oldType, BuildingType newType)
         {
-            if (oldType == BuildingType.NORMAL_STOP && newType == BuildingType.PORTAL)
+            if (oldType == BuildingType.STOP && newType == BuildingType.PORTAL)
             {
                 stop.SetActive(false);
                 portalObject.SetActive(true);
                 UpdateCreaturePointerPosition();
             }
-            else if (oldType == BuildingType.PORTAL && newType == BuildingType.NORMAL_STOP)
+            else if (oldType == BuildingType.PORTAL && newType == BuildingType.STOP)
             {
                 stop.SetActive(true);
                 portalObject.SetActive(false);

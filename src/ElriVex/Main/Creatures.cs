@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using Controller;
 using ElriVex;
 using ElriVex.Component;
 using ElriVex.Controller.Avatar;
-using ElriVex.Controller.Extensions;
 using ElriVex.Main;
 using Util;
 using Gen;

@@ -6,13 +6,11 @@ using ElriVex.Controller.ActiveObjects;
 using ElriVex.Controller.Avatar;
 using ElriVex.Data;
 using ElriVex.Screens;
-using ElriVex.Ui;
 using ElriVex.UI;
 using ElriVex.UI.Magic;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using ElriVex.UI.Quests;
 
 namespace ElriVex.Main
 {

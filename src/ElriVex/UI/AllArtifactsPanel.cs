@@ -3,14 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using ElriVex.Component;
 using UnityEngine;
-using ElriVex.Component.Activity;
 using ElriVex.Component.Localization;
 using ElriVex.Component.Widget;
 using ElriVex.Main;
 using Gen;
 using UnityEngine.UI;
 using ElriVex.Command;
-using ElriVex.Main.Model;
 using Service;
 
 namespace ElriVex.UI

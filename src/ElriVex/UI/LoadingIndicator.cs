@@ -7,7 +7,7 @@ namespace ElriVex.UI {
      */
   public class LoadingIndicator : MonoBehaviour, RequestListener {
     /// <summary>
-    /// Shown on the first SEND; hidden again by Update once no request is pending and Duration has
+    /// Shown on the first START; hidden again by Update once no request is pending and Duration has
     /// passed since the last finish.
     /// </summary>
     public GameObject child;

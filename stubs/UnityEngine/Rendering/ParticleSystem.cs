@@ -29,6 +29,8 @@ namespace UnityEngine
 			public Color colorMin, colorMax;
 			public MinMaxGradient(Color color) { colorMin = colorMax = color; }
 			public MinMaxGradient(Color min, Color max) { colorMin = min; colorMax = max; }
+			public Color color { get { return colorMax; } set { colorMin = colorMax = value; } }
+			public static implicit operator MinMaxGradient(Color color) { return new MinMaxGradient(color); }
 		}
 	}
 }

@@ -7,7 +7,9 @@ namespace UnityEngine.UI
 		public float preferredHeight = -1f;
 	}
 
-	public abstract class LayoutGroup : UnityEngine.EventSystems.UIBehaviour { }
+	public abstract class LayoutGroup : UnityEngine.EventSystems.UIBehaviour { public RectOffset padding = new RectOffset(); }
+	public class RectOffset { public int left, right, top, bottom; }
+
 	public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup { public float spacing; }
 	public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
 	public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Gen;
 using Service;
-using ElriVex.Service.DataMapper;
 using ElriVex.Screens;
 using ElriVex.Component.Audio;
 

@@ -5,6 +5,7 @@ using ElriVex.Component.Localization;
 using ElriVex.Controller;
 using ElriVex.Main;
 using Gen;
+using Service;
 using UnityEngine;
 using UnityEngine.UI;
 
