@@ -75,7 +75,7 @@ namespace GameServer
 				catch (Exception e)
 				{
 					Console.Error.WriteLine(e);
-					Reply(context.Response, 500, null);
+					context.Response.Abort();
 				}
 			}
 		}
@@ -139,7 +139,7 @@ namespace GameServer
 				catch (ServiceError e)
 				{
 					status = e.status;
-					result = e.Message == null ? null : new FServiceError(e.Message) { args = e.args };
+					result = e.cause == null ? null : new FServiceError(e.cause) { args = e.args };
 				}
 			}
 			if (status != 200)

@@ -30,7 +30,7 @@ namespace GameServer
 	/// <summary>
 	/// The world is cut into the client's zoom-16 tiles ("x/y"). Each tile holds a 4x4 grid of
 	/// buildings with one arena, library, obelisk, roost, altar, portal and elemental tower and
-	/// stops in the other slots, so every kind stands within the vision radius of any point. Wild
+	/// stops in the other slots, so every kind stands a few hundred metres from any point. Wild
 	/// creatures change every 10 minutes and chests every day. A portal leads into a dungeon around
 	/// it, whose id is "D" + the portal's id.
 	/// </summary>
@@ -153,39 +153,38 @@ namespace GameServer
 			return new FDungeonUpdate { type = (DungeonShapeType) (portal.seed % 3), rotation = portal.seed % 628 / 100f, size = 1, coords = portal.coords };
 		}
 
-		/// <summary>A building by id, or null when no building has it.</summary>
+		/// <summary>A building by id ("x.y.k", "D" + portal id + ".j" or a placed one), or null.</summary>
 		public static Site Find(Game game, string id)
 		{
-			Site site;
+			Site site = null;
 			if (id == null || game.placed.TryGetValue(id, out site))
 			{
 				return site;
 			}
-			string[] parts = id.TrimStart('D').Split('.');
-			int x, y, k, j;
-			if (parts.Length < 3 || !int.TryParse(parts[0], out x) || !int.TryParse(parts[1], out y) || !int.TryParse(parts[2], out k) || k < 0 || k >= Kinds.Length)
+			int x, y, k;
+			if (id.StartsWith("D"))
 			{
-				return null;
+				int dot = id.LastIndexOf('.');
+				var portal = dot > 0 ? Find(game, id.Substring(1, dot - 1)) : null;
+				return portal != null && portal.type == BuildingType.PORTAL && portal.dungeonId == null && int.TryParse(id.Substring(dot + 1), out k) && k >= 0 && k < 6
+					? DungeonSites(portal)[k] : null;
 			}
-			site = Sites(x, y)[k];
-			if (!id.StartsWith("D"))
-			{
-				return parts.Length == 3 ? site : null;
-			}
-			return site.type == BuildingType.PORTAL && parts.Length == 4 && int.TryParse(parts[3], out j) && j >= 0 && j < 6 ? DungeonSites(site)[j] : null;
+			string[] parts = id.Split('.');
+			return parts.Length == 3 && int.TryParse(parts[0], out x) && int.TryParse(parts[1], out y) && int.TryParse(parts[2], out k) && k >= 0 && k < Kinds.Length
+				? Sites(x, y)[k] : null;
 		}
 
-		/// <summary>The buildings of the 3x3 tiles around the position, or of the dungeon.</summary>
+		/// <summary>The buildings of the 3x3 tiles around the position (whole tiles), or of the dungeon.</summary>
 		public static List<Site> Around(Game game, GeoCoords position, string dungeonId)
 		{
 			var sites = new List<Site>();
+			int x0 = TileX(position.longitude), y0 = TileY(position.latitude);
 			if (dungeonId != null)
 			{
 				sites.AddRange(DungeonSites(Find(game, dungeonId.Substring(1))));
 			}
 			else
 			{
-				int x0 = TileX(position.longitude), y0 = TileY(position.latitude);
 				for (int x = x0 - 1; x <= x0 + 1; x++)
 				{
 					for (int y = y0 - 1; y <= y0 + 1; y++)
@@ -197,7 +196,8 @@ namespace GameServer
 			long now = game.Now;
 			foreach (var site in game.placed.Values)
 			{
-				if (site.dungeonId == dungeonId && (site.expires == 0 || site.expires > now) && Distance(site.coords, position) < 1000)
+				if (site.dungeonId == dungeonId && (site.expires == 0 || site.expires > now)
+				    && (dungeonId != null || Math.Abs(TileX(site.coords.longitude) - x0) <= 1 && Math.Abs(TileY(site.coords.latitude) - y0) <= 1))
 				{
 					sites.Add(site);
 				}

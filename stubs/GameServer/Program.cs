@@ -8,7 +8,7 @@ namespace GameServer
 {
 	internal static class Program
 	{
-		/// <summary>Serves until SIGTERM or Ctrl-C, or until stdin closes when it is a terminal or a pipe.</summary>
+		/// <summary>Serves until SIGTERM or Ctrl-C, or until stdin ends (unless stdin is /dev/null, as for a background job).</summary>
 		private static void Main(string[] args)
 		{
 			int port = args.Length > 0 ? int.Parse(args[0]) : 8080;

@@ -112,6 +112,15 @@ namespace GameServer
 			}
 		}
 
+		/// <summary>A copy that takes a fight's damage instead of the creature (an arena's defenders heal after each fight).</summary>
+		public static FUserCreature Copy(FUserCreature c)
+		{
+			var copy = new FUserCreature { id = c.id, name = c.name, alias = c.alias, level = c.level, mainSkill = c.mainSkill, chargedSkill = c.chargedSkill };
+			Refresh(copy);
+			copy.hp = copy.totalHp;
+			return copy;
+		}
+
 		/// <summary>Water beats fire, fire earth, earth wind, wind water.</summary>
 		public static FFightCreature Fighter(FUserCreature c, bool attacker)
 		{
@@ -125,12 +134,6 @@ namespace GameServer
 				holdTimeForChargedSkill = 0.5f, specAttackCoef = 1, dodgeDamageRatio = 0.25f, rightElementAttackCoef = 1.25f, wrongElementAttackCoef = 0.8f,
 				energySegments = c.chargedSegments, incomingEnergyOnAttack = 10, dodgeMoveTime = 0.3f, dodgeAngle = 30
 			};
-		}
-
-		/// <summary>Seconds the fighter needs to beat the other one with base attacks alone.</summary>
-		public static float TimeToWin(FUserCreature from, FUserCreature to)
-		{
-			return to.hp / Math.Max(0.1f, from.mainSkillDps);
 		}
 
 		// ---- account views
@@ -153,7 +156,7 @@ namespace GameServer
 				timeLimitPerDefender = 60, maxClientPauseDuration = 300, defenderBaseAttackBeforeChargedMin = 3, defenderBaseAttackBeforeChargedMax = 6,
 				wizardEnhanceCount = 5, battlesEnhancedLimitPrice = 50,
 				maxAngularVelocity = 30, angularDrag = 0.5f, ballCurve = 0.5f, xVelocityFactor = 1, xVelocityFactorSpin = 1.2f, yVelocityFactor = 1, throwSensitivity = 1, spinGain = 1,
-				catchPopup = new SortedDictionary<float, string> { { 0.5f, "key.catch.popup.nice" }, { 0.8f, "key.catch.popup.great" }, { 1.01f, "key.catch.popup.excellent" } },
+				catchPopup = new SortedDictionary<float, string> { { 0.5f, "key.catch.popup.NICE" }, { 0.8f, "key.catch.popup.GREAT" }, { 1.01f, "key.catch.popup.EXCELLENT" } },
 				wizardAvailableFromLevel = 5, altarAvailableFromLevel = 5, dailyQuestAvailableFromLevel = 1, weeklyQuestAvailableFromLevel = 1,
 				stopUsageHintTillLevel = 3, personalizationPrice = 50,
 				artifactSellPrice = Enum.GetValues(typeof(ArtifactName)).Cast<ArtifactName>().ToDictionary(a => a, a => 100 * (1 + (int) a % 5)),
@@ -203,7 +206,7 @@ namespace GameServer
 				artifacts = new List<ArtifactName>(a.artifacts), wearArtifacts = new List<ArtifactName>(a.worn), artifactDustFactor = 1,
 				isArtifactsBagFull = a.artifacts.Count >= 20, isBagFull = BagCount(a) >= a.bagSize, isEggBagFull = a.eggs.Count >= MaxEggs,
 				recipes = new List<RecipeType>(a.recipes), altarCoords = a.altarCoords, dungeonId = a.dungeonId, activationRadius = Radius(game, a),
-				scoutChargesLeft = a.scoutCharges, scoutRadius = 200,
+				scoutChargesLeft = a.scoutCharges, scoutRadius = 200, slugLeftTime = (int) Math.Max(0, (a.slugUntil - now) / 1000),
 				superVisionLeftTime = superVision == null ? 0 : superVision.until - now, superVisionDuration = superVision == null ? 0 : superVision.until - superVision.from,
 				superVisionCenter = superVision == null ? null : a.superVisionCenter,
 				incenseLeftTime = incense == null ? 0 : incense.until - now, incenseDuration = incense == null ? 0 : incense.until - incense.from
@@ -513,11 +516,11 @@ namespace GameServer
 			return a.daily;
 		}
 
-		/// <summary>The daily quest as the client shows it: nextDailyQuestIn counts down in milliseconds.</summary>
+		/// <summary>The daily quest as the client shows it: nextDailyQuestIn counts down in seconds.</summary>
 		public static FDailyQuest DailyView(Game game, Account a)
 		{
 			var quest = Daily(game, a);
-			return new FDailyQuest { id = quest.id, type = quest.type, elementType = quest.elementType, progress = quest.progress, count = quest.count, nextDailyQuestIn = Math.Max(0, quest.nextDailyQuestIn - game.Now) };
+			return new FDailyQuest { id = quest.id, type = quest.type, elementType = quest.elementType, progress = quest.progress, count = quest.count, nextDailyQuestIn = Math.Max(0, (quest.nextDailyQuestIn - game.Now) / 1000) };
 		}
 
 		/// <summary>Counts an event towards the daily quest; completing it adds an FQuestCompleted to items.</summary>
@@ -542,7 +545,7 @@ namespace GameServer
 		}
 
 		/// <summary>A 1x1 picture standing for a piece of the weekly treasure map.</summary>
-		public static readonly sbyte[] Fragment = (sbyte[]) (Array) Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg==");
+		public static readonly sbyte[] Fragment = Array.ConvertAll(Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg=="), b => (sbyte) b);
 
 		public const int Fragments = 9;
 
@@ -559,7 +562,7 @@ namespace GameServer
 			return new FWeeklyQuest
 			{
 				completed = a.weeklyDone, allOpen = a.fragments.Count == Fragments, openFragments = new Dictionary<int, sbyte[]>(a.fragments),
-				digFragments = new List<int>(), currentFragment = a.fragments.Count < Fragments ? a.fragments.Count : -1, nextWeeklyQuestIn = a.weeklyUntil - game.Now
+				digFragments = new List<int>(), currentFragment = a.fragments.Count < Fragments ? a.fragments.Count : -1, nextWeeklyQuestIn = (a.weeklyUntil - game.Now) / 1000
 			};
 		}
 	}

@@ -10,15 +10,18 @@ namespace GameServer
 	internal class ServiceError : Exception
 	{
 		public readonly int status;
+		public readonly string cause;
 		public readonly object[] args;
 
 		public ServiceError(string cause, params object[] args) : this(400, cause, args)
 		{
 		}
 
+		/// <summary>A null cause answers the status with an empty body.</summary>
 		public ServiceError(int status, string cause, params object[] args) : base(cause)
 		{
 			this.status = status;
+			this.cause = cause;
 			this.args = args;
 		}
 	}
@@ -47,8 +50,6 @@ namespace GameServer
 	internal class Encounter
 	{
 		public string id;
-		public CreatureType name;
-		public int level;
 		public FUserCreature attacker;
 		public FUserCreature defender;
 	}
@@ -93,7 +94,9 @@ namespace GameServer
 		public int buddyCandies;
 		public readonly List<FEgg> eggs = new List<FEgg>();
 		public readonly List<FIncubator> incubators = new List<FIncubator>();
-		public readonly List<long> roostStarts = new List<long>();
+		/// <summary>Roost egg id to the time it was put in; incubator id to the hatched egg not yet opened.</summary>
+		public readonly Dictionary<string, long> roostStarts = new Dictionary<string, long>();
+		public readonly Dictionary<string, FEgg> hatched = new Dictionary<string, FEgg>();
 		public readonly List<ArtifactName> artifacts = new List<ArtifactName>();
 		public readonly List<ArtifactName> worn = new List<ArtifactName>();
 		public readonly List<RecipeType> recipes = new List<RecipeType>();
@@ -103,6 +106,7 @@ namespace GameServer
 		public float walked;
 		public string dungeonId;
 		public int scoutCharges = 3;
+		public long slugUntil;
 		public GeoCoords altarCoords;
 		/// <summary>Building id to the time its use is possible again (stops, obelisk fragments).</summary>
 		public readonly Dictionary<string, long> cooldowns = new Dictionary<string, long>();
@@ -116,8 +120,8 @@ namespace GameServer
 		public bool weeklyDone;
 		public long weeklyUntil;
 		public readonly List<FJournalRecord> journal = new List<FJournalRecord>();
-		/// <summary>Items the next map update hands over once due (loot of chests, hatched eggs, fight results).</summary>
-		public readonly List<KeyValuePair<long, FBaseItemUpdate>> pending = new List<KeyValuePair<long, FBaseItemUpdate>>();
+		/// <summary>What the next map update hands over (loot of a catch, quests completed by calls that answer no update).</summary>
+		public readonly List<FBaseItemUpdate> pending = new List<FBaseItemUpdate>();
 		public int wizardUsed;
 		public int wizardLimit = 5;
 		public long wizardDay;

@@ -16,7 +16,7 @@ namespace UnityEngine
 
 		private static void Write(LogType type, string message, string stack)
 		{
-			if (type <= ConsoleLevel || type == LogType.Exception) Console.Error.WriteLine("[" + type + "] " + message);
+			if (type <= ConsoleLevel || type == LogType.Exception) Console.Error.WriteLine("[" + type + "] " + message + (type == LogType.Exception ? "\n" + stack : ""));
 			Application.Raise(message, stack, type);
 		}
 

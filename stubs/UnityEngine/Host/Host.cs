@@ -74,10 +74,11 @@ namespace UnityEngine
 				if (handlers.Length == 0) continue;
 				var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, pointerPress = t.gameObject };
 				var s = t.GetComponent<Selectable>();
+				var taken = s == null || s.IsInteractable();
 				foreach (var h in handlers)
 					try { h.OnPointerClick(data); }
 					catch (Exception e) { Debug.LogException(e); }
-				return s == null || s.IsInteractable();
+				return taken;
 			}
 			return false;
 		}
