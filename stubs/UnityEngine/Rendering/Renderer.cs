@@ -6,12 +6,12 @@ namespace UnityEngine
 		public Material sharedMaterial;
 		private Material _instance;
 
-		/// <summary>As in Unity, the first read gives this renderer its own copy of the shared material.</summary>
+		/// <summary>As in Unity, the first read gives this renderer its own copy of the shared (or a default) material.</summary>
 		public Material material
 		{
 			get
 			{
-				if (sharedMaterial == null) return null;
+				if (sharedMaterial == null) sharedMaterial = new Material { name = "Default-Material" };
 				if (!ReferenceEquals(_instance, sharedMaterial)) _instance = sharedMaterial = new Material(sharedMaterial);
 				return _instance;
 			}

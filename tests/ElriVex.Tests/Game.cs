@@ -1,0 +1,74 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using Facebook.Unity;
+using UnityEngine;
+
+namespace ElriVex.Tests
+{
+	/// <summary>
+	/// The program as the Player starts it: the server stand-in on a free loopback port, a fresh device (data
+	/// folder), the boot scene, and frames run as fast as they go.
+	/// </summary>
+	public sealed class Game : IDisposable
+	{
+		public readonly GameServer.Server server = new GameServer.Server();
+		public readonly string dataPath = Path.Combine(Path.GetTempPath(), "elrivex-test-" + Guid.NewGuid().ToString("N"));
+
+		public Game(bool gpsFix = true)
+		{
+			Reset();
+			var free = new TcpListener(IPAddress.Loopback, 0);
+			free.Start();
+			int port = ((IPEndPoint) free.LocalEndpoint).Port;
+			free.Stop();
+			server.Start(port);
+			Engine.DataPath = dataPath;
+			Debug.ConsoleLevel = LogType.Error;
+			if (gpsFix) Device.SetFix(52.52, 13.405);
+			Player.BootScene.Build("http://127.0.0.1:" + port);
+		}
+
+		/// <summary>Another start of the program on the same device and server.</summary>
+		public void Restart()
+		{
+			Reset();
+			Device.SetFix(52.52, 13.405);
+			Player.BootScene.Build(Options.portalHosts);
+		}
+
+		private static void Reset()
+		{
+			Engine.Reset();
+			// The request queue is static: a call cut off by the reset would keep it blocked.
+			var handler = typeof(Service.Services).Assembly.GetType("Service.Handler");
+			((System.Collections.Generic.Queue<System.Collections.IEnumerator>) handler.GetField("queue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+			handler.GetField("processingCoroutine", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			UserProfile.Reset();
+			Device.LoseFix();
+			FB.HostIdentity = null;
+			FB.LogOut();
+			Device.googleId = Device.googleToken = null;
+			Device.googleSignedIn = false;
+		}
+
+		public string Screen { get { return Host.Print(); } }
+
+		public bool Shows(string text) { return Screen.Contains(text); }
+
+		public bool Until(Func<bool> condition, float seconds = 30f) { return Engine.RunUntil(condition, seconds); }
+
+		public void Tap(string path) { if (!Host.Tap(path)) throw new InvalidOperationException("cannot tap " + path + "\n" + Screen); }
+
+		public void Type(string path, string text) { if (!Host.Type(path, text)) throw new InvalidOperationException("cannot type into " + path + "\n" + Screen); }
+
+		public void Dispose()
+		{
+			Reset();
+			server.Stop();
+			try { Directory.Delete(dataPath, true); } catch (IOException) { }
+		}
+	}
+}
