@@ -15,7 +15,9 @@ namespace ElriVex.Tests
 	public sealed class Game : IDisposable
 	{
 		public readonly GameServer.Server server = new GameServer.Server();
-		public readonly string dataPath = Path.Combine(Path.GetTempPath(), "elrivex-test-" + Guid.NewGuid().ToString("N"));
+		public string dataPath = NewDataPath();
+
+		private static string NewDataPath() { return Path.Combine(Path.GetTempPath(), "elrivex-test-" + Guid.NewGuid().ToString("N")); }
 
 		public Game(bool gpsFix = true)
 		{
@@ -34,12 +36,31 @@ namespace ElriVex.Tests
 		/// <summary>Another start of the program on the same device and server.</summary>
 		public void Restart()
 		{
+			Stop();
+			Player.BootScene.Build(Options.portalHosts);
+		}
+
+		/// <summary>A start on another device against the same server.</summary>
+		public void NewDevice()
+		{
+			Engine.DataPath = dataPath = NewDataPath();
 			Reset();
 			Device.SetFix(52.52, 13.405);
 			Player.BootScene.Build(Options.portalHosts);
 		}
 
+		/// <summary>A new device: no fix, no signed-in identities.</summary>
 		private static void Reset()
+		{
+			Stop();
+			Device.LoseFix();
+			FB.HostIdentity = null;
+			FB.LogOut();
+			Device.googleId = Device.googleToken = null;
+			Device.googleSignedIn = false;
+		}
+
+		private static void Stop()
 		{
 			Engine.Reset();
 			// The request queue is static: a call cut off by the reset would keep it blocked.
@@ -47,11 +68,6 @@ namespace ElriVex.Tests
 			((System.Collections.Generic.Queue<System.Collections.IEnumerator>) handler.GetField("queue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 			handler.GetField("processingCoroutine", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			UserProfile.Reset();
-			Device.LoseFix();
-			FB.HostIdentity = null;
-			FB.LogOut();
-			Device.googleId = Device.googleToken = null;
-			Device.googleSignedIn = false;
 		}
 
 		public string Screen { get { return Host.Print(); } }

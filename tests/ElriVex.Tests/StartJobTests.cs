@@ -1,17 +1,112 @@
+using UnityEngine;
 using Xunit;
 
 namespace ElriVex.Tests
 {
-	/// <summary>J1-J5: start, sign-in, the login screen and the startup notices, driven through the screens.</summary>
+	/// <summary>J1-J5 and J33: start, sign-in, the login screen, startup notices and the dialog kit, driven through the screens.</summary>
 	public class StartJobTests
 	{
+		private static void SignUp(Game game, string nickname)
+		{
+			Assert.True(game.Until(() => game.Shows("Create")), game.Screen);
+			game.Type("Nickname/Input", nickname);
+			game.Tap("Create");
+			Assert.True(game.Until(() => game.Shows("LicenceDialog")), game.Screen);
+			game.Tap("LicenceDialog(Clone)/Buttons/Accept");
+			Assert.True(game.Until(() => game.Shows("WorldScreen") && UserProfile.userInfo.nickname == nickname), game.Screen);
+		}
+
 		[Fact]
-		public void ANewDeviceBootsToTheLoginScreen()
+		public void J1_BootShowsTheVersionAndAKnownDeviceEntersTheWorldSilently()
 		{
 			using (var game = new Game())
 			{
 				Assert.True(game.Until(() => game.Shows("Version \"Version: 1")), game.Screen);
-				Assert.True(game.Until(() => game.Shows("LoginScreen")), game.Screen);
+				SignUp(game, "Walker");
+				game.Restart();
+				Assert.True(game.Until(() => game.Shows("WorldScreen") && UserProfile.userInfo.nickname == "Walker"), game.Screen);
+				Assert.DoesNotContain("LoginScreen", game.Screen);
+			}
+		}
+
+		[Fact]
+		public void J2_NewAccountValidatesTheNicknameAndNeedsTheLicence()
+		{
+			using (var game = new Game())
+			{
+				Assert.True(game.Until(() => game.Shows("Create")), game.Screen);
+				game.Type("Nickname/Input", "ab");
+				game.Tap("Create");
+				Assert.True(game.Until(() => game.Shows("Error \"The nickname is too short")), game.Screen);
+				SignUp(game, "alice");
+
+				game.NewDevice();
+				Assert.True(game.Until(() => game.Shows("Create")), game.Screen);
+				game.Type("Nickname/Input", "alice");
+				game.Tap("Create");
+				Assert.True(game.Until(() => game.Shows("Text \"alice1\"")), game.Screen);
+				Assert.Contains("Busy", game.Screen);
+				game.Tap("Nickname/Proposal");
+				Assert.Contains("[input \"alice1\"]", game.Screen);
+				game.Tap("Create");
+				Assert.True(game.Until(() => game.Shows("LicenceDialog")), game.Screen);
+				game.Tap("LicenceDialog(Clone)/Buttons/Decline");
+				game.Until(() => false, 1);
+				Assert.Equal("", UserProfile.userInfo.nickname ?? "");
+				game.Tap("Create");
+				Assert.True(game.Until(() => game.Shows("LicenceDialog")), game.Screen);
+				game.Tap("LicenceDialog(Clone)/Buttons/Accept");
+				Assert.True(game.Until(() => game.Shows("WorldScreen") && UserProfile.userInfo.nickname == "alice1"), game.Screen);
+			}
+		}
+
+		[Fact]
+		public void J3_DevSignInCreatesOrContinuesADeveloperAccount()
+		{
+			using (var game = new Game())
+			{
+				PlayerPrefs.SetString("authType", "DEV");
+				game.Restart();
+				Assert.True(game.Until(() => game.Shows("Dev")), game.Screen);
+				Assert.Contains("AuthType \"DEVICE\"", game.Screen);
+				game.Type("Dev/Login", "Tester");
+				game.Tap("Dev/SignIn");
+				Assert.True(game.Until(() => game.Shows("WorldScreen") && UserProfile.userInfo.nickname == "Tester"), game.Screen);
+			}
+		}
+
+		[Fact]
+		public void J4_SocialSignInAsksForANicknameThenEntersAndSignsOutToTheDevice()
+		{
+			using (var game = new Game())
+			{
+				Assert.True(game.Until(() => game.Shows("Create")), game.Screen);
+				Facebook.Unity.FB.HostIdentity = new Facebook.Unity.FacebookIdentity { userId = "fb1" };
+				game.Tap("SocialLogIn/Facebook");
+				Assert.True(game.Until(() => game.Shows("Connected with FACEBOOK")), game.Screen);
+				game.Tap("SocialConnected/SignOut");
+				Assert.True(game.Until(() => game.Shows("SocialLogIn")), game.Screen);
+
+				Device.googleId = "g1";
+				Device.googleToken = "token";
+				game.Tap("SocialLogIn/Google");
+				Assert.True(game.Until(() => game.Shows("Connected with GOOGLE")), game.Screen);
+				SignUp(game, "Googler");
+				game.Restart();
+				Assert.True(game.Until(() => game.Shows("WorldScreen") && UserProfile.userInfo.nickname == "Googler"), game.Screen);
+			}
+		}
+
+		[Fact]
+		public void J33_EscapeOnTheLoginScreenAsksToCloseTheGame()
+		{
+			using (var game = new Game())
+			{
+				Assert.True(game.Until(() => game.Shows("Create")), game.Screen);
+				Host.KeyPress(KeyCode.Escape);
+				Assert.True(game.Until(() => game.Shows("Close the game?")), game.Screen);
+				game.Tap("ModalDialog(Clone)/No");
+				Assert.True(game.Until(() => !game.Shows("Close the game?")), game.Screen);
 			}
 		}
 	}

@@ -195,7 +195,7 @@ namespace ElriVex.Controller {
 			
 			DevSignInPanel.SetActive(false);
 
-			UpdatePlatformDepended(false);
+			UpdatePlatformDepended(true);
 		}
 
 		private void UpdatePlatformDepended(bool isSocial) {

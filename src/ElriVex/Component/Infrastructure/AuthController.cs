@@ -129,7 +129,8 @@ namespace ElriVex.Component.Infrastructure
         }
 
         /// <summary>
-        /// An existing account is shown by nickname, or on the developer panel for DEV.
+        /// The identity's account (or none, for a new one) is shown by nickname, or on the
+        /// developer panel for DEV.
         /// </summary>
         public void ShowLoginScreen()
         {
@@ -149,7 +150,7 @@ namespace ElriVex.Component.Infrastructure
                 {
                     login.ShowDevSignIn(account);
                 }
-                else if (account != null)
+                else
                 {
                     login.ShowCurrentNickname(account);
                 }
