@@ -76,6 +76,8 @@ namespace ElriVex.Tests
 
 		public bool Until(Func<bool> condition, float seconds = 30f) { return Engine.RunUntil(condition, seconds); }
 
+		public void Wait(float seconds) { Engine.RunFor(seconds); }
+
 		public void Tap(string path) { if (!Host.Tap(path)) throw new InvalidOperationException("cannot tap " + path + "\n" + Screen); }
 
 		public void Type(string path, string text) { if (!Host.Type(path, text)) throw new InvalidOperationException("cannot type into " + path + "\n" + Screen); }

@@ -51,7 +51,7 @@ namespace ElriVex.Tests
 				game.Tap("Create");
 				Assert.True(game.Until(() => game.Shows("LicenceDialog")), game.Screen);
 				game.Tap("LicenceDialog(Clone)/Buttons/Decline");
-				game.Until(() => false, 1);
+				game.Wait(1);
 				Assert.Equal("", UserProfile.userInfo.nickname ?? "");
 				game.Tap("Create");
 				Assert.True(game.Until(() => game.Shows("LicenceDialog")), game.Screen);
@@ -94,6 +94,48 @@ namespace ElriVex.Tests
 				SignUp(game, "Googler");
 				game.Restart();
 				Assert.True(game.Until(() => game.Shows("WorldScreen") && UserProfile.userInfo.nickname == "Googler"), game.Screen);
+			}
+		}
+
+		/// <summary>Through the loading screen to the startup warning, acknowledged.</summary>
+		private static void PastTheWarning(Game game)
+		{
+			Assert.True(game.Until(() => game.Shows("Stay aware of your surroundings")), game.Screen);
+			Assert.DoesNotContain("LoadingScreen", game.Screen);
+			game.Tap("ToastDialog(Clone)/Box/Ok");
+		}
+
+		[Fact]
+		public void J5_StartupWarningThenAPendingLicenceOrUnseenNewsOnce()
+		{
+			using (var game = new Game())
+			{
+				PlayerPrefs.SetString("authType", "DEV");
+				game.Restart();
+				Assert.True(game.Until(() => game.Shows("Dev")), game.Screen);
+				game.Type("Dev/Login", "Tester");
+				game.Tap("Dev/SignIn");
+				PastTheWarning(game);
+				Assert.True(game.Until(() => game.Shows("Title \"Licence update\"")), game.Screen);
+				game.Tap("ToastDialog(Clone)/Box/Ok");
+				game.Wait(1);
+				foreach (var news in new[] { "Welcome", "Altars", null })
+				{
+					game.Restart();
+					Assert.True(game.Until(() => game.Shows("Dev")), game.Screen);
+					game.Type("Dev/Login", "Tester");
+					game.Tap("Dev/SignIn");
+					PastTheWarning(game);
+					game.Until(() => game.Shows("NewsDialog"), 5);
+					Assert.DoesNotContain("Licence update", game.Screen);
+					if (news == null) Assert.DoesNotContain("NewsDialog", game.Screen);
+					else
+					{
+						Assert.Contains("Title \"" + news + "\"", game.Screen);
+						game.Tap("NewsDialog(Clone)/Ok");
+						game.Wait(1);
+					}
+				}
 			}
 		}
 

@@ -10,6 +10,9 @@ namespace UnityEngine
 		/// <summary>The point of the core nearest to p, in world space.</summary>
 		internal virtual Vector3 Core(Vector3 p) { return transform.position; }
 		internal virtual float Radius { get { return 0f; } }
+		/// <summary>A sphere around the collider (Middle, Reach) that pairs far apart are ruled out by.</summary>
+		internal virtual float Reach { get { return 0f; } }
+		internal virtual Vector3 Middle { get { return transform.position; } }
 
 		internal Rigidbody attachedRigidbody
 		{
@@ -63,12 +66,16 @@ namespace UnityEngine
 
 		internal override Vector3 Core(Vector3 p) { return transform.TransformPoint(center); }
 		internal override float Radius { get { return radius * MaxScale(true); } }
+		internal override float Reach { get { return Radius; } }
+		internal override Vector3 Middle { get { return transform.TransformPoint(center); } }
 	}
 
 	public class BoxCollider : Collider
 	{
 		public Vector3 center;
 		public Vector3 size = Vector3.one;
+		internal override float Reach { get { return size.magnitude * 0.5f * MaxScale(true); } }
+		internal override Vector3 Middle { get { return transform.TransformPoint(center); } }
 
 		internal override Vector3 Core(Vector3 p)
 		{
@@ -93,6 +100,8 @@ namespace UnityEngine
 		}
 
 		internal override float Radius { get { return radius * MaxScale(false); } }
+		internal override float Reach { get { return Mathf.Max(height * 0.5f, radius) * MaxScale(true); } }
+		internal override Vector3 Middle { get { return transform.TransformPoint(center); } }
 	}
 
 	/// <summary>What OnCollisionEnter receives: the other collider.</summary>

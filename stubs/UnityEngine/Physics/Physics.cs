@@ -94,10 +94,13 @@ namespace UnityEngine
 		{
 			var all = Colliders();
 			var bodyOf = all.Select(c => c.attachedRigidbody).ToArray();
+			var middle = all.Select(c => c.Middle).ToArray();
+			var reach = all.Select(c => c.Reach).ToArray();
 			var now = new HashSet<long>();
 			for (int i = 0; i < all.Count; i++)
 				for (int j = i + 1; j < all.Count; j++)
 				{
+					if ((bodyOf[i] == null && bodyOf[j] == null) || (middle[i] - middle[j]).magnitude > reach[i] + reach[j] + 0.01f) continue;
 					Collider a = all[i], b = all[j];
 					Rigidbody ra = bodyOf[i], rb = bodyOf[j];
 					Vector3 pa, pb;
