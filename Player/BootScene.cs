@@ -32,6 +32,7 @@ namespace Player
             gc.creaturePositionJson = Resources.Load<TextAsset>("CreaturePositions");
             gc.buddyPositionJson = Resources.Load<TextAsset>("BuddyPositions");
             gc.creaturesInit = Child(context, "Creatures").AddComponent<CreaturesInitializer>();
+            gc.creaturesInit.gameObject.SetActive(false);
             gc.creaturesInit.defaults = Enum.GetNames(typeof(CreatureType)).Select(n => Model(gc.creaturesInit.gameObject, n)).ToList();
             var location = Root("LocationManager");
             gc.locationManager = location.AddComponent<GoShared.LocationManager>();
@@ -63,11 +64,15 @@ namespace Player
             return go;
         }
 
-        /// <summary>A built-in creature model: a blank object named after its type.</summary>
+        /// <summary>A built-in creature model: a blank object named after its type, with the parts the game's models have
+        /// (animator, collider tagged Creature, sight point).</summary>
         private static GameObject Model(GameObject parent, string type)
         {
             var go = Child(parent, type);
-            go.SetActive(false);
+            go.tag = "Creature";
+            go.AddComponent<Animator>();
+            go.AddComponent<CapsuleCollider>().center = Vector3.up;
+            Child(go, "sight").AddComponent<ElriVex.Component.SightPlaceholder>().transform.localPosition = Vector3.up * 0.8f;
             return go;
         }
     }

@@ -368,7 +368,8 @@ namespace UnityEngine
 			foreach (var i in invocations.ToArray())
 			{
 				if (i.owner == null) { invocations.Remove(i); continue; }
-				if (i.time > Time.time || !i.owner.gameObject.activeInHierarchy) continue;
+				// As in Unity, an invoke also fires while its object is inactive.
+				if (i.time > Time.time) continue;
 				if (i.repeat < 0) invocations.Remove(i);
 				else i.time += Math.Max(i.repeat, FrameStep);
 				Call(i.owner, i.method, null);

@@ -51,9 +51,17 @@ namespace UnityEngine
 			foreach (Transform child in go.transform) if (child.gameObject.activeSelf) Print(child.gameObject, depth + 1, sb);
 		}
 
-		/// <summary>An active object by path of names from a root ("Root/Child"), by name, or by the end of its path ("Child/Grandchild").</summary>
+		/// <summary>An active object by path of names from a root ("Root/Child"), by name, or by the end of its path ("Child/Grandchild");
+		/// "Row[n]/Child" picks the n-th (from 0, in screen order) of the active objects whose path ends with "Row", then its child.</summary>
 		public static GameObject Find(string path)
 		{
+			var nth = System.Text.RegularExpressions.Regex.Match(path, @"^(.+?)\[(\d+)\](/.+)?$");
+			if (nth.Success)
+			{
+				var row = Engine.SceneObjects().Where(o => o.activeInHierarchy && ("/" + PathOf(o)).EndsWith("/" + nth.Groups[1].Value.Trim('/'))).ElementAtOrDefault(int.Parse(nth.Groups[2].Value));
+				var part = row == null ? null : nth.Groups[3].Success ? row.transform.Find(nth.Groups[3].Value.Substring(1)) : row.transform;
+				return part != null && part.gameObject.activeInHierarchy ? part.gameObject : null;
+			}
 			var go = GameObject.Find(path);
 			if (go != null) return go;
 			return Engine.SceneObjects().FirstOrDefault(o => o.activeInHierarchy && ("/" + PathOf(o)).EndsWith("/" + path.Trim('/')));
