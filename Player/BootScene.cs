@@ -37,10 +37,18 @@ namespace Player
             var location = Root("LocationManager");
             gc.locationManager = location.AddComponent<GoShared.LocationManager>();
             gc.locationManager.fineLocationService = location.AddComponent<LocationServiceBehaviour>();
+            gc.locationManager.banner = Child(location, "GpsBanner");
+            gc.locationManager.bannerText = Child(gc.locationManager.banner, "Text").AddComponent<UnityEngine.UI.Text>();
+            gc.locationManager.bannerButton = Child(gc.locationManager.banner, "Settings");
+            gc.locationManager.bannerButton.AddComponent<UnityEngine.UI.Button>().onClick.AddListener(gc.locationManager.OpenAndroidSettings);
             gc.lootController = Root("LootController").AddComponent<LootController>();
+            gc.lootController.lootItemTmpl = Resources.Load<GameObject>("UI/items/LootItem");
 
             Root("GlobalInitializer").AddComponent<GlobalInitializer>();
-            Root("EnergySaver").AddComponent<EnergySaver>();
+            var saver = Root("EnergySaver").AddComponent<EnergySaver>();
+            saver.lockScreen = Child(saver.gameObject, "LockScreen");
+            saver.lockScreen.SetActive(false);
+            saver.Image = saver.lockScreen.AddComponent<UnityEngine.UI.Image>();
             Root("GoogleAuthController").AddComponent<GoogleAuthController>();
 
             foreach (var root in new[] { runner, context, location, gc.lootController.gameObject }.Concat(Engine.Roots().Where(r => !r.activeSelf)).ToArray())

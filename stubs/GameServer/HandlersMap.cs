@@ -81,7 +81,7 @@ namespace GameServer
 				Rules.Candy(a, buddy.candyType, 1, true, loot);
 				a.buddyCandies++;
 				Rules.Journal(game, a, EventLogType.BUDDY_FOUND_CANDY, null, LogDetailsType.CREATURE_NAME, buddy.name, LogDetailsType.CANDY_TYPE, buddy.candyType);
-				events.Add(loot);
+				events.Add(new FHatchedEggs { incubatorId = "", loot = loot });
 			}
 			a.buddyWalked += buddy == null ? 0 : (float) step;
 		}
@@ -222,7 +222,8 @@ namespace GameServer
 						return LeaveDungeon(clientRequest);
 					}
 					a.dungeonId = "D" + site.id;
-					return Update(Rules.AvaUpdate(game, a), Map.Dungeon(game, a.dungeonId), Buildings(game, a, site.coords, null), Creatures(game, a, site.coords, site.coords));
+					return Update(Rules.AvaUpdate(game, a), Map.Dungeon(game, a.dungeonId), Buildings(game, a, site.coords, null), Creatures(game, a, site.coords, site.coords),
+						new FChestUpdate { chests = Map.Chests(game, a, site.coords) });
 				case BuildingType.ARENA:
 				case BuildingType.LIBRARY:
 					return Update(ArenaDetails(game, a, site));
@@ -280,7 +281,7 @@ namespace GameServer
 			return Update(Rules.AvaUpdate(game, a), Buildings(game, a, position, null), Creatures(game, a, position, position), new FChestUpdate { chests = Map.Chests(game, a, position) });
 		}
 
-		/// <summary>Opens a chest within reach at once; answers its loot.</summary>
+		/// <summary>Opens a chest within reach at once; its loot comes with the next map update.</summary>
 		public object StartOpeningChest(FChest chest)
 		{
 			var a = Me;
@@ -301,8 +302,9 @@ namespace GameServer
 			Rules.Journal(game, a, EventLogType.CHEST_OPENED, loot);
 			var quest = new List<FBaseItemUpdate>();
 			Rules.Progress(game, a, QuestType.OPEN_CHEST, null, quest);
+			a.pending.Add(loot);
 			a.pending.AddRange(quest);
-			return loot;
+			return null;
 		}
 
 		public FBuilding InsertLure(FBuildingRequest buildingRequest)

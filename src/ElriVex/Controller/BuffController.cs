@@ -166,7 +166,7 @@ namespace ElriVex.Controller {
         var bt = buffBadge.GetComponent<BuffTemplate>();
         // This is long division, so the progress value is 0 until the time left reaches the
         // duration.
-        bt.UpdateProgress(timerStr, buffLeftTime / durationMs, buildingLeftTime >= 0);
+        bt.UpdateProgress(timerStr, buffLeftTime / durationMs, buildingLeftTime > 0);
       } else {
         if (buffBadge != null) {
           buffPanels.Remove(value);

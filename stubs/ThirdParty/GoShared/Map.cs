@@ -8,12 +8,21 @@ namespace GoShared
 	[Serializable]
 	public class GOLocationEvent : UnityEvent<Coordinates> { }
 
-	/// <summary>The camera orbit around the avatar; it draws nothing, so UpdateOrbit has nothing to move.</summary>
+	/// <summary>The camera orbit around the avatar: while enabled, the object it is on (the camera) stays above and behind
+	/// the target, looking at it; UpdateOrbit has nothing more to move.</summary>
 	public class GOOrbit : MonoBehaviour
 	{
 		public bool orbitEnabled = true;
+		public Transform target;
 
 		public void UpdateOrbit(bool animated) { }
+
+		private void LateUpdate()
+		{
+			if (!orbitEnabled || target == null) return;
+			transform.position = target.position + new Vector3(0f, 150f, -150f);
+			transform.LookAt(target);
+		}
 	}
 
 	public static class VectorExtensions

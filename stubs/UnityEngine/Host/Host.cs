@@ -41,6 +41,7 @@ namespace UnityEngine
 				var b = c as Behaviour;
 				if (c.destroyed || (b != null && !b.enabled)) continue;
 				if (c is Text) sb.Append(" \"").Append(((Text)c).text.Replace("\n", "\\n")).Append('"');
+				if (c is TextMesh) sb.Append(" \"").Append(((TextMesh)c).text).Append('"');
 				var image = c is Image ? (Object)((Image)c).overrideSprite : c is RawImage ? ((RawImage)c).texture : null;
 				if (image != null) sb.Append(" <").Append(image.name).Append('>');
 				if (c is InputField) sb.Append(" [input \"").Append(((InputField)c).text).Append("\"]");
