@@ -70,6 +70,7 @@ namespace ElriVex.Tests
 			UserProfile.Reset();
 			// The model cache would hand out creature models of the last scene, destroyed with it.
 			ElriVex.Main.Prefabs.creatures = new ElriVex.Main.Creatures();
+			Util.Log.sendLogQueue.Clear();
 		}
 
 		public string Screen { get { return Host.Print(); } }
