@@ -190,6 +190,7 @@ namespace GameServer
 
 		public object OptionChanged(string option, string value, string defaultValue)
 		{
+			Me.options[option] = value;
 			return null;
 		}
 	}

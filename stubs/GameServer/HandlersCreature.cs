@@ -223,8 +223,8 @@ namespace GameServer
 			return creature;
 		}
 
-		/// <summary>Swaps the main or charged skill for the other one; needs full library points (null otherwise).</summary>
-		public FUserCreature RemasterCreature(string creatureId, bool chargedSkill)
+		/// <summary>Swaps the main (or else the charged) skill for the other one; needs full library points (null otherwise).</summary>
+		public FUserCreature RemasterCreature(string creatureId, bool mainSkill)
 		{
 			var creature = Me.Creature(creatureId);
 			int libraries = game.places.Values.Count(p => p.defenders.Any(d => d.Key == Me && d.Value.isLibraryDefender));
@@ -234,13 +234,13 @@ namespace GameServer
 			}
 			Me.remasterFrom = Now;
 			string element = creature.elementType.ToString();
-			if (chargedSkill)
+			if (mainSkill)
 			{
-				creature.chargedSkill = creature.chargedSkill == "STRUGGLE" ? element + "_BLAST" : "STRUGGLE";
+				creature.mainSkill = creature.mainSkill == "TACKLE" ? element + "_BITE" : "TACKLE";
 			}
 			else
 			{
-				creature.mainSkill = creature.mainSkill == "TACKLE" ? element + "_BITE" : "TACKLE";
+				creature.chargedSkill = creature.chargedSkill == "STRUGGLE" ? element + "_BLAST" : "STRUGGLE";
 			}
 			Rules.Refresh(creature);
 			return creature;

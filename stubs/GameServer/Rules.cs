@@ -195,12 +195,12 @@ namespace GameServer
 			return new FAvaUpdate
 			{
 				level = a.level, exp = a.exp / (float) NextLevelExp(a.level), currentExperience = a.exp, nextLevelExperience = NextLevelExp(a.level),
-				registerDate = a.registerDate, totalDistanceF = a.walked / 1000, coins = a.coins, dust = a.dust,
+				registerDate = a.registerDate, totalDistanceF = a.walked, coins = a.coins, dust = a.dust,
 				candies = new Dictionary<CreatureType, int>(a.candies),
 				buddy = buddy == null ? null : new FBuddy
 				{
-					creature = buddy.name, alias = buddy.alias, candyType = buddy.candyType, currentWalkedF = a.buddyWalked / 1000,
-					distanceForCandies = 2, totalWalkedF = a.buddyWalked / 1000, totalCandies = a.buddyCandies
+					creature = buddy.name, alias = buddy.alias, candyType = buddy.candyType, currentWalkedF = a.buddyWalked % 2000,
+					distanceForCandies = 2000, totalWalkedF = a.buddyWalked, totalCandies = a.buddyCandies
 				},
 				buffs = a.buffs.Select(b => new FBuff { buffType = b.type, timeLeft = b.until - now, duration = b.until - b.from, timeToActivation = Math.Max(0, b.from - now) }).ToList(),
 				artifacts = new List<ArtifactName>(a.artifacts), wearArtifacts = new List<ArtifactName>(a.worn), artifactDustFactor = 1,

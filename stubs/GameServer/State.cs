@@ -120,6 +120,8 @@ namespace GameServer
 		public bool weeklyDone;
 		public long weeklyUntil;
 		public readonly List<FJournalRecord> journal = new List<FJournalRecord>();
+		/// <summary>The client's settings as it last reported them (clientEvent.OptionChanged).</summary>
+		public readonly Dictionary<string, string> options = new Dictionary<string, string>();
 		/// <summary>What the next map update hands over (loot of a catch, quests completed by calls that answer no update).</summary>
 		public readonly List<FBaseItemUpdate> pending = new List<FBaseItemUpdate>();
 		public int wizardUsed;

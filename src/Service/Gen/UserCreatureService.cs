@@ -35,6 +35,6 @@ namespace Service.Gen
 
         public Async<FUserCreature> ChangeCreatureSpecialization(string creatureId) => new Async<FUserCreature>("UserCreatureService", "ChangeCreatureSpecialization", creatureId);
 
-        public Async<FUserCreature> RemasterCreature(string creatureId, bool chargedSkill) => new Async<FUserCreature>("UserCreatureService", "RemasterCreature", creatureId, chargedSkill);
+        public Async<FUserCreature> RemasterCreature(string creatureId, bool mainSkill) => new Async<FUserCreature>("UserCreatureService", "RemasterCreature", creatureId, mainSkill);
     }
 }

@@ -90,7 +90,14 @@ namespace UnityEngine
 
 		private static void CopyFields(object from, object to, Dictionary<object, object> map)
 		{
-			foreach (var f in SerializedFields(from.GetType())) f.SetValue(to, CopyValue(f.GetValue(from), map));
+			foreach (var f in SerializedFields(from.GetType()))
+			{
+				var value = f.GetValue(from);
+				// Unity serializes none of the game's other classes: the copy keeps what its own field initializer made.
+				var type = value == null ? null : value.GetType();
+				if (type != null && type.IsClass && type.Assembly != typeof(Object).Assembly && !(value is Object || value is string || value is IEnumerable) && !type.IsDefined(typeof(SerializableAttribute), false)) continue;
+				f.SetValue(to, CopyValue(value, map));
+			}
 		}
 
 		private static object CopyValue(object value, Dictionary<object, object> map)
