@@ -146,7 +146,7 @@ namespace ElriVex.Tests
 		}
 
 		[Fact]
-		public void J28_WizardDuelFromTheLobbyToItsResultAndTheLimitEnhanced()
+		public void J28_WizardDuelFromTheLobbyFindsAnOpponentAndTheLimitIsEnhanced()
 		{
 			using (var game = Enter((a, g) => { a.level = 5; a.allianceSeen = true; AddCreature(a, CreatureType.MONSTER_FIRE_1); }))
 			{
@@ -277,7 +277,7 @@ namespace ElriVex.Tests
 		}
 
 		[Fact]
-		public void J30_HeldObjectsCollectTributeRemasterAndGoToAnArena()
+		public void J30_HeldObjectsCollectTributeAndRemaster()
 		{
 			using (var game = Enter((a, g) =>
 			{
