@@ -185,6 +185,7 @@ namespace GameServer
 		public object ClientLogRecords(List<FClientLogRecord> records)
 		{
 			Console.Error.WriteLine(Me.nickname + ": " + records.Count + " client log records");
+			Me.logRecords += records.Count;
 			return null;
 		}
 

@@ -104,6 +104,7 @@ namespace GameServer
 		public GeoCoords position;
 		public GeoCoords superVisionCenter;
 		public float walked;
+		public int logRecords;
 		public string dungeonId;
 		public int scoutCharges = 3;
 		public long slugUntil;

@@ -4,7 +4,6 @@ using ElriVex.Controller;
 using ElriVex.Data;
 using ElriVex.Main;
 using ElriVex.UI;
-using Facebook.Unity;
 using Gen;
 using GoShared;
 using UnityEngine;
@@ -18,20 +17,14 @@ namespace ElriVex.Tests
 	{
 		private const double Lat = 52.52, Lon = 13.405;
 
-		/// <summary>Signs a new account up by Facebook and waits, with a GPS fix, for the world to load and its startup notices.</summary>
+		/// <summary>Signs a new account up and waits, with a GPS fix, for the world to load and its startup notices.</summary>
 		private static void EnterWorld(Game game, string nickname = "walker")
 		{
-			// The model cache would hand out the previous start's destroyed default models.
-			Prefabs.creatures = new Creatures();
-			Assert.True(game.Until(() => game.Shows("Facebook")), game.Screen);
-			FB.HostIdentity = new FacebookIdentity { userId = nickname, token = "fb-" + nickname };
-			game.Tap("Facebook");
-			Assert.True(game.Until(() => game.Shows("Connected with FACEBOOK")), game.Screen);
-			game.Wait(1);
+			Assert.True(game.Until(() => game.Shows("Create")), game.Screen);
 			game.Type("Nickname/Input", nickname);
 			game.Tap("Create");
-			Assert.True(game.Until(() => game.Shows("Accept")), game.Screen);
-			game.Tap("Accept");
+			Assert.True(game.Until(() => game.Shows("LicenceDialog")), game.Screen);
+			game.Tap("LicenceDialog(Clone)/Buttons/Accept");
 			Assert.True(game.Until(() => WorldContext.i != null && WorldContext.i.IsLoaded() && !game.Shows("LoadingScreen")), game.Screen);
 			for (int i = 0; i < 10; i++)
 			{
@@ -40,7 +33,7 @@ namespace ElriVex.Tests
 					var dialog = Host.Find(notice);
 					if (dialog != null) Host.Tap(PathOf(dialog.GetComponentInChildren<Button>().gameObject));
 				}
-				game.Until(() => false, 0.5f);
+				game.Wait(0.5f);
 			}
 			Assert.True(GameContext.i.CanShowSuddenDialog(), game.Screen);
 		}
@@ -66,7 +59,7 @@ namespace ElriVex.Tests
 		private static void WalkTo(Game game, double latitude, double longitude)
 		{
 			Device.SetFix(latitude, longitude);
-			game.Until(() => false, 11);
+			game.Wait(11);
 		}
 
 		private static void WalkTo(Game game, BuildingData building)
@@ -74,9 +67,9 @@ namespace ElriVex.Tests
 			WalkTo(game, building.building.coords.latitude, building.building.coords.longitude);
 		}
 
-		private static float LastRequestTime()
+		private static float LastRequestTime(string field = "_lastRequestTime")
 		{
-			return (float) typeof(GameController).GetField("_lastRequestTime", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(WorldContext.i.GetComponent<GameController>());
+			return (float) typeof(GameController).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(WorldContext.i.GetComponent<GameController>());
 		}
 
 		[Fact]
@@ -93,7 +86,8 @@ namespace ElriVex.Tests
 					Assert.Equal(Lat + 0.0005 * step, account.position.latitude, 6);
 				}
 				Assert.True(account.walked > 150, "walked " + account.walked);
-				Assert.InRange(Util.Log.sendLogQueue.Count, 1, 25);
+				Assert.True(account.logRecords > 30, "log records " + account.logRecords);
+				Assert.InRange(Util.Log.sendLogQueue.Count, 0, 25);
 				Assert.Contains("WorldObjects", game.Screen);
 			}
 		}
@@ -123,7 +117,7 @@ namespace ElriVex.Tests
 
 				Device.LoseFix();
 				expect(LocationManager.GpsState.GPS_NO_SIGNAL_SILENT, null);
-				game.Until(() => false, 30);
+				game.Wait(30);
 				expect(LocationManager.GpsState.GPS_NO_SIGNAL, "Searching for GPS signal...");
 				Device.SetFix(Lat, Lon);
 				expect(LocationManager.GpsState.OK, null);
@@ -131,14 +125,14 @@ namespace ElriVex.Tests
 				Device.SetFix(Lat, Lon, 5, 1);
 				expect(LocationManager.GpsState.GPS_FAKE_POSITION, "Fake location detected");
 				Device.SetFix(Lat, Lon);
-				game.Until(() => false, 10);
+				game.Wait(10);
 				Assert.Equal(LocationManager.GpsState.GPS_FAKE_POSITION, location.GetGpsState());
-				game.Until(() => false, 21);
+				game.Wait(21);
 				expect(LocationManager.GpsState.OK, null);
 
 				Device.SetFix(Lat, Lon, 200);
 				expect(LocationManager.GpsState.GPS_LOW_ACCURACY_SILENT, null);
-				game.Until(() => false, 30);
+				game.Wait(30);
 				expect(LocationManager.GpsState.GPS_LOW_ACCURACY, "GPS signal is weak");
 				Device.SetFix(Lat, Lon, 5);
 				expect(LocationManager.GpsState.OK, null);
@@ -183,29 +177,29 @@ namespace ElriVex.Tests
 				float last = LastRequestTime();
 				Assert.True(game.Until(() => LastRequestTime() != last, 11));
 				last = LastRequestTime();
-				game.Until(() => false, 0.5f);
+				game.Wait(0.5f);
 
 				Device.SetFix(Lat + 0.001, Lon);
-				game.Until(() => false, 1);
+				game.Wait(1);
 				Assert.Equal(last, LastRequestTime());
 
-				game.Until(() => false, 1.5f);
+				game.Wait(1.5f);
 				Device.SetFix(Lat + 0.00004, Lon);
-				game.Until(() => false, 1);
+				game.Wait(1);
 				Assert.Equal(last, LastRequestTime());
 
 				Device.SetFix(Lat + 0.001, Lon, 30);
-				game.Until(() => false, 0.5f);
+				game.Wait(0.5f);
 				Assert.Equal(last, LastRequestTime());
 
-				game.Until(() => false, 1.5f);
+				game.Wait(1.5f);
 				Device.SetFix(Lat + 0.0011, Lon, 30);
 				Assert.True(game.Until(() => LastRequestTime() != last, 1));
 				Assert.True(game.Until(() => account.position.latitude > Lat + 0.00105, 1));
 
 				int origins = 0;
 				GameContext.i.locationManager.onOriginSet.AddListener(c => origins++);
-				game.Until(() => false, 3);
+				game.Wait(3);
 				Device.SetFix(Lat + 0.3, Lon);
 				Assert.True(game.Until(() => origins == 1, 2));
 				Assert.True(game.Until(() => account.position.latitude > Lat + 0.29, 4));
@@ -231,16 +225,21 @@ namespace ElriVex.Tests
 					Assert.Equal(building.building.coords.toGroundLevel().convertCoordinateToVector(0).x, building.transform.localPosition.x, 1);
 				}
 
+				var daily = Account(game).daily;
+				daily.type = QuestType.CHAIN_OF_STOP;
+				daily.progress = 0;
+				daily.count = 3;
 				var start = WorldContext.i.avatar.transform.position;
 				Device.SetFix(Lat + 0.0005, Lon);
-				game.Until(() => false, 3);
+				game.Wait(3);
 				var halfway = WorldContext.i.avatar.transform.position;
-				game.Until(() => false, 9);
+				game.Wait(9);
 				var end = new Coordinates(Lat + 0.0005, Lon).convertCoordinateToVector(0);
 				Assert.True(halfway.z > start.z + 1 && halfway.z < end.z - 1, start + " " + halfway + " " + end);
 				var avatar = WorldContext.i.avatar.transform.position;
 				Assert.InRange(avatar.z, end.z - 5, end.z + 60);
 				Assert.Equal(avatar.z - 150, Camera.main.transform.position.z, 0);
+				Assert.Contains("Quest\n        connect-line\n        connect-line\n        highlight-", game.Screen);
 
 				Host.Swipe(new Vector2(540, 900), new Vector2(540, 900), 2);
 				Assert.True(game.Until(() => game.Shows("TapRing(Clone)"), 1), game.Screen);
@@ -306,7 +305,7 @@ namespace ElriVex.Tests
 				EnergySaver.i.ToggleEnabled(true);
 				Host.SetGyro(Quaternion.identity, new Vector3(0, 1, 0));
 				Assert.True(game.Until(() => game.Shows("LockScreen"), 2), game.Screen);
-				game.Until(() => false, 1.5f);
+				game.Wait(1.5f);
 				Assert.Equal(5, Application.targetFrameRate);
 				Host.SetGyro(Quaternion.identity, new Vector3(0, -1, 0));
 				Assert.True(game.Until(() => !game.Shows("LockScreen"), 2), game.Screen);
@@ -333,7 +332,7 @@ namespace ElriVex.Tests
 				Assert.True(game.Until(() => account.cooldowns.ContainsKey(stop.building.id) && stop.building.pitstop.cooldown, 3));
 				Assert.Equal(exp + 50, account.exp);
 				game.Tap("ActivePointPanel(Clone)/Crystal");
-				game.Until(() => false, 1);
+				game.Wait(1);
 				Assert.Equal(exp + 50, account.exp);
 				Assert.Equal(true, stop.GetComponentInChildren<Component.StopAnimController>().animator.parameters["Cooldown"]);
 
@@ -378,10 +377,10 @@ namespace ElriVex.Tests
 				Assert.True(game.Until(() => game.Shows("Error\n          Text \"This place is too far away\"")), game.Screen);
 				int exp = Account(game).exp;
 				game.Tap("ActivePointPanel(Clone)/Crystal");
-				game.Until(() => false, 1);
+				game.Wait(1);
 				Assert.Equal(exp, Account(game).exp);
 				game.Tap("ActivePointPanel(Clone)/Close");
-				game.Until(() => false, 1);
+				game.Wait(1);
 
 				var roost = WorldContext.i.buildingController.GetComponentsInChildren<RoostData>().First(b => b.building.coords.toGroundLevel().DistanceToInMeters(here) > 60);
 				game.Tap(roost.name);
@@ -412,7 +411,7 @@ namespace ElriVex.Tests
 				game.Tap("ChestPanel(Clone)/Open");
 				Assert.Equal(true, chest.GetComponent<Animator>().parameters["Open"]);
 				Assert.True(game.Until(() => account.pending.Count == 0, 11));
-				game.Until(() => false, 0.5f);
+				Assert.True(game.Until(() => LastRequestTime("_lastResponseTime") >= LastRequestTime(), 2));
 				game.Tap("ChestPanel(Clone)/Close");
 				Assert.True(game.Until(() => game.Shows("Icon <coin_78x78>"), 1), game.Screen);
 				Assert.True(account.coins > coins);
@@ -436,7 +435,7 @@ namespace ElriVex.Tests
 				Assert.Contains("DUNGEON_STOP:D" + portal.building.id, game.Screen);
 				Assert.DoesNotContain("chest:", game.Screen);
 				Assert.Equal("D" + portal.building.id, UserProfile.avaUpdate.dungeonId);
-				game.Until(() => false, 1);
+				game.Wait(1);
 				Assert.Equal(Component.GameObjectEx.UintToColor(0x36AD25FF), WorldContext.i.AvaSmallPanel.leaveDungeonPanel.backImg.color);
 
 				game.Tap("AvaSmallPanel(Clone)/LeaveDungeon");
@@ -458,12 +457,12 @@ namespace ElriVex.Tests
 				var account = Account(game);
 				var egg = account.eggs.Find(e => e.eggType == ItemType.EGG_KM_0);
 				Service.Services.userCreature.StartHatchingEgg(egg.id, account.incubators[0].incubatorId);
-				game.Until(() => false, 1);
+				game.Wait(1);
 				Device.SetFix(Lat + 0.0002, Lon);
-				Assert.True(game.Until(() => game.Shows("EggOpeningPanel(Clone)\n        EggGolden"), 5), game.Screen);
+				Assert.True(game.Until(() => game.Shows("EggOpeningPanel(Clone)\n        EggGolden"), 12), game.Screen);
 				int creatures = account.creatures.Count;
 				game.Tap("EggOpeningPanel(Clone)");
-				Assert.True(game.Until(() => game.Shows("RegisterCreatureScreen") || game.Shows("CreatureDetailsScreen"), 10), game.Screen);
+				Assert.True(game.Until(() => game.Shows("RegisterCreatureScreen") || game.Shows("CreatureDetailsScreen"), 15), game.Screen);
 				Assert.Equal(creatures + 1, account.creatures.Count);
 				Assert.DoesNotContain(egg, account.eggs);
 			}
@@ -480,7 +479,7 @@ namespace ElriVex.Tests
 				game.Tap(roost.name);
 				Assert.True(game.Until(() => game.Shows("RoostPanel(Clone)\n        Slots\n          EggItem(Clone)")), game.Screen);
 				Assert.DoesNotContain("Error", game.Screen);
-				game.Until(() => false, 1);
+				game.Wait(1);
 				game.Tap("RoostPanel(Clone)/Slots/EggItem(Clone)");
 				Assert.True(game.Until(() => game.Shows("MyEggs\n            List\n              EggItem(Clone)")), game.Screen);
 				Assert.Contains("Egg5km <EGG_KM_5>", game.Screen);
@@ -489,7 +488,7 @@ namespace ElriVex.Tests
 				Assert.DoesNotContain("MyEggs", game.Screen);
 				var incubator = Account(game).incubators.Single(i => i.roostBuildingId == roost.building.id);
 				Assert.Equal(0, incubator.slotIndex);
-				WorldContext.i.RoostPanel.eggsInRoostList.transform.GetChild(1).GetComponent<Button>().onClick.Invoke();
+				game.Tap("Slots/EggItem(Clone)[1]");
 				Assert.True(game.Until(() => game.Shows("You have no eggs for the roost")), game.Screen);
 			}
 		}

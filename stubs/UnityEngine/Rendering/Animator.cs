@@ -44,8 +44,10 @@ namespace UnityEngine
 		public void SetBool(string name, bool value) { parameters[name] = value; }
 		public void SetFloat(string name, float value) { parameters[name] = value; }
 
+		/// <summary>As in Unity, playing the state that is still playing does not restart it; a finished one starts again.</summary>
 		public void Play(string stateName)
 		{
+			if (state == stateName && GetCurrentAnimatorStateInfo(0).normalizedTime < 1f) return;
 			state = stateName;
 			_stateTime = Time.time;
 		}

@@ -58,7 +58,7 @@ namespace ElriVex.Component.Widget
         /// </summary>
         private void TryFixMaxHeight()
         {
-            Text label = GetComponentInChildren<Text>();
+            Text label = GetComponentInChildren<Text>(true);
             
             if (System.Math.Abs(_height - label.rectTransform.rect.height) < 0.01)
             {
@@ -80,7 +80,7 @@ namespace ElriVex.Component.Widget
 
         private void SetToFlexibleHeight()
         {
-            Text label = GetComponentInChildren<Text>();
+            Text label = GetComponentInChildren<Text>(true);
             label.GetComponent<ContentSizeFitter>().verticalFit = ContentSizeFitter.FitMode.Unconstrained;
             // -1 tells the layout element to ignore its preferred height.
             label.GetComponent<LayoutElement>().preferredHeight = -1;
