@@ -516,11 +516,13 @@ namespace GameServer
 			return a.daily;
 		}
 
-		/// <summary>The daily quest as the client shows it: nextDailyQuestIn counts down in seconds.</summary>
+		/// <summary>The daily quest as the client shows it: nextDailyQuestIn counts down the seconds until it may be changed.</summary>
 		public static FDailyQuest DailyView(Game game, Account a)
 		{
 			var quest = Daily(game, a);
-			return new FDailyQuest { id = quest.id, type = quest.type, elementType = quest.elementType, progress = quest.progress, count = quest.count, nextDailyQuestIn = Math.Max(0, (quest.nextDailyQuestIn - game.Now) / 1000) };
+			long until;
+			a.cooldowns.TryGetValue("daily", out until);
+			return new FDailyQuest { id = quest.id, type = quest.type, elementType = quest.elementType, progress = quest.progress, count = quest.count, nextDailyQuestIn = Math.Max(0, (until - game.Now) / 1000) };
 		}
 
 		/// <summary>Counts an event towards the daily quest; completing it adds an FQuestCompleted to items.</summary>

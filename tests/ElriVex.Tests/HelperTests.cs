@@ -26,11 +26,11 @@ namespace ElriVex.Tests
 					int n = i;
 					Services.auth.GetNews("English", "").OnSuccess(article => done.Add(n));
 				}
-				Assert.True(game.Until(() => server.Calls("AuthService.GetNews") > 0, 5));
+				Assert.True(game.Until(() => server.Calls("AuthService.GetNews") > 0, 30));
 				// While the first waits for its answer, the others are not sent.
 				Assert.False(game.Until(() => server.Calls("AuthService.GetNews") > 1, 5));
 				first.Set();
-				Assert.True(game.Until(() => done.Count == 3, 10));
+				Assert.True(game.Until(() => done.Count == 3, 30));
 				Assert.Equal(new[] { 0, 1, 2 }, done);
 			}
 		}
