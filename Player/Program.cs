@@ -72,7 +72,7 @@ namespace Player
                     if (a.Length == 0 || a[0] == "off") Device.LoseFix();
                     else Device.SetFix(double.Parse(a[0], CultureInfo.InvariantCulture), double.Parse(a[1], CultureInfo.InvariantCulture), a.Length > 2 ? F(a[2]) : 5f, a.Length > 3 ? int.Parse(a[3]) : 0);
                     break;
-                case "gyro": Host.SetGyro(Quaternion.Euler(F(a[0]), F(a[1]), F(a[2])), a.Length > 5 ? new Vector3(F(a[3]), F(a[4]), F(a[5])) : new Vector3(0f, -1f, 0f)); break;
+                case "gyro": Device.rotationAngles = new[] { F(a[0]), F(a[1]), F(a[2]) }; Host.SetGyro(Quaternion.Euler(F(a[0]), F(a[1]), F(a[2])), a.Length > 5 ? new Vector3(F(a[3]), F(a[4]), F(a[5])) : new Vector3(0f, -1f, 0f)); break;
                 case "facebook": FB.HostIdentity = a.Length == 0 || a[0] == "none" ? null : new FacebookIdentity { userId = a[0], token = "fb-" + a[0] }; break;
                 case "google":
                     Device.googleId = a.Length == 0 || a[0] == "none" ? null : a[0];

@@ -676,7 +676,7 @@ namespace GameServer
 			return new FWizardBattleResult
 			{
 				victory = victory, loot = loot, levelUpLoot = Rules.Loot(), attackerTypes = fight.attackers.Select(c => c.name).ToList(),
-				attackerHps = fight.attackers.Select(c => c.hp).ToList(), candies = candies, resultScreenDelay = 1
+				attackerHps = fight.attackers.Select(c => c.hp / c.totalHp).ToList(), candies = candies, resultScreenDelay = 1
 			};
 		}
 	}

@@ -146,7 +146,7 @@ namespace ElriVex.Tests
 		}
 
 		[Fact]
-		public void J28_WizardDuelFromTheLobbyFindsAnOpponentAndTheLimitIsEnhanced()
+		public void J28_WizardDuelFromTheLobbyToItsResultAndTheLimitEnhanced()
 		{
 			using (var game = Enter((a, g) => { a.level = 5; a.allianceSeen = true; AddCreature(a, CreatureType.MONSTER_FIRE_1); }))
 			{
@@ -163,7 +163,13 @@ namespace ElriVex.Tests
 				Assert.True(game.Until(() => game.Shows("Attackers") && game.Shows("Fire Creature 1")), game.Screen);
 				game.Tap("Attackers/Start");
 				Assert.True(game.Until(() => game.Shows("LookingForOpponent")), game.Screen);
-				Assert.True(game.Until(() => Server(game, a => a.session.fight) != null), game.Screen);
+				var wizard = Server(game, a => a.session.fight.defenderNickname);
+				Assert.True(game.Until(() => game.Shows(wizard) && game.Shows("BattleScreen")), game.Screen);
+				Assert.True(game.Until(() => game.Shows("Timer \"5")), game.Screen);
+				game.Tap("Buttons/Leave");
+				game.Tap("ModalDialog(Clone)/Yes");
+				Assert.True(game.Until(() => game.Shows("You lost the wizard battle")), game.Screen);
+				Assert.Equal(1, Server(game, a => a.wizardUsed));
 			}
 		}
 
@@ -277,7 +283,7 @@ namespace ElriVex.Tests
 		}
 
 		[Fact]
-		public void J30_HeldObjectsCollectTributeAndRemaster()
+		public void J30_HeldObjectsCollectTributeRemasterAndGoToAnArena()
 		{
 			using (var game = Enter((a, g) =>
 			{
@@ -321,6 +327,8 @@ namespace ElriVex.Tests
 				game.Tap("RemasterPanel(Clone)/Confirm");
 				Assert.True(game.Until(() => !game.Shows("Storage(Clone)") && !game.Shows("RemasterPanel(Clone)") && Host.Find("ActiveObjectsList(Clone)/Remaster") == null), game.Screen);
 
+				game.Tap("arenaList/LiveArena(Clone)");
+				Assert.True(game.Until(() => !game.Shows("ActiveObjectsList(Clone)") && !game.Shows("MainMenuDialog(Clone)") && game.Shows("ArenaPanel(Clone)")), game.Screen);
 			}
 		}
 

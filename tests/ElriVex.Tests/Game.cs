@@ -68,6 +68,8 @@ namespace ElriVex.Tests
 			((System.Collections.Generic.Queue<System.Collections.IEnumerator>) handler.GetField("queue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 			handler.GetField("processingCoroutine", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			UserProfile.Reset();
+			// A start that ended mid-zoom would leave the camera marked as moving.
+			GameContext.CameraMoving = false;
 			// The model cache would hand out creature models of the last scene, destroyed with it.
 			ElriVex.Main.Prefabs.creatures = new ElriVex.Main.Creatures();
 			Util.Log.sendLogQueue.Clear();
