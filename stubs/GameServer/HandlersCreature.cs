@@ -482,7 +482,7 @@ namespace GameServer
 			return Possible(Me);
 		}
 
-		/// <summary>Any arena with defenders and no protection; at an arena of the player's alliance the fight is training.</summary>
+		/// <summary>Any arena with defenders and no protection; at an arena of the player's alliance the fight is training, protected or not.</summary>
 		public FFightUpdate AttackArena(FAttackArenaRequest request)
 		{
 			var a = Me;
@@ -490,7 +490,7 @@ namespace GameServer
 			var place = game.Place(site);
 			a.position = request.coords ?? a.position;
 			Rules.CheckNear(game, a, null, site.coords);
-			if (a.alliance == null || place.defenders.Count == 0 || place.protectedUntil > Now)
+			if (a.alliance == null || place.defenders.Count == 0 || (place.protectedUntil > Now && place.owner != a.alliance))
 			{
 				throw new ServiceError("CANNOT_ATTACK");
 			}

@@ -252,7 +252,7 @@ namespace GameServer
 					ownerName = d.Key.nickname, ownerLevel = d.Key.level, allianceType = place.owner ?? AllianceType.RED, userAppearance = d.Key.avatar
 				}).ToList(),
 				canAddDefender = a.alliance != null && (place.owner == null || place.owner == a.alliance) && !mine && place.defenders.Count < (site.type == BuildingType.ARENA ? 6 : 1),
-				canAttack = a.alliance != null && place.defenders.Count > 0 && place.protectedUntil <= now,
+				canAttack = a.alliance != null && place.defenders.Count > 0 && (place.protectedUntil <= now || place.owner == a.alliance),
 				hasRemoteBuildingControlAction = mine, protectionRemainingTime = Math.Max(0, (place.protectedUntil - now) / 1000),
 				capturableGeoPointsLimitReached = held >= 10, allianceChooseRequest = a.alliance == null ? AllianceRequest(game) : null
 			};
