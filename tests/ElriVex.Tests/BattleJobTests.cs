@@ -127,12 +127,15 @@ namespace ElriVex.Tests
 				Assert.True(game.Until(() => game.Shows("p_charge_slow_")), game.Screen);
 				Assert.True(game.Until(() => game.Shows("p_charged_")), game.Screen);
 				var before = attacker.position;
-				for (int i = 0; i < 20 && !game.Shows("Text \"Dodged!\""); i++)
+				// Each swipe moves the attacker on round the defender, away from where a hit in flight aims; a dodged charged
+				// attack shows the popup in capitals, and the next hit may replace it within a second.
+				Func<bool> dodged = () => game.Shows("Text \"Dodged!\"") || game.Shows("Text \"DODGED!\"");
+				for (int i = 0; i < 20 && !dodged(); i++)
 				{
-					Host.Swipe(new Vector2(i % 2 == 0 ? 900 : 100, 900), new Vector2(i % 2 == 0 ? 100 : 900, 900), 5);
-					game.Wait(0.5f);
+					Host.Swipe(new Vector2(900, 900), new Vector2(100, 900), 5);
+					game.Until(dodged, 0.5f);
 				}
-				Assert.Contains("Text \"Dodged!\"", game.Screen);
+				Assert.True(dodged(), game.Screen);
 				Assert.NotEqual(before, attacker.position);
 
 				// The rival is the stronger: the first creature falls and the next one steps in.

@@ -27,9 +27,10 @@ namespace ElriVex.Tests
 		}
 
 		/// <summary>Walks to the elemental tower nearest the start and waits for its encounter; the server clock stops so that
-		/// no new wild period brings another.</summary>
+		/// no new wild period brings another. The client drops an encounter offered in the first seconds after the start.</summary>
 		private static GameServer.Encounter MeetAtTower(Game game, GameServer.Account account)
 		{
+			Assert.True(game.Until(() => Time.realtimeSinceStartup > UserProfile.config.encounterDelaySinceStartup), game.Screen);
 			long now = game.server.game.Now;
 			game.server.game.Clock = () => now;
 			var start = new Command.GeoCoords { latitude = 52.52, longitude = 13.405 };

@@ -68,6 +68,8 @@ namespace ElriVex.Tests
 			((System.Collections.Generic.Queue<System.Collections.IEnumerator>) handler.GetField("queue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 			handler.GetField("processingCoroutine", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			UserProfile.Reset();
+			// The engine's clock starts again at zero; the last avatar update's time belongs to the old clock.
+			UserProfile.avaUpdateTime = 0;
 			// A start that ended mid-zoom would leave the camera marked as moving.
 			GameContext.CameraMoving = false;
 			// The model cache would hand out creature models of the last scene, destroyed with it.

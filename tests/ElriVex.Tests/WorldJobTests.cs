@@ -38,6 +38,13 @@ namespace ElriVex.Tests
 			Assert.True(GameContext.i.CanShowSuddenDialog(), game.Screen);
 		}
 
+		/// <summary>Stops the server clock in the middle of the current wild period, so that the wild creatures stay.</summary>
+		private static void StopClock(Game game)
+		{
+			long now = game.server.game.Now, period = GameServer.Map.WildPeriod;
+			game.server.game.Clock = () => now - now % period + period / 2;
+		}
+
 		private static string PathOf(GameObject go)
 		{
 			return go.transform.parent == null ? go.name : PathOf(go.transform.parent.gameObject) + "/" + go.name;
@@ -155,6 +162,8 @@ namespace ElriVex.Tests
 			using (var game = new Game())
 			{
 				EnterWorld(game);
+				// No warning comes before its delay has passed since the world started.
+				Assert.True(game.Until(() => Time.realtimeSinceStartup - WorldContext.i.lastTimeSpeedWarningShown > UserProfile.config.delayForCheckMaxSpeedToPlay, 120), game.Screen);
 				for (int i = 1; i <= 8 && !game.Shows("TooFast"); i++)
 				{
 					Device.SetFix(Lat + 0.0005 * i, Lon);
@@ -212,6 +221,7 @@ namespace ElriVex.Tests
 		{
 			using (var game = new Game())
 			{
+				StopClock(game);
 				EnterWorld(game);
 				var screen = game.Screen;
 				foreach (var part in new[] { "STOP:", "ROOST:", "ARENA:", "PORTAL:", "_wrapper", "chest:c", "Avatar\n    Character\n      mageMale(Clone)" })
@@ -251,6 +261,7 @@ namespace ElriVex.Tests
 		{
 			using (var game = new Game())
 			{
+				StopClock(game);
 				EnterWorld(game);
 				Assert.Contains("AvaSmallPanel(Clone)", game.Screen);
 				Assert.Contains("Level \"1\"", game.Screen);

@@ -69,15 +69,17 @@ namespace UnityEngine
 			for (int i = 0; i < count; i++) Frame();
 		}
 
-		/// <summary>Runs frames as fast as it can (yielding briefly while network replies are pending) until
-		/// the condition holds or the simulated timeout passes.</summary>
+		/// <summary>Runs frames as fast as it can until the condition holds or the simulated timeout passes; while
+		/// network replies are pending, a frame waits for them up to its step of wall-clock time, so simulated time
+		/// does not run ahead of the replies.</summary>
 		public static bool RunUntil(Func<bool> condition, float timeoutSeconds = 60f)
 		{
 			float end = Time.realtimeSinceStartup + timeoutSeconds;
 			while (!condition())
 			{
 				if (Time.realtimeSinceStartup >= end || QuitRequested) return false;
-				if (routines.Any(r => r.wait is AsyncOperation && !((AsyncOperation)r.wait).isDone)) System.Threading.Thread.Sleep(2);
+				var clock = Stopwatch.StartNew();
+				while (clock.Elapsed.TotalSeconds < FrameStep && routines.Any(r => r.wait is AsyncOperation && !((AsyncOperation)r.wait).isDone)) System.Threading.Thread.Sleep(1);
 				Frame();
 			}
 			return true;
@@ -103,12 +105,13 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>Destroys every scene object and stops all routines (for a fresh start in one process).</summary>
+		/// <summary>Destroys every scene object, stops all routines and restarts the clock (for a fresh start in one process).</summary>
 		public static void Reset()
 		{
 			foreach (var go in roots.ToArray()) DestroyNow(go);
 			roots.Clear(); routines.Clear(); startQueue.Clear(); timed.Clear(); invocations.Clear(); pendingDestroy.Clear();
 			QuitRequested = false;
+			Time.Reset();
 		}
 
 		public static IEnumerable<GameObject> Roots() { return roots.ToArray(); }

@@ -13,6 +13,9 @@ namespace UnityEngine
 		public static int frameCount { get; private set; }
 		public static float timeScale { get { return _timeScale; } set { _timeScale = value; } }
 
+		/// <summary>A new start of the program: the clocks begin at zero again.</summary>
+		internal static void Reset() { time = unscaledTime = 0; }
+
 		internal static void Advance(float step)
 		{
 			frameCount++;
