@@ -24,21 +24,9 @@ namespace ElriVex.Tests
 			var game = new Game();
 			Assert.True(game.Until(() => game.Shows("Create")), game.Screen);
 			Options.IsTestEnv = testEnv;
-			game.Type("Nickname/Input", "Walker");
-			game.Tap("Create");
-			Assert.True(game.Until(() => game.Shows("LicenceDialog")), game.Screen);
-			game.Tap("LicenceDialog(Clone)/Buttons/Accept");
-			Assert.True(game.Until(() => game.server.game.accounts.Count > 0), game.Screen);
-			lock (game.server.game) if (setup != null) setup(Me(game), game.server.game);
-			Assert.True(game.Until(() => WorldContext.i != null && WorldContext.i.IsLoaded() && !Has("LoadingScreen(Clone)")), game.Screen);
-			while (game.Until(() => Has("ToastDialog(Clone)") || Has("NewsDialog(Clone)"), 3))
-				game.Tap(Has("ToastDialog(Clone)") ? "ToastDialog(Clone)/Box/Ok" : "NewsDialog(Clone)/Ok");
+			game.Enter("Walker", setup);
 			return game;
 		}
-
-		private static Account Me(Game game) { return game.server.game.accounts.Values.Single(); }
-
-		private static T Server<T>(Game game, Func<Account, T> read) { lock (game.server.game) return read(Me(game)); }
 
 		private static bool Has(string path) { return Host.Find(path) != null; }
 
@@ -89,7 +77,7 @@ namespace ElriVex.Tests
 				Assert.True(game.Until(() => game.Shows("runesCountText \"3\"")), game.Screen);
 				game.Tap("RuneRow(Clone)/Convert");
 				Assert.True(game.Until(() => game.Shows("Label \"Done\"")), game.Screen);
-				Assert.Equal(new[] { 0, 1 }, Server(game, a => new[] { a.Count(ItemType.RUNE_1), a.Count(ItemType.RUNE_2) }));
+				Assert.Equal(new[] { 0, 1 }, game.Read(a => new[] { a.Count(ItemType.RUNE_1), a.Count(ItemType.RUNE_2) }));
 				Assert.Contains("recipeName \"Double Drop\"", game.Screen);
 
 				game.Tap("Runes/PutAltar");
@@ -97,7 +85,7 @@ namespace ElriVex.Tests
 				game.Tap("RecipeListPanel(Clone)/recipesList/RecipeRow(Clone)");
 				Assert.True(game.Until(() => game.Shows("PutAltarPanel(Clone)")), game.Screen);
 				game.Tap("PutAltarPanel(Clone)/Put");
-				var altar = "ALTAR:A" + Me(game).userId;
+				var altar = "ALTAR:A" + game.Me.userId;
 				Assert.True(game.Until(() => UserProfile.avaUpdate.altarCoords != null && game.Shows(altar)), game.Screen);
 				Assert.DoesNotContain("MagicDialog(Clone)", game.Screen);
 
@@ -105,7 +93,7 @@ namespace ElriVex.Tests
 				Assert.True(game.Until(() => game.Shows("RemoveAltar")), game.Screen);
 				game.Tap("Runes/RemoveAltar");
 				Assert.True(game.Until(() => UserProfile.avaUpdate.altarCoords == null && game.Shows("PutAltar") && !game.Shows(altar)), game.Screen);
-				Assert.Null(Server(game, a => a.altarCoords));
+				Assert.Null(game.Read(a => a.altarCoords));
 				Back(game, "MagicDialog(Clone)");
 			}
 		}
@@ -120,7 +108,7 @@ namespace ElriVex.Tests
 				Assert.Contains("Convert (disabled)", game.Screen);
 				Host.Tap("RuneRow(Clone)/Convert");
 				Assert.True(game.Until(() => game.Shows("You need at least 3 runes to convert")), game.Screen);
-				Assert.Equal(2, Server(game, a => a.Count(ItemType.RUNE_1)));
+				Assert.Equal(2, game.Read(a => a.Count(ItemType.RUNE_1)));
 
 				game.Tap("Runes/PutAltar");
 				game.Tap("RecipeListPanel(Clone)/recipesList/RecipeRow(Clone)");
@@ -132,7 +120,7 @@ namespace ElriVex.Tests
 				game.Type("PutAltarPanel(Clone)/Password", "abcd");
 				game.Tap("PutAltarPanel(Clone)/Put");
 				Assert.True(game.Until(() => UserProfile.avaUpdate.altarCoords != null), game.Screen);
-				var place = Server(game, a => game.server.game.places["A" + a.userId]);
+				var place = game.Read(a => game.server.game.places["A" + a.userId]);
 				Assert.True(place.shared);
 				Assert.Equal(RecipeType.RECIPE_PERSONAL_STOP_FIELD_1, place.recipe);
 				Assert.NotNull(place.passwordHash);
@@ -157,19 +145,19 @@ namespace ElriVex.Tests
 				game.Tap("EnhanceLimit/Buy");
 				Assert.True(game.Until(() => game.Shows("charges \"10 / 10\"")), game.Screen);
 				Assert.Contains("Enhance (disabled)", game.Screen);
-				Assert.Equal(50, Server(game, a => a.coins));
+				Assert.Equal(50, game.Read(a => a.coins));
 
 				game.Tap("Main/Fight");
 				Assert.True(game.Until(() => game.Shows("Attackers") && game.Shows("Fire Creature 1")), game.Screen);
 				game.Tap("Attackers/Start");
 				Assert.True(game.Until(() => game.Shows("LookingForOpponent")), game.Screen);
-				var wizard = Server(game, a => a.session.fight.defenderNickname);
+				var wizard = game.Read(a => a.session.fight.defenderNickname);
 				Assert.True(game.Until(() => game.Shows(wizard) && game.Shows("BattleScreen")), game.Screen);
 				Assert.True(game.Until(() => game.Shows("Timer \"5")), game.Screen);
 				game.Tap("Buttons/Leave");
 				game.Tap("ModalDialog(Clone)/Yes");
 				Assert.True(game.Until(() => game.Shows("You lost the wizard battle")), game.Screen);
-				Assert.Equal(1, Server(game, a => a.wizardUsed));
+				Assert.Equal(1, game.Read(a => a.wizardUsed));
 			}
 		}
 
@@ -194,7 +182,7 @@ namespace ElriVex.Tests
 				Assert.True(game.Until(() => game.Shows("Enhance (disabled)")), game.Screen);
 				Host.Tap("Main/Enhance");
 				Assert.True(game.Until(() => game.Shows("The battle limit is already raised")), game.Screen);
-				Assert.Equal(10, Server(game, a => a.wizardLimit));
+				Assert.Equal(10, game.Read(a => a.wizardLimit));
 				Back(game, "WizardBattlesScreen");
 			}
 		}
@@ -224,8 +212,8 @@ namespace ElriVex.Tests
 				Assert.Contains("Remove Telepathy 1? You get 200 dust.", game.Screen);
 				game.Tap("Remove/Confirm");
 				Assert.True(game.Until(() => !game.Shows("Telepathy 1")), game.Screen);
-				Assert.Equal(new[] { ArtifactName.ARTIFACT_EXPERIENCE_2 }, Server(game, a => a.artifacts.ToArray()));
-				Assert.Equal(700, Server(game, a => a.dust));
+				Assert.Equal(new[] { ArtifactName.ARTIFACT_EXPERIENCE_2 }, game.Read(a => a.artifacts.ToArray()));
+				Assert.Equal(700, game.Read(a => a.dust));
 				game.Tap("DollTab");
 				Back(game, "ArtifactsPanel(Clone)");
 
@@ -241,7 +229,7 @@ namespace ElriVex.Tests
 				game.Type("NicknamePanel/Input", "Wanderer");
 				game.Tap("NicknamePanel/Save");
 				Assert.True(game.Until(() => UserProfile.userInfo.nickname == "Wanderer" && !game.Shows("NicknamePanel")), game.Screen);
-				Assert.Equal("Wanderer", Server(game, a => a.nickname));
+				Assert.Equal("Wanderer", game.Read(a => a.nickname));
 
 				game.Tap("AccountScreen(Clone)/MenuButton");
 				game.Tap("Menu/Style");
@@ -250,8 +238,8 @@ namespace ElriVex.Tests
 				Assert.Contains("assasinMale(Clone)", game.Screen);
 				game.Tap("Setup/Submit");
 				Assert.True(game.Until(() => Has("AccountScreen(Clone)/avatarContainer/assasinMale(Clone)") && !Has("AvatarCustomizationScreen(Clone)")), game.Screen);
-				Assert.Equal(2, Server(game, a => a.avatar) & 7);
-				Assert.Equal(UserProfile.userInfo.avatarAppearanceDetails, Server(game, a => a.avatar));
+				Assert.Equal(2, game.Read(a => a.avatar) & 7);
+				Assert.Equal(UserProfile.userInfo.avatarAppearanceDetails, game.Read(a => a.avatar));
 				Back(game, "AccountScreen(Clone)");
 			}
 		}
@@ -268,7 +256,7 @@ namespace ElriVex.Tests
 				Assert.True(game.Until(() => game.Shows("Storage(Clone)") && game.Shows("CreatureTile(Clone)")), game.Screen);
 				game.Tap("Grid/CreatureTile(Clone)");
 				Assert.True(game.Until(() => UserProfile.avaUpdate.buddy != null && game.Shows("AccountScreen(Clone)") && !game.Shows("Storage(Clone)")), game.Screen);
-				var buddy = Server(game, a => a.creatures.Single(c => c.id == a.buddyId));
+				var buddy = game.Read(a => a.creatures.Single(c => c.id == a.buddyId));
 				Assert.Equal(buddy.name, UserProfile.avaUpdate.buddy.creature);
 
 				game.Tap("AccountScreen(Clone)/MenuButton");
@@ -304,9 +292,9 @@ namespace ElriVex.Tests
 				int coins = UserProfile.avaUpdate.coins;
 				game.Tap("ActiveObjectsList(Clone)/Tribute");
 				Assert.True(game.Until(() => game.Shows("Tribute (disabled)") && game.Shows("\"+10\"")), game.Screen);
-				Assert.Equal(coins + 10, Server(game, a => a.coins));
+				Assert.Equal(coins + 10, game.Read(a => a.coins));
 
-				Func<string[]> skills = () => Server(game, a => a.creatures.Select(c => c.mainSkill + " " + c.isAttacker).ToArray());
+				Func<string[]> skills = () => game.Read(a => a.creatures.Select(c => c.mainSkill + " " + c.isAttacker).ToArray());
 				var before = skills();
 				Assert.True(game.Until(() => game.Shows("Remaster")), game.Screen);
 				game.Tap("ActiveObjectsList(Clone)/Remaster");
@@ -364,9 +352,9 @@ namespace ElriVex.Tests
 				game.Tap("vibrationRow/vibrationToggle");
 				game.Tap("batterySaverRow/batterySaverToggle");
 				Assert.True(EnergySaver.i.IsEnabled());
-				Assert.True(game.Until(() => Server(game, a => a.options.Count) == 2), game.Screen);
-				Assert.Equal("False", Server(game, a => a.options["Music"]));
-				Assert.Equal("False", Server(game, a => a.options["Sound"]));
+				Assert.True(game.Until(() => game.Read(a => a.options.Count) == 2), game.Screen);
+				Assert.Equal("False", game.Read(a => a.options["Music"]));
+				Assert.Equal("False", game.Read(a => a.options["Sound"]));
 				Assert.False(GameContext.i.audioController.MusicEnabled || GameContext.i.audioController.SoundEnabled || GameContext.i.audioController.IsVibration);
 				Assert.Contains("musicToggle [off]", game.Screen);
 
@@ -400,7 +388,7 @@ namespace ElriVex.Tests
 					game.Tap("DebugPanel(Clone)/" + button);
 					Assert.True(game.Until(Idle), button + "\n" + game.Screen);
 				}
-				var a = Me(game);
+				var a = game.Me;
 				Assert.True(a.coins >= 1100 && a.dust >= 30500 && a.level >= 3, a.coins + " " + a.dust + " " + a.level);
 				Assert.Equal(new[] { a.coins, a.dust, a.level, 3 }, new[] { UserProfile.avaUpdate.coins, UserProfile.avaUpdate.dust, UserProfile.avaUpdate.level, UserProfile.avaUpdate.recipes.Count });
 				Assert.Contains(UserProfile.avaUpdate.buffs, b => b.buffType == BuffType.ACTIVATION_RADIUS_IMPROVE);
@@ -483,7 +471,7 @@ namespace ElriVex.Tests
 				game.Tap("ActiveObjectsList(Clone)/Close");
 
 				Fault(game, 401, null);
-				lock (game.server.game) Hold(game.server.game, Me(game), BuildingType.ARENA);
+				lock (game.server.game) Hold(game.server.game, game.Me, BuildingType.ARENA);
 				game.Tap("MainMenuDialog(Clone)/ActiveObjects");
 				Assert.True(game.Until(() => game.Shows("arenaCount \"1\"")), game.Screen);
 				Assert.Empty(game.server.game.faults);
@@ -502,7 +490,7 @@ namespace ElriVex.Tests
 					if (cause == "USER_BANNED")
 					{
 						Assert.True(game.Until(Idle), game.Screen);
-						lock (game.server.game) Me(game).banned = true;
+						lock (game.server.game) game.Me.banned = true;
 					}
 					else Fault(game, cause == "SESSION_GONE" ? 400 : 409, cause);
 					game.Tap("MainMenuDialog(Clone)/ActiveObjects");

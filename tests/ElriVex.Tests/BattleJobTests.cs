@@ -21,15 +21,9 @@ namespace ElriVex.Tests
 		private static Game Enter(out Site arena, int rivalLevel = 1, int myLevel = 10)
 		{
 			var game = new Game();
-			Assert.True(game.Until(() => game.Shows("Create")), game.Screen);
-			game.Type("Nickname/Input", "Walker");
-			game.Tap("Create");
-			Assert.True(game.Until(() => game.Shows("LicenceDialog")), game.Screen);
-			game.Tap("LicenceDialog(Clone)/Buttons/Accept");
-			Assert.True(game.Until(() => game.server.game.accounts.Count > 0), game.Screen);
-			lock (game.server.game)
+			Site site = null;
+			game.Enter("Walker", (a, g) =>
 			{
-				var a = Me(game);
 				a.level = 5;
 				a.alliance = AllianceType.BLUE;
 				a.allianceSeen = true;
@@ -38,24 +32,16 @@ namespace ElriVex.Tests
 				var rival = new Account { userId = "rival", nickname = "Rival", alliance = AllianceType.RED, level = 7 };
 				var defender = Rules.NewCreature(rival, CreatureType.MONSTER_WIND_7, rivalLevel);
 				defender.isArenaDefender = true;
-				arena = Map.Around(game.server.game, new GeoCoords { latitude = 52.52, longitude = 13.405 }, null).First(s => s.type == BuildingType.ARENA);
-				var place = game.server.game.Place(arena);
+				site = Map.Around(g, new GeoCoords { latitude = 52.52, longitude = 13.405 }, null).First(s => s.type == BuildingType.ARENA);
+				var place = g.Place(site);
 				place.defenders.Clear();
 				place.defenders.Add(new KeyValuePair<Account, FUserCreature>(rival, defender));
 				place.owner = AllianceType.RED;
-			}
-			Device.SetFix(arena.coords.latitude, arena.coords.longitude);
-			Assert.True(game.Until(() => WorldContext.i != null && WorldContext.i.IsLoaded() && !Has("LoadingScreen(Clone)")), game.Screen);
-			while (game.Until(() => Has("ToastDialog(Clone)") || Has("NewsDialog(Clone)"), 3))
-				game.Tap(Has("ToastDialog(Clone)") ? "ToastDialog(Clone)/Box/Ok" : "NewsDialog(Clone)/Ok");
+				Device.SetFix(site.coords.latitude, site.coords.longitude);
+			});
+			arena = site;
 			return game;
 		}
-
-		private static Account Me(Game game) { return game.server.game.accounts.Values.Single(); }
-
-		private static T Server<T>(Game game, Func<Account, T> read) { lock (game.server.game) return read(Me(game)); }
-
-		private static bool Has(string path) { return Host.Find(path) != null; }
 
 		/// <summary>Taps the building on the map once the map takes taps and the avatar is near it; the panel is there when the camera
 		/// has zoomed to the building.</summary>
@@ -99,7 +85,7 @@ namespace ElriVex.Tests
 				Fight(game, arena);
 				Assert.True(TapUntil(game, () => game.Shows("Title \"Victory!\"")), game.Screen);
 				Assert.Contains("Defeated \"1\"", game.Screen);
-				Assert.Null(Server(game, a => game.server.game.Place(arena).owner));
+				Assert.Null(game.Read(a => game.server.game.Place(arena).owner));
 				game.Tap("Result/Close");
 				Assert.True(game.Until(() => game.Shows("WorldScreen(Clone)") && !game.Shows("BattleScreen(Clone)")), game.Screen);
 
@@ -109,7 +95,7 @@ namespace ElriVex.Tests
 				game.Tap("Grid/CreatureTile(Clone)");
 				game.Tap("ModalDialog(Clone)/Yes");
 				Assert.True(game.Until(() => game.Shows("Owner \"Walker\"") && !game.Shows("Storage(Clone)")), game.Screen);
-				Assert.Equal(AllianceType.BLUE, Server(game, a => game.server.game.Place(arena).owner));
+				Assert.Equal(AllianceType.BLUE, game.Read(a => game.server.game.Place(arena).owner));
 				Assert.DoesNotContain("AddUnit", game.Screen);
 			}
 		}
@@ -151,8 +137,8 @@ namespace ElriVex.Tests
 				Assert.True(game.Until(() => game.Shows("Do you want to give up the battle?")), game.Screen);
 				game.Tap("ModalDialog(Clone)/Yes");
 				Assert.True(game.Until(() => game.Shows("Title \"Defeat\"")), game.Screen);
-				Assert.Equal(AllianceType.RED, Server(game, a => game.server.game.Place(arena).owner));
-				Assert.Equal(0, Server(game, a => a.creatures.Single(c => c.name == CreatureType.MONSTER_FIRE_1).hp));
+				Assert.Equal(AllianceType.RED, game.Read(a => game.server.game.Place(arena).owner));
+				Assert.Equal(0, game.Read(a => a.creatures.Single(c => c.name == CreatureType.MONSTER_FIRE_1).hp));
 				game.Tap("Result/Close");
 				Assert.True(game.Until(() => game.Shows("WorldScreen(Clone)") && !game.Shows("BattleScreen(Clone)")), game.Screen);
 			}
@@ -174,7 +160,7 @@ namespace ElriVex.Tests
 				lock (game.server.game)
 				{
 					game.server.game.Place(arena).protectedUntil = 0;
-					foreach (var c in Me(game).creatures) c.hp = 0;
+					foreach (var c in game.Me.creatures) c.hp = 0;
 				}
 				OpenArena(game, arena);
 				game.Tap("ArenaPanel(Clone)/Select");
@@ -200,7 +186,7 @@ namespace ElriVex.Tests
 				Assert.True(game.Until(() => game.Shows("Timer \"1\""), 70), game.Screen);
 				Assert.True(game.Until(() => game.Shows("Title \"Defeat\"")), game.Screen);
 				Assert.DoesNotContain("ModalDialog", game.Screen);
-				Assert.Equal(AllianceType.RED, Server(game, a => game.server.game.Place(arena).owner));
+				Assert.Equal(AllianceType.RED, game.Read(a => game.server.game.Place(arena).owner));
 				Host.KeyPress(KeyCode.Escape);
 				Assert.True(game.Until(() => game.Shows("WorldScreen(Clone)") && !game.Shows("BattleScreen(Clone)")), game.Screen);
 			}
@@ -222,7 +208,7 @@ namespace ElriVex.Tests
 				Assert.True(game.Until(() => game.Shows("WorldScreen(Clone)") && !game.Shows("BattleScreen(Clone)")), game.Screen);
 				game.Wait(3);
 				Assert.DoesNotContain("Result", game.Screen);
-				Assert.NotNull(Server(game, a => a.session.fight));
+				Assert.NotNull(game.Read(a => a.session.fight));
 			}
 		}
 

@@ -10,22 +10,6 @@ namespace ElriVex.Tests
 	/// <summary>J19 and J20: a wild encounter at an elemental tower and the alliance choice, driven through the panels.</summary>
 	public class EncounterJobTests
 	{
-		/// <summary>Signs a new account up and waits for the world, its startup notices dismissed.</summary>
-		private static GameServer.Account Enter(Game game, int level = 1)
-		{
-			Assert.True(game.Until(() => game.Shows("Create")), game.Screen);
-			game.Type("Nickname/Input", "hunter");
-			game.Tap("Create");
-			Assert.True(game.Until(() => game.Shows("LicenceDialog")), game.Screen);
-			game.Tap("LicenceDialog(Clone)/Buttons/Accept");
-			Assert.True(game.Until(() => game.server.game.accounts.Count > 0), game.Screen);
-			lock (game.server.game) game.server.game.accounts.Values.Single().level = level;
-			Assert.True(game.Until(() => WorldContext.i != null && WorldContext.i.IsLoaded() && !game.Shows("LoadingScreen")), game.Screen);
-			while (game.Until(() => game.Shows("ToastDialog(Clone)") || game.Shows("NewsDialog(Clone)"), 3))
-				game.Tap(game.Shows("ToastDialog(Clone)") ? "ToastDialog(Clone)/Box/Ok" : "NewsDialog(Clone)/Ok");
-			return game.server.game.accounts.Values.Single();
-		}
-
 		/// <summary>Walks to the elemental tower nearest the start and waits for its encounter; the server clock stops so that
 		/// no new wild period brings another. The client drops an encounter offered in the first seconds after the start.</summary>
 		private static GameServer.Encounter MeetAtTower(Game game, GameServer.Account account)
@@ -45,7 +29,7 @@ namespace ElriVex.Tests
 		{
 			using (var game = new Game())
 			{
-				var account = Enter(game);
+				var account = game.Enter("hunter");
 				var first = account.creatures[0];
 				var strong = GameServer.Rules.NewCreature(account, CreatureType.MONSTER_WATER_1, 40);
 				strong.hp = 1;
@@ -86,7 +70,7 @@ namespace ElriVex.Tests
 		{
 			using (var game = new Game())
 			{
-				var account = Enter(game);
+				var account = game.Enter("hunter");
 				var strong = GameServer.Rules.NewCreature(account, CreatureType.MONSTER_WATER_1, 40);
 				lock (game.server.game) GameServer.Rules.Register(account, strong);
 				var encounter = MeetAtTower(game, account);
@@ -117,7 +101,7 @@ namespace ElriVex.Tests
 		{
 			using (var game = new Game())
 			{
-				var account = Enter(game);
+				var account = game.Enter("hunter");
 				MeetAtTower(game, account);
 				game.Tap("EncounterPanel(Clone)/Notification/Fight");
 				Assert.True(game.Until(() => game.Shows("CreatureTile(Clone)")), game.Screen);
@@ -134,7 +118,7 @@ namespace ElriVex.Tests
 		{
 			using (var game = new Game())
 			{
-				var account = Enter(game, 5);
+				var account = game.Enter("hunter", (a, g) => a.level = 5);
 				int coins = account.coins;
 				Assert.True(game.Until(() => game.Shows("SelectAlliancePanel(Clone)")), game.Screen);
 				var recommended = GameServer.MapService.AllianceRequest(game.server.game);
@@ -159,7 +143,7 @@ namespace ElriVex.Tests
 		{
 			using (var game = new Game())
 			{
-				var account = Enter(game, 5);
+				var account = game.Enter("hunter", (a, g) => a.level = 5);
 				Assert.True(game.Until(() => game.Shows("SelectAlliancePanel(Clone)")), game.Screen);
 				game.Tap("SelectAlliancePanel(Clone)/Close");
 				Assert.True(game.Until(() => account.allianceSeen && !game.Shows("SelectAlliancePanel(Clone)")), game.Screen);

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -76,6 +77,29 @@ namespace ElriVex.Tests
 			ElriVex.Main.Prefabs.creatures = new ElriVex.Main.Creatures();
 			Util.Log.sendLogQueue.Clear();
 		}
+
+		/// <summary>Signs a new account up as the player does; setup runs on its server state before the first map update. Waits for
+		/// the world and dismisses the startup notices.</summary>
+		internal GameServer.Account Enter(string nickname, Action<GameServer.Account, GameServer.Game> setup = null)
+		{
+			Xunit.Assert.True(Until(() => Shows("Create")), Screen);
+			Type("Nickname/Input", nickname);
+			Tap("Create");
+			Xunit.Assert.True(Until(() => Shows("LicenceDialog")), Screen);
+			Tap("LicenceDialog(Clone)/Buttons/Accept");
+			Xunit.Assert.True(Until(() => server.game.accounts.Count > 0), Screen);
+			lock (server.game) if (setup != null) setup(Me, server.game);
+			Xunit.Assert.True(Until(() => ElriVex.Main.WorldContext.i != null && ElriVex.Main.WorldContext.i.IsLoaded() && Host.Find("LoadingScreen(Clone)") == null), Screen);
+			while (Until(() => Host.Find("ToastDialog(Clone)") != null || Host.Find("NewsDialog(Clone)") != null, 3))
+				Tap(Host.Find("ToastDialog(Clone)") != null ? "ToastDialog(Clone)/Box/Ok" : "NewsDialog(Clone)/Ok");
+			return Me;
+		}
+
+		/// <summary>The account the test signed up.</summary>
+		internal GameServer.Account Me { get { return server.game.accounts.Values.Single(); } }
+
+		/// <summary>Reads the account's server state under the server's lock.</summary>
+		internal T Read<T>(Func<GameServer.Account, T> read) { lock (server.game) return read(Me); }
 
 		public string Screen { get { return Host.Print(); } }
 

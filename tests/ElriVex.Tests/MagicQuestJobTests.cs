@@ -18,22 +18,9 @@ namespace ElriVex.Tests
 		private static Game Enter(Action<Account, GameServer.Game> setup)
 		{
 			var game = new Game();
-			Assert.True(game.Until(() => game.Shows("Create")), game.Screen);
-			game.Type("Nickname/Input", "Walker");
-			game.Tap("Create");
-			Assert.True(game.Until(() => game.Shows("LicenceDialog")), game.Screen);
-			game.Tap("LicenceDialog(Clone)/Buttons/Accept");
-			Assert.True(game.Until(() => game.server.game.accounts.Count > 0), game.Screen);
-			lock (game.server.game) setup(Me(game), game.server.game);
-			Assert.True(game.Until(() => WorldContext.i != null && WorldContext.i.IsLoaded() && Host.Find("LoadingScreen(Clone)") == null), game.Screen);
-			while (game.Until(() => Host.Find("ToastDialog(Clone)") != null || Host.Find("NewsDialog(Clone)") != null, 3))
-				game.Tap(Host.Find("ToastDialog(Clone)") != null ? "ToastDialog(Clone)/Box/Ok" : "NewsDialog(Clone)/Ok");
+			game.Enter("Walker", setup);
 			return game;
 		}
-
-		private static Account Me(Game game) { return game.server.game.accounts.Values.Single(); }
-
-		private static T Server<T>(Game game, Func<Account, T> read) { lock (game.server.game) return read(Me(game)); }
 
 		private static Site Nearest(GameServer.Game g, BuildingType type)
 		{
@@ -84,15 +71,15 @@ namespace ElriVex.Tests
 				Assert.Null(Host.Find("AltarPanel(Clone)/Cast"));
 				game.Tap("AltarPanel(Clone)/Runes/Slot1");
 				Assert.True(game.Until(() => game.Shows("Owner \"Walker\"")), game.Screen);
-				Assert.Equal(0, Server(game, a => a.Count(ItemType.RUNE_1)));
+				Assert.Equal(0, game.Read(a => a.Count(ItemType.RUNE_1)));
 				game.Tap("AltarPanel(Clone)/Runes/Slot1");
 				Assert.True(game.Until(() => !game.Shows("Owner \"Walker\"")), game.Screen);
-				Assert.Equal(1, Server(game, a => a.Count(ItemType.RUNE_1)));
+				Assert.Equal(1, game.Read(a => a.Count(ItemType.RUNE_1)));
 				game.Tap("AltarPanel(Clone)/Close");
 
 				lock (game.server.game)
 				{
-					place.ownerId = Me(game).userId;
+					place.ownerId = game.Me.userId;
 					place.ownerNickname = "Walker";
 					game.server.game.Changed(site);
 				}
@@ -106,10 +93,10 @@ namespace ElriVex.Tests
 				{
 					game.Tap("AltarPanel(Clone)/Runes/" + slot);
 				}
-				Assert.True(game.Until(() => Server(game, a => place.runes.Count) == 3 && !game.Shows("Cast (disabled)")), game.Screen);
+				Assert.True(game.Until(() => game.Read(a => place.runes.Count) == 3 && !game.Shows("Cast (disabled)")), game.Screen);
 				game.Tap("AltarPanel(Clone)/Cast");
 				Assert.True(game.Until(() => game.Shows("The spell is cast")), game.Screen);
-				Assert.True(Server(game, a => a.buffs.Any(b => b.type == BuffType.DOUBLE_DROP_FROM_STOPS)));
+				Assert.True(game.Read(a => a.buffs.Any(b => b.type == BuffType.DOUBLE_DROP_FROM_STOPS)));
 
 				game.Tap(site.type + ":" + site.id);
 				Assert.True(game.Until(() => game.Shows("AltarPanel(Clone)")), game.Screen);
@@ -140,7 +127,7 @@ namespace ElriVex.Tests
 				Assert.Contains("Owner \"Other\"", game.Screen);
 				game.Tap("AltarPanel(Clone)/Runes/Slot2");
 				Assert.True(game.Until(() => game.Shows("You cannot take another player's rune")), game.Screen);
-				Assert.Equal("other", Server(game, a => game.server.game.places[site.id].runes[1].userId));
+				Assert.Equal("other", game.Read(a => game.server.game.places[site.id].runes[1].userId));
 			}
 		}
 
@@ -167,20 +154,20 @@ namespace ElriVex.Tests
 				game.Tap("Daily/Change/Button");
 				game.Tap("ModalDialog(Clone)/Yes");
 				Assert.True(game.Until(() => Host.Find("Daily/Change/Button") != null && !game.Shows("Treasure Hunter")), game.Screen);
-				Assert.NotEqual(QuestType.OPEN_CHEST, Server(game, a => a.daily.type));
+				Assert.NotEqual(QuestType.OPEN_CHEST, game.Read(a => a.daily.type));
 				Host.Tap("Daily/Change/Button");
 				Assert.True(game.Until(() => game.Shows("A new quest is not available yet")), game.Screen);
 
 				Assert.Contains("Top \"Open the fragments of the map\"", game.Screen);
 				game.Tap("Weekly/Get/Button");
 				Assert.True(game.Until(() => game.Shows("Fragment <")), game.Screen);
-				Assert.Equal(1, Server(game, a => a.fragments.Count));
+				Assert.Equal(1, game.Read(a => a.fragments.Count));
 				Assert.Null(Host.Find("Weekly/Get/Button"));
 
 				game.Tap("ObeliskPanel(Clone)/Close");
 				game.Tap("MainMenuButton");
 				game.Tap("MainMenuDialog(Clone)/Quests");
-				var title = "Title \"" + Component.Localization.LocalizedTitles.QuestTitle(Server(game, a => a.daily.type).ToString()) + "\"";
+				var title = "Title \"" + Component.Localization.LocalizedTitles.QuestTitle(game.Read(a => a.daily.type).ToString()) + "\"";
 				Assert.True(game.Until(() => game.Shows("QuestPanel(Clone)") && game.Shows(title) && game.Shows("F0 <>")), game.Screen);
 				Assert.Contains("Bottom \"Visit obelisks to get map fragments\"", game.Screen);
 				Assert.Null(Host.Find("Daily/Change"));
@@ -212,7 +199,7 @@ namespace ElriVex.Tests
 				game.Tap("UseItem/Use");
 				Assert.True(game.Until(() => game.Shows("QuestResultScreen(Clone)")), game.Screen);
 				Assert.Contains("Loot \"Coins\"\n        Quantity \"+100\"", game.Screen);
-				Assert.True(Server(game, a => a.weeklyDone && a.hatched.Count == 1));
+				Assert.True(game.Read(a => a.weeklyDone && a.hatched.Count == 1));
 				game.Tap("QuestResultScreen(Clone)/Close");
 				Assert.True(game.Until(() => game.Shows("EggOpeningPanel(Clone)\n        Egg10km")), game.Screen);
 				Assert.DoesNotContain("QuestResultScreen(Clone)", game.Screen);
@@ -232,7 +219,7 @@ namespace ElriVex.Tests
 				game.Tap("ChestPanel(Clone)/Open");
 				Assert.True(game.Until(() => game.Shows("QuestResultScreen(Clone)"), 15), game.Screen);
 				Assert.Contains("Loot \"Master Ball\"\n        Quantity \"+5\"", game.Screen);
-				Assert.Equal(1, Server(game, a => a.daily.progress));
+				Assert.Equal(1, game.Read(a => a.daily.progress));
 				game.Tap("QuestResultScreen(Clone)/Close");
 				game.Wait(1);
 				Assert.DoesNotContain("QuestResultScreen(Clone)", game.Screen);
@@ -261,7 +248,7 @@ namespace ElriVex.Tests
 				Assert.True(game.Until(() => game.Shows("ObeliskPanel(Clone)")), game.Screen);
 				game.Tap("Weekly/Get/Button");
 				Assert.True(game.Until(() => game.Shows("A new quest is not available yet")), game.Screen);
-				Assert.Equal(1, Server(game, a => a.fragments.Count));
+				Assert.Equal(1, game.Read(a => a.fragments.Count));
 			}
 		}
 	}

@@ -16,23 +16,6 @@ namespace ElriVex.Tests
 	/// <summary>J21-J26: the main menu and the panels it opens, driven through the screens.</summary>
 	public class MenuJobTests
 	{
-		/// <summary>A new account (one fire creature, balls, potions, eggs, an endless incubator) in the loaded world.</summary>
-		private static Account Enter(Game game)
-		{
-			Assert.True(game.Until(() => game.Shows("Create")), game.Screen);
-			game.Type("Nickname/Input", "alice");
-			game.Tap("Create");
-			Assert.True(game.Until(() => game.Shows("LicenceDialog")), game.Screen);
-			game.Tap("LicenceDialog(Clone)/Buttons/Accept");
-			Assert.True(game.Until(() => Host.Find("MainMenuButton") != null && Host.Find("LoadingScreen(Clone)") == null && Host.Find("Box/Ok") != null), game.Screen);
-			game.Tap("ToastDialog(Clone)/Box/Ok");
-			if (game.Until(() => Host.Find("NewsDialog(Clone)/Ok") != null, 3))
-			{
-				game.Tap("NewsDialog(Clone)/Ok");
-			}
-			return game.server.game.accounts.Values.Single();
-		}
-
 		/// <summary>Server state changed by the test reaches the client with the next map update.</summary>
 		private static void Change(Game game, Action change, Func<bool> arrived)
 		{
@@ -91,7 +74,7 @@ namespace ElriVex.Tests
 		{
 			using (var game = new Game())
 			{
-				Enter(game);
+				game.Enter("alice");
 				OpenMenu(game, "Creatures");
 				Assert.True(game.Until(() => game.Shows("Name \"Fire Creature 25\"")), game.Screen);
 				game.Tap("Storage(Clone)/Close");
@@ -120,7 +103,7 @@ namespace ElriVex.Tests
 		{
 			using (var game = new Game())
 			{
-				var a = Enter(game);
+				var a = game.Enter("alice");
 				var water = Add(game, a, CreatureType.MONSTER_WATER_1, 1);
 				OpenMenu(game, "Creatures");
 				Assert.True(game.Until(() => game.Shows("Counter \"2\"")), game.Screen);
@@ -165,7 +148,7 @@ namespace ElriVex.Tests
 		{
 			using (var game = new Game())
 			{
-				var a = Enter(game);
+				var a = game.Enter("alice");
 				var water = Add(game, a, CreatureType.MONSTER_WATER_1, 1);
 				Change(game, () => a.candies[CreatureType.MONSTER_WATER_1] = 100, () => UserProfile.avaUpdate.candies.ContainsKey(CreatureType.MONSTER_WATER_1) && UserProfile.avaUpdate.candies[CreatureType.MONSTER_WATER_1] == 100);
 				OpenMenu(game, "Creatures");
@@ -195,7 +178,7 @@ namespace ElriVex.Tests
 		{
 			using (var game = new Game())
 			{
-				var a = Enter(game);
+				var a = game.Enter("alice");
 				var fire = a.creatures[0];
 				OpenMenu(game, "Creatures");
 				game.Tap(Row("Grid/CreatureTile(Clone)", "Fire Creature 25"));
@@ -227,7 +210,7 @@ namespace ElriVex.Tests
 		{
 			using (var game = new Game())
 			{
-				var a = Enter(game);
+				var a = game.Enter("alice");
 				var fire = a.creatures[0];
 				lock (game.server.game)
 				{
@@ -252,7 +235,7 @@ namespace ElriVex.Tests
 		{
 			using (var game = new Game())
 			{
-				var a = Enter(game);
+				var a = game.Enter("alice");
 				lock (game.server.game)
 				{
 					Rules.Give(a, ItemType.EGG_KM_5, 1, Rules.Loot());
@@ -290,7 +273,7 @@ namespace ElriVex.Tests
 		{
 			using (var game = new Game())
 			{
-				var a = Enter(game);
+				var a = game.Enter("alice");
 				var water = Add(game, a, CreatureType.MONSTER_WATER_1, 1);
 				lock (game.server.game)
 				{
@@ -343,7 +326,7 @@ namespace ElriVex.Tests
 		{
 			using (var game = new Game())
 			{
-				var a = Enter(game);
+				var a = game.Enter("alice");
 				lock (game.server.game)
 				{
 					Rules.Give(a, ItemType.SUPER_VISION, 1, Rules.Loot());
@@ -377,7 +360,7 @@ namespace ElriVex.Tests
 		{
 			using (var game = new Game())
 			{
-				var a = Enter(game);
+				var a = game.Enter("alice");
 				Change(game, () =>
 				{
 					Rules.Give(a, ItemType.INCENSE, 2, Rules.Loot());
@@ -409,7 +392,7 @@ namespace ElriVex.Tests
 			NewStore();
 			using (var game = new Game())
 			{
-				var a = Enter(game);
+				var a = game.Enter("alice");
 				Change(game, () => a.coins = 1000, () => UserProfile.avaUpdate.coins == 1000);
 				OpenMenu(game, "Shop");
 				Assert.True(game.Until(() => game.Shows("Coins \"1000\"") && game.Shows("Name \"20 SIMPLE BALL\"")), game.Screen);
@@ -448,7 +431,7 @@ namespace ElriVex.Tests
 			var stderr = Console.Error;
 			using (var game = new Game())
 			{
-				var a = Enter(game);
+				var a = game.Enter("alice");
 				OpenMenu(game, "Shop");
 				Assert.True(game.Until(() => game.Shows("Name \"HUNTER SET\"") && game.Shows("Name \"100 COINS\"")), game.Screen);
 				game.Tap(Row("SaleSetItems/Container/ShopItem(Clone)", "HUNTER SET"));
@@ -486,7 +469,7 @@ namespace ElriVex.Tests
 			NewStore();
 			using (var game = new Game())
 			{
-				var a = Enter(game);
+				var a = game.Enter("alice");
 				Change(game, () => { a.bagSize = 35; a.coins = 500; }, () => UserProfile.avaUpdate.isBagFull && UserProfile.avaUpdate.coins == 500);
 				OpenMenu(game, "Shop");
 				Assert.True(game.Until(() => game.Shows("Name \"20 SIMPLE BALL\"")), game.Screen);
@@ -507,7 +490,7 @@ namespace ElriVex.Tests
 		{
 			using (var game = new Game())
 			{
-				var a = Enter(game);
+				var a = game.Enter("alice");
 				Add(game, a, CreatureType.MONSTER_WATER_2, 5);
 				OpenMenu(game, "Creadex");
 				Assert.True(game.Until(() => game.Shows("Count \"2 / 151\"")), game.Screen);
