@@ -141,21 +141,12 @@ namespace ElriVex.Tests
 			model.transform.SetParent(place.transform, false);
 			animator = model.AddComponent<Animator>();
 			animator.runtimeAnimatorController.animationClips = new[] { new AnimationClip { name = "attack", length = 2f } };
-			var ui = Build<FighterInterface>("DefenderUi");
-			actInfo = Build<ActResultInfoComponent>("ActionInfo");
+			var ui = PanelTests.Build<FighterInterface>("DefenderUi");
+			actInfo = PanelTests.Build<ActResultInfoComponent>("ActionInfo");
 			actInfo.gameObject.SetActive(true);
 			var defender = new DefenderController(model);
 			defender.Init(ui, creature, actInfo, (charged, full) => { }, true);
 			return defender;
-		}
-
-		private static T Build<T>(string name) where T : UnityEngine.Component
-		{
-			var go = new GameObject(name);
-			go.SetActive(false);
-			var component = go.AddComponent<T>();
-			Host.FillPlaceholders(go);
-			return component;
 		}
 
 		[Fact]
@@ -244,7 +235,7 @@ namespace ElriVex.Tests
 			creature.AddComponent<CreatureBehavior>().Init(new FCatchingCreature { feedFoodType = ItemType.FOOD_CALM_DOWN, feedLeftTime = 60000 });
 
 			var scene = new CatchScene();
-			scene.sight = Build<SightComponent>("FX_target");
+			scene.sight = PanelTests.Build<SightComponent>("FX_target");
 			scene.sight.radius = 1;
 			scene.sight.minSize = 0.5f;
 			scene.sight.gameObject.SetActive(true);

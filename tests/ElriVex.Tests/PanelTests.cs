@@ -32,7 +32,7 @@ namespace ElriVex.Tests
 		}
 
 		/// <summary>An inactive object with the component, its empty inspector fields filled as a prefab's are.</summary>
-		private static T Build<T>(string name) where T : UnityEngine.Component
+		internal static T Build<T>(string name) where T : UnityEngine.Component
 		{
 			var go = new GameObject(name);
 			go.SetActive(false);
