@@ -56,7 +56,7 @@ namespace GameServer
 				{
 					throw new ServiceError("USER_NOT_FOUND");
 				}
-				string nickname = new string(login.Where(char.IsLetterOrDigit).Take(16).ToArray());
+				string nickname = new string(login.Where(char.IsAsciiLetterOrDigit).Take(12).ToArray());
 				account = Create(Validate(game, nickname, null) == null ? nickname : Proposal(game, nickname.Length < 3 ? "Dev" : nickname), session.identity);
 			}
 			return new FAuthData { info = Rules.UserInfo(game, account) };
@@ -121,7 +121,7 @@ namespace GameServer
 				: new FNewsArticle { id = article.id, title = article.title, body = article.body, activeNewsIds = active };
 		}
 
-		/// <summary>3 to 16 letters or digits, not taken by another account (a free variant is proposed).</summary>
+		/// <summary>3 to 12 of a-z, A-Z, 0-9, _ and - (as the client checks), not taken by another account (a free variant is proposed).</summary>
 		internal static FNicknameValidationResult Validate(Game game, string nickname, Account self)
 		{
 			FNicknameValidationError? error = null;
@@ -133,11 +133,11 @@ namespace GameServer
 			{
 				error = FNicknameValidationError.TOO_SHORT;
 			}
-			else if (nickname.Length > 16)
+			else if (nickname.Length > 12)
 			{
 				error = FNicknameValidationError.TOO_LONG;
 			}
-			else if (!nickname.All(char.IsLetterOrDigit))
+			else if (!nickname.All(c => char.IsAsciiLetterOrDigit(c) || c == '_' || c == '-'))
 			{
 				error = FNicknameValidationError.INVALID_CHAR;
 			}
@@ -152,7 +152,7 @@ namespace GameServer
 		{
 			for (int n = 1; ; n++)
 			{
-				string proposal = nickname.Substring(0, Math.Min(nickname.Length, 16 - n.ToString().Length)) + n;
+				string proposal = nickname.Substring(0, Math.Min(nickname.Length, 12 - n.ToString().Length)) + n;
 				if (!game.NicknameTaken(proposal))
 				{
 					return proposal;

@@ -445,7 +445,7 @@ namespace GameServer
 		internal static List<FUserCreature> Attackers(Account a, List<string> ids)
 		{
 			var attackers = (ids ?? new List<string>()).Where(id => id != null).Select(a.Creature).ToList();
-			if (attackers.Count == 0 || attackers.Any(c => c.hp <= 0 || c.isArenaDefender))
+			if (attackers.Count == 0 || attackers.Count > 6 || attackers.Any(c => c.hp <= 0 || c.isArenaDefender))
 			{
 				throw new ServiceError("CREATURE_CANNOT_FIGHT");
 			}
@@ -467,9 +467,10 @@ namespace GameServer
 			}
 		}
 
+		/// <summary>At most six, the strongest first.</summary>
 		private static FUserCreaturesList Possible(Account a)
 		{
-			return new FUserCreaturesList { userCreatures = a.creatures.Where(c => c.hp > 0 && !c.isArenaDefender).OrderByDescending(c => c.cp).ToList() };
+			return new FUserCreaturesList { userCreatures = a.creatures.Where(c => c.hp > 0 && !c.isArenaDefender).OrderByDescending(c => c.cp).Take(6).ToList() };
 		}
 
 		public FUserCreaturesList GetPossibleArenaAttackers()
@@ -507,8 +508,10 @@ namespace GameServer
 
 		/// <summary>
 		/// Beating every defender of another alliance's arena frees it (its holders lose their
-		/// creatures' hp); training at an ally's arena raises its prestige. Experience and dust
-		/// come per defender beaten.
+		/// creatures' hp); training at an ally's arena raises its prestige, more for each defender
+		/// beaten that was stronger than the creature fighting it, and more for beating all (a freed arena keeps
+		/// none, whatever the bonus). Experience
+		/// and dust come per defender beaten.
 		/// </summary>
 		public FArenaBattleResult UpdateArenaBattle(FBuildingRequest arena, FFightRequest request)
 		{
@@ -529,7 +532,10 @@ namespace GameServer
 			var loot = Rules.Loot();
 			Rules.Exp(game, a, 100 * defeated + 50, loot);
 			Rules.Dust(a, 50 * defeated, loot);
-			int prestigeChange = ally ? 50 * defeated : victory ? -place.prestige : 0;
+			var items = request.items ?? new List<FFightItem>();
+			int stronger = ally ? 100 * fight.defenders.Count(d => d.hp <= 0 && items.Any(i => i.defenderId == d.id && fight.attackers.Any(c => c.id == i.attackerId && c.cp < d.cp))) : 0;
+			int all = victory ? 100 : 0;
+			int prestigeChange = ally ? 50 * defeated + stronger + all : victory ? -place.prestige : 0;
 			var quest = new List<FBaseItemUpdate>();
 			for (int k = 0; k < defeated && !ally; k++)
 			{
@@ -555,6 +561,7 @@ namespace GameServer
 			return new FArenaBattleResult
 			{
 				victory = victory, combinedName = Rules.CombinedName(site), level = level, currentPrestige = place.prestige, nextLevelPrestige = level < thresholds.Length ? thresholds[level] : place.prestige,
+				prestigeBonusKillStronger = stronger, prestigeBonusKillAll = all,
 				prestigeChange = prestigeChange, userExpGained = loot.lootList.OfType<FLootItemExp>().Sum(e => e.qty), creaturesDefeated = defeated, allyArena = ally, loot = loot, resultScreenDelay = 2
 			};
 		}

@@ -33,11 +33,7 @@ namespace GameServer
 				update.items.Add(Map.Dungeon(game, a.dungeonId));
 			}
 			update.items.Add(new FArenaWithBattleUpdate { arenaWithBattle = new HashSet<string>(Map.Around(game, position, a.dungeonId).Where(s => game.places.ContainsKey(s.id) && game.places[s.id].battleUntil > Now).Select(s => s.id)) });
-			var route = Route(game, a, position);
-			if (route != null)
-			{
-				update.items.Add(route);
-			}
+			update.items.Add(Route(game, a, position));
 			Encounter(position, events);
 			if (a.alliance == null && !a.allianceSeen && a.level >= 5 && a.done.Add("alliance-offer" + session.id))
 			{
@@ -49,7 +45,10 @@ namespace GameServer
 			return update;
 		}
 
-		/// <summary>Walking moves the incubated eggs and the buddy on; a jump over 2 km does not count.</summary>
+		/// <summary>
+		/// Walking moves the incubated eggs and the buddy on; a jump over 2 km does not count. Every
+		/// hatched egg comes with each update until it is opened.
+		/// </summary>
 		private void Walk(Account a, GeoCoords position, List<FBaseItemUpdate> events)
 		{
 			double step = a.position == null ? 0 : Map.Distance(a.position, position);
@@ -71,9 +70,9 @@ namespace GameServer
 					{
 						incubator.usagesLeft = 0;
 					}
-					events.Add(new FHatchedEggs { incubatorId = incubator.incubatorId, egg = egg, loot = Rules.Loot() });
 				}
 			}
+			events.AddRange(a.hatched.Select(h => new FHatchedEggs { incubatorId = h.Key, egg = h.Value, loot = Rules.Loot() }));
 			var buddy = a.creatures.Find(c => c.id == a.buddyId);
 			if (buddy != null && (int) ((a.buddyWalked + step) / 2000) > (int) (a.buddyWalked / 2000))
 			{
@@ -108,13 +107,13 @@ namespace GameServer
 			return new FAllianceChooseRequest { recommendedType = red <= blue ? AllianceType.RED : AllianceType.BLUE, bonus = 100 };
 		}
 
-		/// <summary>For a chain-of-stops daily quest: the three nearest stops, the nearest usable one highlighted.</summary>
+		/// <summary>For a chain-of-stops daily quest: the three nearest stops, the nearest usable one highlighted; otherwise no path.</summary>
 		internal static FQuestUpdate Route(Game game, Account a, GeoCoords position)
 		{
 			var quest = Rules.Daily(game, a);
 			if (quest.type != QuestType.CHAIN_OF_STOP || quest.progress >= quest.count || a.dungeonId != null)
 			{
-				return null;
+				return new FQuestUpdate();
 			}
 			var stops = Map.Around(game, position, null).Where(s => s.type == BuildingType.STOP).OrderBy(s => Map.Distance(s.coords, position)).Take(3).ToList();
 			long until;
@@ -408,7 +407,7 @@ namespace GameServer
 			Rules.Coins(a, 100, loot);
 			Rules.Dust(a, 1000, loot);
 			Rules.Exp(game, a, 1000, loot);
-			var egg = Rules.NewEgg(a, ItemType.EGG_KM_10, false);
+			var egg = Rules.NewEgg(a, ItemType.EGG_KM_0, false);
 			string incubatorId = a.NewId("golden");
 			a.hatched[incubatorId] = egg;
 			Rules.Journal(game, a, EventLogType.WEEKLY_QUEST_COMPLETED, loot);
@@ -541,6 +540,7 @@ namespace GameServer
 			return update;
 		}
 
+		/// <summary>The runes in the altar are lost: the client is told the altar's details only, not its bag.</summary>
 		public FAltarDetails ChangeAltarSpell(FBuildingRequest altar, RecipeType recipe)
 		{
 			var site = Mine(altar);
@@ -548,7 +548,7 @@ namespace GameServer
 			{
 				throw new ServiceError("NO_RECIPE");
 			}
-			ReturnRunes(site);
+			game.Place(site).runes.Clear();
 			game.Place(site).recipe = recipe;
 			return Details(site);
 		}

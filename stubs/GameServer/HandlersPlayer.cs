@@ -258,6 +258,7 @@ namespace GameServer
 				Me.daily = Rules.Daily(game, Me);
 				Me.daily.type = (QuestType) (((int) old.type + 1 + game.random.Next(9)) % 10);
 			} while (Me.daily.type == QuestType.CAPTURE_WILD_MONSTER_ELEMENT);
+			Me.daily.count = Rules.QuestCount(Me.daily.type);
 			Me.daily.id += "." + Now;
 			return Obelisk(game, Me, site, null);
 		}
@@ -494,6 +495,7 @@ namespace GameServer
 		{
 			Me.daily = null;
 			Rules.Daily(game, Me).type = QuestType.CHAIN_OF_STOP;
+			Me.daily.count = Rules.QuestCount(QuestType.CHAIN_OF_STOP);
 			return Me.position == null ? null : MapService.Route(game, Me, Me.position);
 		}
 

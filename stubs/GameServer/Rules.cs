@@ -152,7 +152,7 @@ namespace GameServer
 				avatarMoveMaxDistanceRun = 100, avatarMoveReturnToRealPositionTimeout = 5, avatarMoveReturnToRealPositionDuration = 1,
 				avatarMoveExtrapolationMaxRunawayDistance = 20, avatarMoveRunSpeed = 10,
 				monsterLevelPerUserLevel = 2, monsterMaxLevel = MaxLevel,
-				congratulationLayerLevels = new[] { 5, 10, 20, 30 }, arenaLayerLevels = new[] { 1, 4, 7, 10 }, arenaLevelsThreshold = new[] { 0, 1000, 3000, 6000, 10000, 15000, 21000, 28000, 36000, 45000 },
+				congratulationLayerLevels = new[] { 5, 10, 20, 30 }, arenaLayerLevels = new[] { 4, 9, 19, 29 }, arenaLevelsThreshold = new[] { 0, 1000, 3000, 6000, 10000, 15000, 21000, 28000, 36000, 45000 },
 				timeLimitPerDefender = 60, maxClientPauseDuration = 300, defenderBaseAttackBeforeChargedMin = 3, defenderBaseAttackBeforeChargedMax = 6,
 				wizardEnhanceCount = 5, battlesEnhancedLimitPrice = 50,
 				maxAngularVelocity = 30, angularDrag = 0.5f, ballCurve = 0.5f, xVelocityFactor = 1, xVelocityFactorSpin = 1.2f, yVelocityFactor = 1, throwSensitivity = 1, spinGain = 1,
@@ -508,12 +508,18 @@ namespace GameServer
 				var type = types[random.Next(types.Length)];
 				a.daily = new FDailyQuest
 				{
-					id = "q" + day + "." + random.Next(1000), type = type, count = type == QuestType.OPEN_EGGS || type == QuestType.OPEN_CHEST ? 1 : 3,
+					id = "q" + day + "." + random.Next(1000), type = type, count = QuestCount(type),
 					elementType = type == QuestType.CAPTURE_WILD_MONSTER_ELEMENT ? Elements[random.Next(4)] : (ElementType?) null,
 					nextDailyQuestIn = (day + 1) * 24 * 60 * 60 * 1000
 				};
 			}
 			return a.daily;
+		}
+
+		/// <summary>One egg or chest to open, three of anything else.</summary>
+		public static int QuestCount(QuestType type)
+		{
+			return type == QuestType.OPEN_EGGS || type == QuestType.OPEN_CHEST ? 1 : 3;
 		}
 
 		/// <summary>The daily quest as the client shows it: nextDailyQuestIn counts down the seconds until it may be changed.</summary>

@@ -85,6 +85,7 @@ namespace ElriVex.Tests
 				Fight(game, arena);
 				Assert.True(TapUntil(game, () => game.Shows("Title \"Victory!\"")), game.Screen);
 				Assert.Contains("Defeated \"1\"", game.Screen);
+				Assert.Contains("BonusAll\n        Value \"+100\"", game.Screen);
 				Assert.Null(game.Read(a => game.server.game.Place(arena).owner));
 				game.Tap("Result/Close");
 				Assert.True(game.Until(() => game.Shows("WorldScreen(Clone)") && !game.Shows("BattleScreen(Clone)")), game.Screen);

@@ -34,10 +34,11 @@ namespace ElriVex.Tests
 			Player.BootScene.Build("http://127.0.0.1:" + port);
 		}
 
-		/// <summary>Another start of the program on the same device and server.</summary>
+		/// <summary>Another start of the program on the same device and server; the Player's settings go with the old one.</summary>
 		public void Restart()
 		{
 			Stop();
+			Forget();
 			Player.BootScene.Build(Options.portalHosts);
 		}
 
@@ -54,11 +55,16 @@ namespace ElriVex.Tests
 		private static void Reset()
 		{
 			Stop();
+			Forget();
 			Device.LoseFix();
-			FB.HostIdentity = null;
 			FB.LogOut();
+		}
+
+		/// <summary>Nobody to sign in with Facebook or Google (the Player's "facebook" and "google").</summary>
+		private static void Forget()
+		{
+			FB.HostIdentity = null;
 			Device.googleId = Device.googleToken = null;
-			Device.googleSignedIn = false;
 		}
 
 		private static void Stop()
@@ -76,6 +82,10 @@ namespace ElriVex.Tests
 			// The model cache would hand out creature models of the last scene, destroyed with it.
 			ElriVex.Main.Prefabs.creatures = new ElriVex.Main.Creatures();
 			Util.Log.sendLogQueue.Clear();
+			// The shop's store and its prices are static: a new start has neither.
+			foreach (var name in new[] { "_storeController", "_storeExtensionProvider" })
+				typeof(ElriVex.Main.Purchaser).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			ElriVex.Controller.ShopController.ProductLotNames.Clear();
 		}
 
 		/// <summary>Signs a new account up as the player does; setup runs on its server state before the first map update. Waits for

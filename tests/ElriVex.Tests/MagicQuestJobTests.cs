@@ -201,7 +201,7 @@ namespace ElriVex.Tests
 				Assert.Contains("Loot \"Coins\"\n        Quantity \"+100\"", game.Screen);
 				Assert.True(game.Read(a => a.weeklyDone && a.hatched.Count == 1));
 				game.Tap("QuestResultScreen(Clone)/Close");
-				Assert.True(game.Until(() => game.Shows("EggOpeningPanel(Clone)\n        Egg10km")), game.Screen);
+				Assert.True(game.Until(() => game.Shows("EggOpeningPanel(Clone)\n        EggGolden")), game.Screen);
 				Assert.DoesNotContain("QuestResultScreen(Clone)", game.Screen);
 			}
 		}

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using ElriVex.Component.Localization;
 using ElriVex.Main;
 using GameServer;
@@ -377,19 +376,9 @@ namespace ElriVex.Tests
 			}
 		}
 
-		/// <summary>The store is static in the purchaser: a store from an earlier test would answer to panels gone with it.</summary>
-		private static void NewStore()
-		{
-			foreach (var name in new[] { "_storeController", "_storeExtensionProvider" })
-			{
-				typeof(Purchaser).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-			}
-		}
-
 		[Fact]
 		public void J25_TheShopSellsAnItemASaleSetAnUpgradeAndAnArtifact()
 		{
-			NewStore();
 			using (var game = new Game())
 			{
 				var a = game.Enter("alice");
@@ -426,7 +415,6 @@ namespace ElriVex.Tests
 		[Fact]
 		public void J25_TooFewCoinsOfferACoinPackWhichTheStoreRefusesUnpaidOrSellsWhenPaid()
 		{
-			NewStore();
 			var log = new StringWriter();
 			var stderr = Console.Error;
 			using (var game = new Game())
@@ -466,7 +454,6 @@ namespace ElriVex.Tests
 		[Fact]
 		public void J25_AFullBagRefusesItemsButNotUpgrades()
 		{
-			NewStore();
 			using (var game = new Game())
 			{
 				var a = game.Enter("alice");

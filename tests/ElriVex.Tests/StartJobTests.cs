@@ -84,6 +84,8 @@ namespace ElriVex.Tests
 				Facebook.Unity.FB.HostIdentity = new Facebook.Unity.FacebookIdentity { userId = "fb1" };
 				game.Tap("SocialLogIn/Facebook");
 				Assert.True(game.Until(() => game.Shows("Connected with FACEBOOK")), game.Screen);
+				game.Restart();
+				Assert.True(game.Until(() => game.Shows("Connected with FACEBOOK")), game.Screen);
 				game.Tap("SocialConnected/SignOut");
 				Assert.True(game.Until(() => game.Shows("SocialLogIn")), game.Screen);
 

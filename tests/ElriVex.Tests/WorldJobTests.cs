@@ -253,6 +253,9 @@ namespace ElriVex.Tests
 
 				Host.Swipe(new Vector2(540, 900), new Vector2(540, 900), 2);
 				Assert.True(game.Until(() => game.Shows("TapRing(Clone)"), 1), game.Screen);
+
+				lock (game.server.game) daily.progress = daily.count;
+				Assert.True(game.Until(() => !game.Shows("connect-line"), 12), game.Screen);
 			}
 		}
 
@@ -284,7 +287,7 @@ namespace ElriVex.Tests
 				Assert.Contains("Level \"5\"", game.Screen);
 				Assert.DoesNotContain("AvaSmallPanel", game.Screen);
 				game.Tap("LevelUpPanel(Clone)");
-				Assert.Contains("LayerUpPanel(Clone)\n        Badge <bronzeImg>\n        Description \"Level 5: you reached the bronze league", game.Screen);
+				Assert.Contains("LayerUpPanel(Clone)\n        Badge <bronzeImg>\n        Description \"Level 5: you reached the bronze league (levels 5 to 9).\"", game.Screen);
 				game.Tap("LayerUpPanel(Clone)/Ok");
 				Assert.Contains("AvaSmallPanel(Clone)", game.Screen);
 				Assert.Contains("Level \"5\"", game.Screen);
@@ -339,6 +342,7 @@ namespace ElriVex.Tests
 
 				var account = Account(game);
 				int balls = account.Count(ItemType.MAGIC_BALL_SIMPLE), exp = account.exp;
+				lock (game.server.game) account.coins = 40;
 				game.Tap("ActivePointPanel(Clone)/Crystal");
 				Assert.True(game.Until(() => account.cooldowns.ContainsKey(stop.building.id) && stop.building.pitstop.cooldown, 3));
 				Assert.Equal(exp + 50, account.exp);
@@ -348,9 +352,15 @@ namespace ElriVex.Tests
 				Assert.Equal(true, stop.GetComponentInChildren<Component.StopAnimController>().animator.parameters["Cooldown"]);
 
 				game.Tap("ActivePointPanel(Clone)/Personalize");
-				Assert.Contains("Balance \"100\"", game.Screen);
+				Assert.Contains("Balance \"40\"", game.Screen);
 				game.Tap("Personalization/Eggs");
 				Assert.Contains("Title \"Egg Stop\"", game.Screen);
+				game.Tap("Personalization/Description/Buy");
+				// Too few coins: the run's first coin offer shows the packs at their prices.
+				Assert.True(game.Until(() => game.Shows("Price \"$0.99\"") && game.Shows("Price \"$4.99\"")), game.Screen);
+				game.Tap("Personalization/Donate/Close");
+				lock (game.server.game) account.coins = 100;
+				Assert.True(game.Until(() => UserProfile.avaUpdate.coins == 100), game.Screen);
 				game.Tap("Personalization/Description/Buy");
 				Assert.True(game.Until(() => game.Shows("Personalized\n          Image <EGGS")), game.Screen);
 				Assert.Equal(50, account.coins);
@@ -468,9 +478,12 @@ namespace ElriVex.Tests
 				var account = Account(game);
 				var egg = account.eggs.Find(e => e.eggType == ItemType.EGG_KM_0);
 				Service.Services.userCreature.StartHatchingEgg(egg.id, account.incubators[0].incubatorId);
-				game.Wait(1);
+				game.Tap("MainMenuButton");
 				Device.SetFix(Lat + 0.0002, Lon);
-				Assert.True(game.Until(() => game.Shows("EggOpeningPanel(Clone)\n        EggGolden"), 12), game.Screen);
+				Assert.True(game.Until(() => game.Read(a => a.hatched.Count) == 1, 12), game.Screen);
+				game.Wait(1);
+				game.Tap("MainMenuDialog(Clone)/Close");
+				Assert.True(game.Until(() => game.Shows("EggOpeningPanel(Clone)\n        EggGolden"), 15), game.Screen);
 				int creatures = account.creatures.Count;
 				game.Tap("EggOpeningPanel(Clone)");
 				Assert.True(game.Until(() => game.Shows("RegisterCreatureScreen") || game.Shows("CreatureDetailsScreen"), 15), game.Screen);

@@ -1,5 +1,7 @@
 // Stand-in for the Facebook SDK (Facebook.Unity): signs in the identity the host sets in FB.HostIdentity; cancels when none is set.
+// The access token is kept on the device across starts, until sign-out.
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace Facebook.Unity
 {
@@ -27,7 +29,16 @@ namespace Facebook.Unity
 
 	public class AccessToken
 	{
-		public static AccessToken CurrentAccessToken { get; internal set; }
+		/// <summary>Kept on the device across starts, as the SDK keeps it.</summary>
+		public static AccessToken CurrentAccessToken
+		{
+			get { return Device.Kept("facebookUser") == null ? null : new AccessToken { UserId = Device.Kept("facebookUser"), TokenString = Device.Kept("facebookToken") }; }
+			internal set
+			{
+				Device.Keep("facebookUser", value == null ? null : value.UserId);
+				Device.Keep("facebookToken", value == null ? null : value.TokenString);
+			}
+		}
 		public string UserId { get; internal set; }
 		public string TokenString { get; internal set; }
 	}

@@ -1,6 +1,8 @@
-// Stand-in for the phone and the game's Android plugin: the device state the host sets, and the plugin's answers to the scripts' calls.
+// Stand-in for the phone and the game's Android plugin: the device state the host sets, what the phone keeps across starts (in the data
+// folder), and the plugin's answers to the scripts' calls.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 
 namespace UnityEngine
@@ -10,13 +12,18 @@ namespace UnityEngine
 		/// <summary>Ask: granted when the app asks; Denied: refused this time; PermanentlyDenied: refused for good.</summary>
 		public enum Permission { Granted, Ask, Denied, PermanentlyDenied }
 
-		public static Permission locationPermission = Permission.Granted, cameraPermission = Permission.Ask;
+		public static Permission locationPermission = Permission.Granted;
+		/// <summary>Kept across starts, as the phone keeps the app's permissions.</summary>
+		public static Permission cameraPermission
+		{
+			get { return (Permission)Enum.Parse(typeof(Permission), Kept("camera") ?? "Ask"); }
+			set { Keep("camera", value.ToString()); }
+		}
 		public static bool gpsEnabled = true, hasGyroscope = true, hasRearCamera = true;
 		/// <summary>What the gyro sensor manager reports (degrees).</summary>
 		public static float[] rotationAngles = new float[3];
-		/// <summary>The Google account on the phone; sign-in is refused while it is null.</summary>
+		/// <summary>The Google account on the phone; sign-in is refused while it is null. The account signed in to the app is kept (Kept).</summary>
 		public static string googleId, googleToken;
-		public static bool googleSignedIn;
 
 		private sealed class Fix { public double latitude, longitude, accuracy; public long time; public int mock; }
 		private static readonly long bootMillis = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
@@ -57,10 +64,13 @@ namespace UnityEngine
 				case "sensorManager": return hasGyroscope ? sensorManager : null;
 				case "hasCameraPermission": return CameraPermission((AndroidJavaProxy)args[0]);
 				case "initGoogleAuth": googleTarget = (string)args[0]; googleMethod = (string)args[1]; return null;
-				case "getGoogleAuthToken": return googleSignedIn ? googleToken : null;
-				case "startGoogleAuth": GoogleAnswer(googleId != null); return null;
-				case "refreshAuthToken": GoogleAnswer(googleId != null && googleSignedIn); return null;
-				case "googleSignOut": googleSignedIn = false; return null;
+				case "getGoogleAuthToken": return Kept("googleToken");
+				case "startGoogleAuth":
+					if (googleId != null) { Keep("googleId", googleId); Keep("googleToken", googleToken); }
+					GoogleAnswer(googleId != null);
+					return null;
+				case "refreshAuthToken": GoogleAnswer(Kept("googleId") != null); return null;
+				case "googleSignOut": Keep("googleId", null); Keep("googleToken", null); return null;
 				case "openApplicationPermissionSettings": Log("opened the app's permission settings"); return null;
 				case "setupErrorReporter": Log("error reporter for " + args[0] + ", portal " + args[1] + ", user " + args[2]); return null;
 				case "reportError": Log("error report: " + args[0]); return null;
@@ -104,17 +114,41 @@ namespace UnityEngine
 			return false;
 		}
 
-		/// <summary>Delivers "false:id,token" (signed in) or "true:" (refused) as UnitySendMessage does.</summary>
+		/// <summary>Delivers "false:id,token" (the kept sign-in) or "true:" (refused) as UnitySendMessage does.</summary>
 		private static void GoogleAnswer(bool signIn)
 		{
-			if (signIn) googleSignedIn = true;
-			string data = signIn ? "false:" + googleId + "," + googleToken : "true:";
+			string data = signIn ? "false:" + Kept("googleId") + "," + Kept("googleToken") : "true:";
 			string target = googleTarget, method = googleMethod;
 			Engine.Schedule(0f, () =>
 			{
 				var go = GameObject.Find(target);
 				if (go != null) go.SendMessage(method, data);
 			});
+		}
+
+		private static string KeptPath { get { return Path.Combine(Engine.DataPath, "device.json"); } }
+
+		private static Dictionary<string, string> KeptValues()
+		{
+			return File.Exists(KeptPath) ? System.Text.Json.JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(KeptPath)) : new Dictionary<string, string>();
+		}
+
+		/// <summary>What the device keeps across starts, in the data folder beside the PlayerPrefs: permissions and sign-ins.</summary>
+		public static string Kept(string key)
+		{
+			string value;
+			return KeptValues().TryGetValue(key, out value) ? value : null;
+		}
+
+		/// <summary>Keeps the value (null forgets it).</summary>
+		public static void Keep(string key, string value)
+		{
+			if (Kept(key) == value) return;
+			var values = KeptValues();
+			if (value == null) values.Remove(key);
+			else values[key] = value;
+			Directory.CreateDirectory(Engine.DataPath);
+			File.WriteAllText(KeptPath, Json(values));
 		}
 
 		private static void Log(string message) { Console.Error.WriteLine("[Device] " + message); }

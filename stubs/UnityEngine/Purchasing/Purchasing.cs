@@ -1,4 +1,4 @@
-// Stand-in for Unity IAP (UnityEngine.Purchasing): the catalogue's products at Billing's prices; a purchase fails as unpaid unless a test marked it paid.
+// Stand-in for Unity IAP (UnityEngine.Purchasing): the catalogue's products at Billing's prices, ready at once; a purchase fails as unpaid unless a test marked it paid.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,8 +13,8 @@ namespace UnityEngine.Purchasing
 	/// <summary>The host's side of the store.</summary>
 	public static class Billing
 	{
-		/// <summary>Price of each product id (default 0.99 USD).</summary>
-		public static readonly Dictionary<string, decimal> prices = new Dictionary<string, decimal>();
+		/// <summary>The catalogue: price of each product id (USD); the store offers no other ids.</summary>
+		public static readonly Dictionary<string, decimal> prices = new Dictionary<string, decimal> { { "coins_100", 0.99m }, { "coins_550", 4.99m }, { "coins_1200", 9.99m } };
 		public static readonly List<string> confirmed = new List<string>();
 		private static readonly List<string> paid = new List<string>();
 		private static int transactions;
@@ -104,11 +104,11 @@ namespace UnityEngine.Purchasing
 
 	public static class UnityPurchasing
 	{
-		/// <summary>The store answers on a later frame, as the real one does.</summary>
+		/// <summary>The catalogue is local: the store reports itself initialized at once.</summary>
 		public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
 		{
 			var store = new Store(listener, builder.ids);
-			Engine.Schedule(0f, () => listener.OnInitialized(store, store));
+			listener.OnInitialized(store, store);
 		}
 
 		private sealed class Store : IStoreController, IExtensionProvider, IAppleExtensions
@@ -121,12 +121,8 @@ namespace UnityEngine.Purchasing
 				_listener = listener;
 				products = new ProductCollection
 				{
-					all = ids.Select(id =>
-					{
-						decimal price;
-						if (!Billing.prices.TryGetValue(id, out price)) price = 0.99m;
-						return new Product { definition = new ProductDefinition { id = id }, metadata = new ProductMetadata { localizedPrice = price, localizedTitle = id } };
-					}).ToArray()
+					all = ids.Where(Billing.prices.ContainsKey).Select(id =>
+						new Product { definition = new ProductDefinition { id = id }, metadata = new ProductMetadata { localizedPrice = Billing.prices[id], localizedTitle = id } }).ToArray()
 				};
 			}
 
