@@ -417,15 +417,16 @@ namespace GameServer
 	}
 
 	/// <summary>
-	/// An altar opens for its owner, when shared, or with the password's hash; its recipe needs one
-	/// rune per slot, put by anybody, and only the owner casts it.
+	/// An altar opens for its owner and, when shared, for anybody with the hash of the password it was
+	/// put with (none for no password); its recipe needs one rune per slot, put by anybody, and only
+	/// the owner casts it.
 	/// </summary>
 	internal class MagicService : Handlers
 	{
 		private Place Open(Site site, string passwordHash)
 		{
 			var place = game.Place(site);
-			if (place.ownerId != Me.userId && !place.shared && passwordHash != place.passwordHash)
+			if (place.ownerId != Me.userId && (!place.shared || passwordHash != place.passwordHash))
 			{
 				throw new ServiceError("WRONG_PASSWORD");
 			}

@@ -286,7 +286,7 @@ namespace GameServer
 				place.ownerId = "keeper";
 				place.ownerNickname = "Keeper";
 				place.shared = site.seed % 2 == 0;
-				place.passwordHash = Md5(AltarSalt + AltarPassword);
+				place.passwordHash = place.shared ? Md5(AltarSalt + AltarPassword) : null;
 				place.recipe = (RecipeType) (site.seed % 3);
 			}
 			return place;
@@ -323,7 +323,7 @@ namespace GameServer
 					building.arena = new FArena { allianceType = place.owner, protectionTtl = Math.Max(0, (place.protectedUntil - now) / 1000f) };
 					break;
 				case BuildingType.ALTAR:
-					building.altar = new FAltar { ownerId = place.ownerId, sharedWithEmptyPassword = place.shared };
+					building.altar = new FAltar { ownerId = place.ownerId, sharedWithEmptyPassword = place.shared && place.passwordHash == null };
 					break;
 			}
 			return building;

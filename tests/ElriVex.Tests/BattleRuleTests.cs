@@ -132,8 +132,9 @@ namespace ElriVex.Tests
 			Assert.True(battle.LeftBattle && battle.Timeout && battle.IsFinishing);
 		}
 
-		/// <summary>The defender as BattleController.UpdateDefender sets it up: its model under the defender's place, the HUD and the action popup.</summary>
-		private static DefenderController Defender(FFightCreature creature, out ActResultInfoComponent actInfo, out Animator animator)
+		/// <summary>The defender as BattleController.UpdateDefender sets it up: its model under the defender's place, the HUD and the action popup;
+		/// placed again on the same controller when a death or a swap brings the next defender.</summary>
+		private static DefenderController Defender(FFightCreature creature, out ActResultInfoComponent actInfo, out Animator animator, int placed = 1)
 		{
 			new GameObject("SmartCoroutine", typeof(SmartCoroutineRunner));
 			var place = new GameObject("DefenderPos", typeof(DefenderInputController));
@@ -145,7 +146,7 @@ namespace ElriVex.Tests
 			actInfo = PanelTests.Build<ActResultInfoComponent>("ActionInfo");
 			actInfo.gameObject.SetActive(true);
 			var defender = new DefenderController(model);
-			defender.Init(ui, creature, actInfo, (charged, full) => { }, true);
+			for (int i = 0; i < placed; i++) defender.Init(ui, creature, actInfo, (charged, full) => { }, true);
 			return defender;
 		}
 
@@ -160,21 +161,23 @@ namespace ElriVex.Tests
 			creature.incomingEnergyOnAttack = 50;
 			ActResultInfoComponent actInfo;
 			Animator animator;
-			var defender = Defender(creature, out actInfo, out animator);
+			var defender = Defender(creature, out actInfo, out animator, 2);
 
 			defender.SetPause(true);
 			Engine.RunFor(3);
 			Assert.False(defender.IsAttacking());
 
 			defender.SetPause(false);
-			// An attack starts its clip: the check after that frame sees it at its very start.
+			// An attack starts its clip: the check after that frame sees it at its very start. Each comes a second after the base attack (1.5 s) before it.
 			var attacks = new List<string>();
+			var times = new List<float>();
 			Assert.True(Engine.RunUntil(() =>
 			{
-				if (animator.GetCurrentAnimatorStateInfo(0).normalizedTime == 0) attacks.Add(defender.IsAttackingCharged() ? "charged" : "base");
+				if (animator.GetCurrentAnimatorStateInfo(0).normalizedTime == 0) { attacks.Add(defender.IsAttackingCharged() ? "charged" : "base"); times.Add(Time.time); }
 				return defender.IsAttackingCharged();
 			}, 30));
 			Assert.Equal(new[] { "base", "base", "base", "base", "charged" }, attacks);
+			Assert.All(times.Skip(1).Zip(times, (next, last) => next - last), gap => Assert.True(gap > 2.4f, string.Join(" ", times)));
 			Assert.Equal(0, creature.GetEnergy());
 			Assert.Equal("wild uses Fire Blast!", actInfo.text.text);
 			Assert.True(actInfo.text.gameObject.activeSelf);

@@ -93,11 +93,12 @@ namespace ElriVex.Tests
 		internal GameServer.Account Enter(string nickname, Action<GameServer.Account, GameServer.Game> setup = null)
 		{
 			Xunit.Assert.True(Until(() => Shows("Create")), Screen);
+			int before = server.game.accounts.Count;
 			Type("Nickname/Input", nickname);
 			Tap("Create");
 			Xunit.Assert.True(Until(() => Shows("LicenceDialog")), Screen);
 			Tap("LicenceDialog(Clone)/Buttons/Accept");
-			Xunit.Assert.True(Until(() => server.game.accounts.Count > 0), Screen);
+			Xunit.Assert.True(Until(() => server.game.accounts.Count > before), Screen);
 			lock (server.game) if (setup != null) setup(Me, server.game);
 			Xunit.Assert.True(Until(() => ElriVex.Main.WorldContext.i != null && ElriVex.Main.WorldContext.i.IsLoaded() && Host.Find("LoadingScreen(Clone)") == null), Screen);
 			while (Until(() => Host.Find("ToastDialog(Clone)") != null || Host.Find("NewsDialog(Clone)") != null, 3))
@@ -105,8 +106,8 @@ namespace ElriVex.Tests
 			return Me;
 		}
 
-		/// <summary>The account the test signed up.</summary>
-		internal GameServer.Account Me { get { return server.game.accounts.Values.Single(); } }
+		/// <summary>The account the test signed up last.</summary>
+		internal GameServer.Account Me { get { return server.game.accounts.Values.Last(); } }
 
 		/// <summary>Reads the account's server state under the server's lock.</summary>
 		internal T Read<T>(Func<GameServer.Account, T> read) { lock (server.game) return read(Me); }

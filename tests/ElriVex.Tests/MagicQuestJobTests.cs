@@ -35,26 +35,35 @@ namespace ElriVex.Tests
 			game.Tap(site.type + ":" + site.id);
 		}
 
-		/// <summary>A password-protected altar of the double-drop recipe, the runes for it and a second recipe.</summary>
-		private static Site ProtectedAltar(Account a, GameServer.Game g)
+		/// <summary>A player who may put altars, with the runes of the double-drop and the stop-field recipes and the second one.</summary>
+		private static void Magician(Account a)
 		{
 			a.level = 5;
 			a.allianceSeen = true;
-			foreach (var rune in Rules.Runes(RecipeType.RECIPE_DOUBLE_DROP_FROM_STOPS_1)) a.bag[rune] = 1;
+			foreach (var rune in Rules.Runes(RecipeType.RECIPE_DOUBLE_DROP_FROM_STOPS_1).Concat(Rules.Runes(RecipeType.RECIPE_PERSONAL_STOP_FIELD_1))) a.bag[rune] = a.Count(rune) + 1;
 			a.recipes.Add(RecipeType.RECIPE_PERSONAL_STOP_FIELD_1);
-			var site = Nearest(g, BuildingType.ALTAR);
-			g.Place(site).shared = false;
-			g.Place(site).recipe = RecipeType.RECIPE_DOUBLE_DROP_FROM_STOPS_1;
-			return site;
 		}
 
 		[Fact]
 		public void J15_AnAltarOpensWithItsPasswordTakesRunesCastsAndChangesItsSpell()
 		{
-			Site site = null;
-			using (var game = Enter((a, g) => site = ProtectedAltar(a, g)))
+			using (var game = new Game())
 			{
+				game.Enter("Keeper", (a, g) => { a.level = 5; a.allianceSeen = true; a.recipes.Add(RecipeType.RECIPE_DOUBLE_DROP_FROM_STOPS_1); });
+				game.Tap("MainMenuButton");
+				game.Tap("MainMenuDialog(Clone)/Magic");
+				Assert.True(game.Until(() => game.Shows("PutAltar")), game.Screen);
+				game.Tap("Runes/PutAltar");
+				game.Tap("RecipeListPanel(Clone)/recipesList/RecipeRow(Clone)");
+				Assert.True(game.Until(() => game.Shows("PutAltarPanel(Clone)")), game.Screen);
+				game.Tap("PutAltarPanel(Clone)/Shared");
+				game.Type("PutAltarPanel(Clone)/Password", "abcd");
+				game.Tap("PutAltarPanel(Clone)/Put");
+				Assert.True(game.Until(() => UserProfile.avaUpdate.altarCoords != null), game.Screen);
+				var site = game.Read(a => game.server.game.placed["A" + a.userId]);
 				var place = game.server.game.places[site.id];
+				game.NewDevice();
+				game.Enter("Walker", (a, g) => Magician(a));
 				Visit(game, site);
 				Assert.True(game.Until(() => game.Shows("PasswordPanel(Clone)")), game.Screen);
 				game.Type("PasswordPanel(Clone)/Password", "0000");
@@ -63,7 +72,7 @@ namespace ElriVex.Tests
 				Assert.DoesNotContain("AltarPanel(Clone)", game.Screen);
 
 				game.Tap(site.type + ":" + site.id);
-				game.Type("PasswordPanel(Clone)/Password", Rules.AltarPassword);
+				game.Type("PasswordPanel(Clone)/Password", "abcd");
 				game.Tap("PasswordPanel(Clone)/Ok");
 				Assert.True(game.Until(() => game.Shows("AltarPanel(Clone)")), game.Screen);
 				Assert.Contains("Spell \"Double Drop\"", game.Screen);
@@ -88,14 +97,8 @@ namespace ElriVex.Tests
 				Assert.True(game.Until(() => game.Shows("AltarPanel(Clone)")), game.Screen);
 				Assert.DoesNotContain("PasswordPanel(Clone)", game.Screen);
 				Host.Tap("AltarPanel(Clone)/Cast");
-				Assert.True(game.Until(() => game.Shows("Only the altar's owner can do this")), game.Screen);
-				foreach (var slot in new[] { "Slot1", "Slot2", "Slot3" })
-				{
-					game.Tap("AltarPanel(Clone)/Runes/" + slot);
-				}
-				Assert.True(game.Until(() => game.Read(a => place.runes.Count) == 3 && !game.Shows("Cast (disabled)")), game.Screen);
-				game.Tap("AltarPanel(Clone)/Cast");
-				Assert.True(game.Until(() => game.Shows("The spell is cast")), game.Screen);
+				Assert.True(game.Until(() => game.Shows("Runes missing.")), game.Screen);
+				Cast(game, place);
 				Assert.True(game.Read(a => a.buffs.Any(b => b.type == BuffType.DOUBLE_DROP_FROM_STOPS)));
 
 				game.Tap(site.type + ":" + site.id);
@@ -107,7 +110,30 @@ namespace ElriVex.Tests
 				Assert.True(game.Until(() => game.Shows("Spell \"Stop Field\"")), game.Screen);
 				Assert.Equal(RecipeType.RECIPE_PERSONAL_STOP_FIELD_1, place.recipe);
 				Assert.DoesNotContain("SelectRecipe(Clone)", game.Screen);
+
+				Cast(game, place);
+				var stop = "STOP:" + game.Read(a => game.server.game.placed.Values.Single(s => s.type == BuildingType.STOP).id);
+				Assert.True(game.Until(() => game.Shows(stop) && game.Shows("Icon <RECIPE_PERSONAL_STOP_FIELD_1>")), game.Screen);
+				// The field's stop goes with the buff.
+				lock (game.server.game)
+				{
+					long end = game.server.game.Now + 30 * 60 * 1000;
+					game.server.game.Clock = () => end;
+				}
+				Assert.True(game.Until(() => !game.Shows(stop) && !game.Shows("Icon <RECIPE_PERSONAL_STOP_FIELD_1>")), game.Screen);
 			}
+		}
+
+		/// <summary>Puts the player's runes into the altar's three slots and casts its spell.</summary>
+		private static void Cast(Game game, Place place)
+		{
+			foreach (var slot in new[] { "Slot1", "Slot2", "Slot3" })
+			{
+				game.Tap("AltarPanel(Clone)/Runes/" + slot);
+			}
+			Assert.True(game.Until(() => game.Read(a => place.runes.Count) == 3 && !game.Shows("Cast (disabled)")), game.Screen);
+			game.Tap("AltarPanel(Clone)/Cast");
+			Assert.True(game.Until(() => game.Shows("The spell is cast") && !game.Shows("AltarPanel(Clone)")), game.Screen);
 		}
 
 		[Fact]
@@ -116,8 +142,10 @@ namespace ElriVex.Tests
 			Site site = null;
 			using (var game = Enter((a, g) =>
 			{
-				site = ProtectedAltar(a, g);
+				Magician(a);
+				site = Nearest(g, BuildingType.ALTAR);
 				g.Place(site).shared = true;
+				g.Place(site).passwordHash = null;
 				g.Place(site).runes[1] = new Account { userId = "other", nickname = "Other" };
 			}))
 			{

@@ -14,6 +14,8 @@ namespace ElriVex.Arena
 
 		private int _baseAttackLeftBeforeCharged;
 
+		private bool _thinking;
+
 		public DefenderController(GameObject creatureObject)
 			: base(creatureObject)
 		{
@@ -24,17 +26,18 @@ namespace ElriVex.Arena
 			Init(ui, creature, onHitReceived, null, loaded);
 			_actInfo = actInfo;
 			ThinkAboutChangedAttack();
-			// The first decision comes one second after setup, and Think then reschedules itself
-			// for good.
-			Util.SmartCoroutine.DelayedExecute(base._fighterAnimator, new Action(Think), 1f);
+			// The first decision comes one second after the first setup, and Think then reschedules
+			// itself for good, also for the defenders placed later.
+			if (!_thinking)
+			{
+				_thinking = true;
+				Util.SmartCoroutine.DelayedExecute(base._fighterAnimator, new Action(Think), 1f);
+			}
 		}
 
 		public override void SetPause(bool paused)
 		{
 			base.SetPause(paused);
-			// Each pause change calls Think at once, which starts a new reschedule chain on top of
-			// any already running.
-			Think();
 		}
 
 		protected override float GetChargedSkillCastTime()

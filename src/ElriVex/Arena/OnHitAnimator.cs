@@ -45,10 +45,9 @@ namespace ElriVex.Arena
             }
             else if (delta < time)
             {
-                // Meant as the return ramp. Because time - delta - halfTime is negative here, the
-                // colour moves from startColor + maxColor back to startColor as delta goes from
-                // halfTime to time.
-                ChangeMaterialsColor(meshRenderers, startColor - maxColor * (time - delta - halfTime) / halfTime);
+                // The return ramp: the colour moves from startColor + maxColor back to startColor
+                // as delta goes from halfTime to time.
+                ChangeMaterialsColor(meshRenderers, startColor + maxColor * (time - delta) / halfTime);
             }
             else
             {

@@ -173,9 +173,7 @@ namespace ElriVex.Controller {
           Destroy(buffBadge);
           hasChanges = true;
           
-          // This compares enum names across two types, so it matches only if BuffType has a member
-          // with the same name.
-          if (RecipeType.RECIPE_PERSONAL_STOP_FIELD_1.ToString() == value.ToString())
+          if (value == BuffType.PERSONAL_STOP_FIELD)
             WorldContext.i.buildingController.ClearStateCache();
         }
       }

@@ -42,7 +42,7 @@ namespace ElriVex.Controller
 				return;
 			}
 
-			string passwordHash = string.IsNullOrEmpty(password) ? null : Util.MD5.Hash("<SERVER_SALT_PLACEHOLDER>" + password);
+			string passwordHash = string.IsNullOrEmpty(password) ? null : Util.MD5.Hash(Data.AltarData.ALTAR_PASSWORD_HASH_SALT + password);
 			Service.Services.magic.PutAltar(GeoCoords.of(GameContext.i.locationManager.currentLocation), _recipeName, shared, passwordHash)
 				.OnSuccess(OnPutAltarSuccess)
 				.OnFail(OnPutAltarFail);

@@ -521,6 +521,7 @@ namespace ElriVex.Gotcha.Logic
                 {
                     // _currentBallType has a value here because a throw only starts when it is
                     // set.
+                    _catchingCreature.catching = _gotchaResult.catching;
                     _sight.UpdateSight(_gotchaResult.catching, _currentBallType.Value);
                 }
 

@@ -86,11 +86,9 @@ namespace ElriVex.UI.Magic {
     }
 
     public void CastSpell() {
-      // A non-interactable cast button means not all runes are placed, yet the error shown is the
-      // not-owner message.
       if (!castButton.interactable) {
         FadeNotification.ShowError(LocalizationManager
-          .GetLocalizedValue("key.error.youAreNotAltarOwner"));
+          .GetLocalizedValue("key.ServiceException.Cause.RUNES_MISSING"));
         return;
       }
       Services.magic
