@@ -28,6 +28,7 @@ namespace Player
             gc.globalPanelsContainer = Child(gc.globalCanvas, "GlobalPanels");
             gc.transitionFader = Child(gc.globalCanvas, "TransitionFader");
             gc.transitionFader.AddComponent<SceneFade>();
+            gc.transitionFader.SetActive(false);
             gc.LoadingIndicator = Resources.Load<GameObject>("UI/LoadingIndicator");
             gc.creaturePositionJson = Resources.Load<TextAsset>("CreaturePositions");
             gc.buddyPositionJson = Resources.Load<TextAsset>("BuddyPositions");

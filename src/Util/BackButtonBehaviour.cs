@@ -73,7 +73,7 @@ namespace Util
         private bool IsAt(string path)
         {
             var full = "";
-            for (var t = transform; t != null; t = t.parent) full = "/" + t.name + full;
+            for (var t = transform; t != null; t = t.parent) full = "/" + t.name.Replace("(Clone)", "") + full;
             return (full + "/").Contains(path + "/");
         }
     }

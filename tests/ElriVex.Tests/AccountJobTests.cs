@@ -230,6 +230,7 @@ namespace ElriVex.Tests
 				game.Tap("NicknamePanel/Save");
 				Assert.True(game.Until(() => UserProfile.userInfo.nickname == "Wanderer" && !game.Shows("NicknamePanel")), game.Screen);
 				Assert.Equal("Wanderer", game.Read(a => a.nickname));
+				Assert.Contains("userName \"Wanderer\"", game.Screen);
 
 				game.Tap("AccountScreen(Clone)/MenuButton");
 				game.Tap("Menu/Style");
@@ -329,7 +330,7 @@ namespace ElriVex.Tests
 				Assert.True(game.Until(() => game.Shows("libraryCount \"1\"")), game.Screen);
 				Assert.Contains("Tribute (disabled)", game.Screen);
 				Host.Tap("ActiveObjectsList(Clone)/Tribute");
-				Assert.True(game.Until(() => game.Shows("Not enough coins")), game.Screen);
+				Assert.True(game.Until(() => game.Shows("There is no tribute to collect")), game.Screen);
 				Assert.Null(Host.Find("ActiveObjectsList(Clone)/Remaster"));
 				Back(game, "ActiveObjectsList(Clone)");
 			}
@@ -435,6 +436,7 @@ namespace ElriVex.Tests
 				Assert.Null(playing("screen_open"));
 
 				game.Tap("Main/Close");
+				Assert.True(game.Until(() => !game.Shows("WizardBattlesScreen")), game.Screen);
 				OpenMenu(game, "Settings");
 				game.Tap("SettingsPanel(Clone)/soundsToggle");
 				game.Tap("SettingsPanel(Clone)/musicToggle");

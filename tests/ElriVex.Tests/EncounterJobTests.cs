@@ -49,12 +49,12 @@ namespace ElriVex.Tests
 				game.Tap("usePotionPanel/Close");
 				Assert.True(game.Until(() => !game.Shows("usePotionPanel")), game.Screen);
 
-				// The tile opens the storage with the other creatures that can fight.
+				// The tile opens the storage with the creatures that can fight, once the server's list has come.
 				game.Tap("EncounterPanel(Clone)/Attacker/Creature/CreatureTile(Clone)");
-				Assert.True(game.Until(() => game.Shows("Storage(Clone)") && game.Shows("Grid\n")), game.Screen);
-				var others = Host.Find("Storage(Clone)").GetComponentsInChildren<CreatureTileController>();
-				Assert.Equal(new[] { first.id }, others.Select(t => t.GetId()));
-				game.Tap("Grid/CreatureTile(Clone)");
+				Assert.True(game.Until(() => game.Shows("Storage(Clone)") && Host.Find("Grid/CreatureTile(Clone)[1]") != null), game.Screen);
+				var others = Host.Find("Storage(Clone)").GetComponentsInChildren<CreatureTileController>().Select(t => t.GetId()).ToList();
+				Assert.Equal(new[] { first.id, strong.id }, others.OrderBy(id => id == strong.id));
+				game.Tap("Grid/CreatureTile(Clone)[" + others.IndexOf(first.id) + "]");
 				Assert.True(game.Until(() => !game.Shows("Storage(Clone)") && tile.GetId() == first.id), game.Screen);
 
 				game.Tap("EncounterPanel(Clone)/Attacker/GiveUp");

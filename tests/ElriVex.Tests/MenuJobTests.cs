@@ -245,6 +245,7 @@ namespace ElriVex.Tests
 				OpenMenu(game, "Creatures");
 				game.Tap("EggsTab");
 				Assert.True(game.Until(() => game.Shows("Counter \"4 / 9\"")), game.Screen);
+				Assert.Null(Host.Find("EggSelectionTitle"));
 
 				game.Tap("EggsBottom/Incubators");
 				Assert.True(game.Shows("Usages \"∞\""), game.Screen);
@@ -332,10 +333,13 @@ namespace ElriVex.Tests
 					Rules.Give(a, ItemType.EXPERIENCE_BOOSTER, 1, Rules.Loot());
 					Rules.Give(a, ItemType.SHOVEL, 1, Rules.Loot());
 				}
+				var used = new System.Collections.Generic.List<string>();
 				foreach (var item in new[] { "Super Vision", "Experience Booster", "Shovel" })
 				{
 					OpenMenu(game, "Bag");
-					Assert.True(game.Until(() => game.Shows("Title \"" + item + "\"")), game.Screen);
+					// The server's list, without the items used before.
+					Assert.True(game.Until(() => game.Shows("Title \"" + item + "\"") && !used.Any(u => game.Shows("Title \"" + u + "\""))), game.Screen);
+					used.Add(item);
 					game.Tap(Row("Items/BagItem(Clone)", item));
 					game.Tap("UseItem/Use");
 					Assert.True(game.Until(() => Host.Find("ItemsPanel(Clone)") == null), game.Screen);

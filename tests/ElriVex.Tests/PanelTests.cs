@@ -161,39 +161,46 @@ namespace ElriVex.Tests
 			}
 		}
 
-		[Fact]
-		public void TheBackKeyClosesTheTopPanelFirstUnlessAnotherRanksAbove()
+		/// <summary>A window as the program makes it, an instance ("Name(Clone)") with a close button.</summary>
+		private static DialogBehaviour Window(string name)
 		{
-			Func<string, DialogBehaviour> panel = name =>
-			{
-				var dialog = Build<DialogBehaviour>(name);
-				CloseButton(dialog);
-				return dialog;
-			};
-			Action back = () =>
-			{
-				Host.KeyPress(KeyCode.Escape);
-				Engine.RunFrames(3);
-			};
-			var menu = panel("MainMenu");
-			var shop = panel("ShopPanel");
-			menu.Show();
-			shop.Show();
-			back();
-			Assert.False(shop.gameObject.activeSelf);
-			Assert.True(menu.gameObject.activeSelf);
-			back();
-			Assert.False(menu.gameObject.activeSelf);
+			var dialog = UnityEngine.Object.Instantiate(Build<DialogBehaviour>(name));
+			CloseButton(dialog);
+			return dialog;
+		}
 
+		private static void Back()
+		{
+			Host.KeyPress(KeyCode.Escape);
+			Engine.RunFrames(3);
+		}
+
+		[Fact]
+		public void TheBackKeyClosesAWindowRankedAboveTheOneShownLastFirst()
+		{
 			// The buddy panel ranks the storage above itself, so the storage closes first though shown earlier.
 			BackButtonBehaviour.SetPriorityOrder("/BuddyPanel", "/Storage");
-			var storage = panel("Storage");
-			var buddy = panel("BuddyPanel");
+			var storage = Window("Storage");
+			var buddy = Window("BuddyPanel");
 			storage.Show();
 			buddy.Show();
-			back();
+			Back();
 			Assert.False(storage.gameObject.activeSelf);
 			Assert.True(buddy.gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void TheBackKeyClosesTheWindowShownLast()
+		{
+			var menu = Window("MainMenuDialog");
+			var shop = Window("ShopPanel");
+			menu.Show();
+			shop.Show();
+			Back();
+			Assert.False(shop.gameObject.activeSelf);
+			Assert.True(menu.gameObject.activeSelf);
+			Back();
+			Assert.False(menu.gameObject.activeSelf);
 		}
 	}
 }

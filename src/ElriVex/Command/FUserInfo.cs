@@ -14,13 +14,16 @@ namespace ElriVex.Command
         public int newLicense;
 
         /// <summary>
-        /// The avatar on the map and in the small panel follow the stored appearance.
+        /// The avatar on the map and in the small panel follow the stored appearance, a shown
+        /// account screen the nickname.
         /// </summary>
         public override void Handle()
         {
             UserProfile.userInfo = this;
             WorldContext.i.avatarController.UpdateView(avatarAppearanceDetails);
             WorldContext.i.AvaSmallPanel.UpdateView(avatarAppearanceDetails);
+            var account = UnityEngine.Object.FindObjectOfType<Screens.AccountPanelScreen>();
+            if (account != null) account.userName.text = nickname;
         }
 
         /// <summary>

@@ -37,8 +37,8 @@ namespace ElriVex.Controller {
                 _eggSelectionTitle.gameObject.SetParent(_tabNavigator.transform.parent.gameObject);
                 // Clears listeners before adding one, so the cancel handler is registered only
                 // once.
-                _eggSelectionTitle.GetComponentInChildren<Button>().onClick.RemoveAllListeners();
-                _eggSelectionTitle.GetComponentInChildren<Button>().onClick.AddListener(() => {
+                _eggSelectionTitle.GetComponentInChildren<Button>(true).onClick.RemoveAllListeners();
+                _eggSelectionTitle.GetComponentInChildren<Button>(true).onClick.AddListener(() => {
                     SetEggsClickMode(false, null);
                 });
             }

@@ -1,5 +1,6 @@
 // Stand-in for the device's screen and touch/keyboard: the host's calls that print the screen and tap, type, press and swipe on it.
-// Input actions take effect from the next frame (Engine.Frame), one state per frame as in Unity; Tap and Type act at once.
+// Input actions take effect from the next frame (Engine.Frame), one state per frame as in Unity; Type acts at once, Tap runs the two
+// frames of its touch.
 using System;
 using System.IO;
 using System.Linq;
@@ -70,12 +71,24 @@ namespace UnityEngine
 
 		private static string PathOf(GameObject go) { return go.transform.parent == null ? go.name : PathOf(go.transform.parent.gameObject) + "/" + go.name; }
 
-		/// <summary>A click on the object: its (or its nearest parent's) IPointerClickHandlers, so a Button's onClick if interactable,
-		/// a Toggle's flip. False when nothing took it (not found, no handler, not interactable, or the event system disabled).</summary>
+		/// <summary>A touch on the object, as a finger's: the pointer (touch 0, mouse button 0) down for a frame, then the click, then the
+		/// pointer up in the next frame. The click goes to the object, or to what the path finds if a frame's rebuild replaced it: its (or its
+		/// nearest parent's) IPointerClickHandlers, so a Button's onClick if interactable, a Toggle's flip. False when nothing took it
+		/// (not found, no handler, not interactable, or the event system disabled).</summary>
 		public static bool Tap(string path)
 		{
 			var go = Find(path);
 			EventSystem.pointerOverUI = true;
+			if (go == null) return false;
+			Input.Pointer(Input.mousePosition, TouchPhase.Began, 0);
+			Engine.Frame();
+			Input.Pointer(Input.mousePosition, TouchPhase.Ended, 0);
+			try { return Click(go != null && go.activeInHierarchy ? go : Find(path)); }
+			finally { Engine.Frame(); }
+		}
+
+		private static bool Click(GameObject go)
+		{
 			if (go == null || EventSystem.blocked) return false;
 			for (var t = go.transform; t != null; t = t.parent)
 			{
