@@ -152,7 +152,7 @@ namespace GameServer
 				avatarMoveMaxDistanceRun = 100, avatarMoveReturnToRealPositionTimeout = 5, avatarMoveReturnToRealPositionDuration = 1,
 				avatarMoveExtrapolationMaxRunawayDistance = 20, avatarMoveRunSpeed = 10,
 				monsterLevelPerUserLevel = 2, monsterMaxLevel = MaxLevel,
-				congratulationLayerLevels = new[] { 5, 10, 20, 30 }, arenaLayerLevels = new[] { 4, 9, 19, 29 }, arenaLevelsThreshold = new[] { 0, 1000, 3000, 6000, 10000, 15000, 21000, 28000, 36000, 45000 },
+				congratulationLayerLevels = new[] { 5, 10, 20 }, arenaLayerLevels = new[] { 4, 9, 19 }, arenaLevelsThreshold = new[] { 0, 1000, 3000, 6000, 10000, 15000, 21000, 28000, 36000, 45000 },
 				timeLimitPerDefender = 60, maxClientPauseDuration = 300, defenderBaseAttackBeforeChargedMin = 3, defenderBaseAttackBeforeChargedMax = 6,
 				wizardEnhanceCount = 5, battlesEnhancedLimitPrice = 50,
 				maxAngularVelocity = 30, angularDrag = 0.5f, ballCurve = 0.5f, xVelocityFactor = 1, xVelocityFactorSpin = 1.2f, yVelocityFactor = 1, throwSensitivity = 1, spinGain = 1,
