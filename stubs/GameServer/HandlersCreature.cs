@@ -458,12 +458,16 @@ namespace GameServer
 			{
 				foreach (var c in attackers.Where(c => c.id == item.attackerId))
 				{
-					c.hp = (float) Math.Round(Math.Max(0, c.hp - item.attackerDamageReceived), 2);
+					c.hp = Math.Max(0, c.hp - item.attackerDamageReceived);
 				}
 				foreach (var c in defenders.Where(c => c.id == item.defenderId))
 				{
-					c.hp = (float) Math.Round(Math.Max(0, c.hp - item.defenderDamageReceived), 2);
+					c.hp = Math.Max(0, c.hp - item.defenderDamageReceived);
 				}
+			}
+			foreach (var c in attackers.Concat(defenders))
+			{
+				c.hp = (float) Math.Round(c.hp, 2);
 			}
 		}
 
