@@ -160,10 +160,9 @@ namespace ElriVex
 
         public void ShowScreen (GameObjectAsset sceneAsset)
         {
-            // Only the last destroyable screen found is removed from the dictionary; removal
-            // happens after the loop because a Dictionary cannot change while it is being
-            // enumerated.
-            string unshownScreenName = null;
+            // Destroyable screens are removed from the dictionary after the loop because a
+            // Dictionary cannot change while it is being enumerated.
+            var unshownScreenNames = new List<string> ();
             foreach ( var item in _screens )
             {
                 var screenBehavior = item.Value.GetComponent<ScreenBehavior> ();
@@ -172,7 +171,7 @@ namespace ElriVex
                 // otherwise only hidden.
                 if ( !shownActive && screenBehavior != null && screenBehavior.IsDestroyable () )
                 {
-                    unshownScreenName = item.Key;
+                    unshownScreenNames.Add (item.Key);
                     Destroy (screenBehavior.gameObject);
                 }
                 else if ( screenBehavior != null )
@@ -185,7 +184,7 @@ namespace ElriVex
                 }
             }
 
-            if ( unshownScreenName != null )
+            foreach ( var unshownScreenName in unshownScreenNames )
             {
                 _screens.Remove (unshownScreenName);
             }

@@ -544,7 +544,7 @@ namespace GoShared
             }
 
             // The entry is written as C# array-initializer text, one row per fix.
-            string LogTrackGps = "new [] {" + coords.latitude + "," + coords.longitude + "," + coords.altitude + "," + coords.horizontalAccuracy + "," + coords.timestampLastUpdate + "," + Time.realtimeSinceStartup + "}, // " + System.DateTime.Now;
+            string LogTrackGps = string.Format(System.Globalization.CultureInfo.InvariantCulture, "new [] {{{0},{1},{2},{3},{4},{5}}}, // ", coords.latitude, coords.longitude, coords.altitude, coords.horizontalAccuracy, coords.timestampLastUpdate, Time.realtimeSinceStartup) + System.DateTime.Now;
             Log.QueueLogMessageToServer("gps_track", LogTrackGps);
         }
 

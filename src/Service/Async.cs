@@ -219,8 +219,8 @@ namespace Service
             {
                 Debug.LogWarning("Response processing failed: " + e.Message + "; Service: " + service + "; Method: " + method + "; Args: " + ArrayToString(args) + "\n" + e.StackTrace);
                 Debug.LogException(e);
-                // A body that cannot be deserialized ends the call with no callback, even for 4xx
-                // codes.
+                // A body that cannot be deserialized fails the call with the status code.
+                Fail(new FServiceError("RESPONSE_CODE", responseCode, e.Message));
                 yield break;
             }
             

@@ -86,6 +86,8 @@ namespace ElriVex.Tests
 			foreach (var name in new[] { "_storeController", "_storeExtensionProvider" })
 				typeof(ElriVex.Main.Purchaser).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			ElriVex.Controller.ShopController.ProductLotNames.Clear();
+			// The last encounter's time belongs to the old clock too.
+			typeof(ElriVex.Command.FEncounterDetails).GetField("_lastEncounterTime", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0f);
 		}
 
 		/// <summary>Signs a new account up as the player does; setup runs on its server state before the first map update. Waits for

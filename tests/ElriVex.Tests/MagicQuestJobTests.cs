@@ -229,6 +229,9 @@ namespace ElriVex.Tests
 				Assert.Contains("Loot \"Coins\"\n        Quantity \"+100\"", game.Screen);
 				Assert.True(game.Read(a => a.weeklyDone && a.hatched.Count == 1));
 				game.Tap("QuestResultScreen(Clone)/Close");
+				// The quest's experience levels the player up; the egg comes once that notice is closed.
+				Assert.True(game.Until(() => game.Shows("LevelUpPanel(Clone)"), 5), game.Screen);
+				game.Tap("LevelUpPanel(Clone)");
 				Assert.True(game.Until(() => game.Shows("EggOpeningPanel(Clone)\n        EggGolden")), game.Screen);
 				Assert.DoesNotContain("QuestResultScreen(Clone)", game.Screen);
 			}

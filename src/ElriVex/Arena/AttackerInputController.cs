@@ -44,6 +44,7 @@ namespace ElriVex.Arena {
             if (began) {
                 _firstPressPos = position;
                 _usedChargedSkill = false;
+                _acumTime = 0;
             }
             else {
                 // Hold time builds up only on frames after the press, and only while there is

@@ -177,8 +177,8 @@ namespace ElriVex.Arena
 
 		/// <summary>
 		/// Preloads every model by instantiating and discarding it, then waits until all report
-		/// loaded. A model whose load callback reports failure is never counted, so the loop never
-		/// ends; an empty list returns at once.
+		/// loaded. A model that has no bundle is counted at once, as it never loads; an empty list
+		/// returns at once.
 		/// </summary>
 		private IEnumerator LoadCreatureModels(List<FFightCreature> creatures)
 		{
@@ -201,6 +201,10 @@ namespace ElriVex.Arena
 							UnityEngine.Object.Destroy(model.gameObject);
 						}
 					});
+					if (Prefabs.creatures.IsModelMissing(creature.name))
+					{
+						count++;
+					}
 				}
 			});
 			// count is raised from load callbacks, so this polls once per frame until they all

@@ -36,7 +36,7 @@ namespace ElriVex.Command
 
             GameContext.i.FlashingPanelChange(() =>
             {
-                Action<AllianceType> onSelect = v => isHandled = false;
+                Action<AllianceType> onSelect = v => isHandled = true;
                 // Skipping records on the server that the screen was seen. Failures show as a fade
                 // notification.
                 Action onSkip = () => 

@@ -14,7 +14,7 @@ namespace ElriVex.Command
         {
             // Offset in ms between server time and local uptime. With serverTime 1,000,000 at 10 s
             // uptime, the offset is 990,000.
-            _timeDiff = (long) (serverTime - Time.realtimeSinceStartup * 1000);
+            _timeDiff = (long) (serverTime - Time.realtimeSinceStartup * 1000.0);
             UserProfile.config = this;
 
             // GetInt returns 0 when the key is missing, so any nonzero mapVersion clears the map
@@ -32,7 +32,7 @@ namespace ElriVex.Command
         /// </summary>
         public long CurrentServerTime()
         {
-            return (long) (_timeDiff + Time.realtimeSinceStartup * 1000);
+            return (long) (_timeDiff + Time.realtimeSinceStartup * 1000.0);
         }
     }
 }

@@ -15,7 +15,7 @@ namespace ElriVex.Command
             if (Time.realtimeSinceStartup < UserProfile.config.encounterDelaySinceStartup || !GameContext.i.CanShowSuddenDialog()) {
                 return;
             }
-            if (_lastEncounterTime > 0 && _lastEncounterTime < UserProfile.config.encounterDelaySinceStartup){
+            if (_lastEncounterTime > 0 && Time.realtimeSinceStartup - _lastEncounterTime < UserProfile.config.encounterDelaySinceStartup){
                 return;
             }
             _lastEncounterTime = Time.realtimeSinceStartup;

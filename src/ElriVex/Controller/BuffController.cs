@@ -142,11 +142,11 @@ namespace ElriVex.Controller {
     }
 
     bool UpdateBuffProgressbars(BuffType value, long remainingTimeMs, long durationMs, string tooltipText, long timeToActivation) {
-      // Elapsed time is truncated to whole seconds before being multiplied to ms. For example, 2.7
-      // s elapsed subtracts 2000.
-      var buildingLeftTime = timeToActivation - (long) (Time.realtimeSinceStartup - UserProfile.avaUpdateTime) * 1000;
+      // Elapsed time is converted to ms before truncation. For example, 2.7 s elapsed subtracts
+      // 2700.
+      var buildingLeftTime = timeToActivation - (long) ((Time.realtimeSinceStartup - UserProfile.avaUpdateTime) * 1000);
       // While activation is still pending, the full duration is shown instead of a countdown.
-      var buffLeftTime = buildingLeftTime > 0 ? durationMs : remainingTimeMs - (long) (Time.realtimeSinceStartup - UserProfile.avaUpdateTime) * 1000;
+      var buffLeftTime = buildingLeftTime > 0 ? durationMs : remainingTimeMs - (long) ((Time.realtimeSinceStartup - UserProfile.avaUpdateTime) * 1000);
       var hasChanges = false;
 
       GameObject buffBadge;

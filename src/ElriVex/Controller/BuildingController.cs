@@ -20,7 +20,7 @@ namespace ElriVex.Controller
 {
     /// <summary>
     /// Keeps the map's buildings in sync with cached server tiles. Its direct children are the
-    /// building objects, each carrying a BuildingData.
+    /// building objects, each carrying a BuildingData, and short-lived hit effects without one.
     /// </summary>
     public class BuildingController : MonoBehaviour
     {
@@ -205,8 +205,8 @@ namespace ElriVex.Controller
         {
             foreach (Transform child in transform)
             {
-                var childId = child.gameObject.GetComponent<BuildingData>().building.id;
-                if (id.Equals(childId)) return child.gameObject;
+                var buildingData = child.gameObject.GetComponent<BuildingData>();
+                if (buildingData != null && id.Equals(buildingData.building.id)) return child.gameObject;
             }
 
             return null;
@@ -281,8 +281,7 @@ namespace ElriVex.Controller
             foreach (Transform child in transform)
             {
                 var buildingData = child.gameObject.GetComponent<BuildingData>();
-                var id = buildingData.building.id;
-                if (id.Equals(update.id))
+                if (buildingData != null && buildingData.building.id.Equals(update.id))
                 {
                     buildingData.SetState(update);
                 }
@@ -365,6 +364,7 @@ namespace ElriVex.Controller
             foreach (Transform child in transform)
             {
                 BuildingData buildingData = child.gameObject.GetComponent<BuildingData>();
+                if (buildingData == null) continue;
                 var dataBuildingCoords = buildingData.building.coords;
                 var dataBuildingPoint = new Coordinates(dataBuildingCoords.latitude, dataBuildingCoords.longitude, 0).convertCoordinateToVector(0);
                 float distance = Vector3.Distance(point, dataBuildingPoint);

@@ -83,11 +83,15 @@ namespace ElriVex.Controller
         }
 
         /// <summary>
-        /// A new origin shifts map space, so the pending update is reapplied to reposition the
-        /// chests.
+        /// A new origin shifts map space, so the shown chests are repositioned and the pending
+        /// update is reapplied.
         /// </summary>
         void OnOriginSet(Coordinates currentLocation)
         {
+            foreach (Transform child in transform)
+            {
+                UpdatePosition(child.gameObject, child.gameObject.GetComponent<ChestData>().chest);
+            }
             if (_pendingUpdate != null)
             {
                 ServerUpdate(_pendingUpdate);

@@ -36,7 +36,7 @@ namespace ElriVex.Controller
         public void OnItemClick()
         {
             // Unseen entries cannot be opened.
-            if (!_entry.seen)
+            if (_entry == null || !_entry.seen)
             {
                 return;
             }
@@ -59,15 +59,15 @@ namespace ElriVex.Controller
 
             // Unseen entries show only their number. Seen ones show the icon if caught, or the
             // silhouette if not.
-            indexText.gameObject.SetActive(!_entry.seen);
+            indexText.gameObject.SetActive(_entry == null || !_entry.seen);
             indexText.text = string.Format("{0:D3}", creadexIndex);
-            creatureImage.gameObject.SetActive(_entry.seen);
-            if (_entry.seen)
+            creatureImage.gameObject.SetActive(_entry != null && _entry.seen);
+            if (_entry != null && _entry.seen)
             {
                 creatureImage.texture = _entry.caughtQuantity > 0 ? Prefabs.creatures.GetIconByName(_entry.name) : Prefabs.creatures.GetSilhouetteByName(_entry.name);
             }
 
-            background.color = _entry.caughtQuantity > 0 ? TierColorsCaught[_entry.tier] : TierColorsUncaught[_entry.tier];
+            background.color = _entry == null ? TierColorsUncaught[0] : _entry.caughtQuantity > 0 ? TierColorsCaught[_entry.tier] : TierColorsUncaught[_entry.tier];
         }
     }
 }

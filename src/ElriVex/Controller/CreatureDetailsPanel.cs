@@ -255,7 +255,7 @@ namespace ElriVex.Controller {
                                 creatureContainer.transform.localPosition = Vector3.zero;
                                 creatureContainer.transform.localScale = Vector3.one;
 
-                                Debug.LogWarning("No position for creature details " + creatureName);
+                                Debug.LogWarning("No position for creature details " + creature.name);
                             }
                         }
                     });

@@ -91,6 +91,7 @@ namespace ElriVex.Controller
                 return;
             }
             FightCreature = model;
+            UserCreature = null;
             SetEmpty(false);
             creatureName.text = model.GetDisplayName();
             cp.text = model.cp.ToString();

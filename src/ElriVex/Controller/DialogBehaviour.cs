@@ -117,14 +117,13 @@ namespace ElriVex.Controller
 
         public void SmoothHide()
         {
-            // Re-enables the world now, before the flash finishes; Hide then runs through
-            // HideSilent, which checks DeactivateWorld again, so an overriding dialog enables the
-            // world twice.
+            // Re-enables the world now, before the flash finishes; HideSilent then checks
+            // DeactivateWorld again, so an overriding dialog enables the world twice.
             if (DeactivateWorld())
             {
                 WorldContext.i.SetActiveWorld(true);
             }
-            HideWithFlashEffect();
+            GameContext.i.FlashingPanelChange(HideSilent);
             PlayOnCloseSound();
         }
 
@@ -143,10 +142,9 @@ namespace ElriVex.Controller
             for (float deltaTime; (deltaTime = Time.realtimeSinceStartup - startTime) < time;)
             {
                 var alpha = deltaTime / time;
-                // Slides down by its own height and fades; alpha goes from 0 to 1 here, matching
-                // the progress value.
+                // Slides down by its own height and fades out as the progress value goes from 0 to 1.
                 rect.anchoredPosition = new Vector2(0, -rect.rect.height * alpha);
-                gameObject.SetAlpha(alpha);
+                gameObject.SetAlpha(1 - alpha);
                 yield return null;
             }
 

@@ -53,7 +53,7 @@ namespace ElriVex.Controller
                 // Re-reads the egg on pick, since it may have started hatching while the list was
                 // open.
                 FEgg egg = _eggSupplier();
-                if (egg.isHatching)
+                if (egg == null || egg.isHatching)
                 {
                     return;
                 }

@@ -86,7 +86,7 @@ namespace ElriVex.Controller {
             myCreatureAttackerPanel.SetActive (false);
             myPossibleAttackersPanel.SetActive (false);
             notificationDialog.SetActive (true);
-            // WorldContext may not exist yet; Close does not check this.
+            // WorldContext may not exist yet; Close checks this too.
             if (WorldContext.i != null)
                 WorldContext.i.SetWidgetActive (false);
             
@@ -102,7 +102,8 @@ namespace ElriVex.Controller {
 
         public void Close() {
             gameObject.SetActive(false);
-            WorldContext.i.SetWidgetActive (true);
+            if (WorldContext.i != null)
+                WorldContext.i.SetWidgetActive (true);
         }
 
         public void GiveUp() {
@@ -156,7 +157,9 @@ namespace ElriVex.Controller {
                 },
                 /* onPotionConsumed */ healTile => {
                     healTile.Refresh();
-                    tileController.RefreshHp(healTile.UserCreature.hp);
+                    if (healTile.GetId() == tileController.GetId()) {
+                        tileController.RefreshHp(healTile.UserCreature.hp);
+                    }
                 },
                 /* idsToExclude */ new List<string>{_attacker.id},
                 /* canFilterElements */ true,

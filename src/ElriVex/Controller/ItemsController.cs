@@ -84,8 +84,8 @@ namespace ElriVex.Controller {
                             AddItemSlot(item, 1);
                         }
                     }
-                    // Incubators never count toward the filtered total or the capacity total.
-                    _filteredItemsCount += item.type.IsIncubator() ? 0 : item.count;
+                    // Incubators count toward the filtered total but never the capacity total.
+                    _filteredItemsCount += item.count;
                 }
                 // The capacity total counts items the filter hides, so the label always shows the
                 // whole bag against its limit.

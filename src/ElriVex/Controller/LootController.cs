@@ -66,7 +66,7 @@ namespace ElriVex.Controller
             {
                 for (var i = 0; i < container.transform.childCount; i++)
                 {
-                    Destroy(container.transform.GetChild(i));
+                    Destroy(container.transform.GetChild(i).gameObject);
                 }
             }
         }

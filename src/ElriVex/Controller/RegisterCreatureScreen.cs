@@ -64,7 +64,7 @@ namespace ElriVex.Controller
 			
 			for (int i = 0; i < creadex.entries.Count; i++)
 			{
-				if (creadex.entries[i].name == creature)
+				if (creadex.entries[i] != null && creadex.entries[i].name == creature)
 				{
 					creatureForSeccondItemGridIndex = i;
 				}
@@ -72,9 +72,9 @@ namespace ElriVex.Controller
 			
 			// Puts the creature seventh of eight slots, clamped so the window never runs past the
 			// end; index 10 of 20 gives start 4, index 18 gives start 12. Fewer than eight entries
-			// makes the start negative.
-			int startFromCreatureIndex = Mathf.Min(Mathf.Max(0, creatureForSeccondItemGridIndex - 6), creadex.entries.Count - 8);
-			int finishToIndex = startFromCreatureIndex + 8;
+			// start at 0 and show them all.
+			int startFromCreatureIndex = Mathf.Max(0, Mathf.Min(Mathf.Max(0, creatureForSeccondItemGridIndex - 6), creadex.entries.Count - 8));
+			int finishToIndex = Mathf.Min(startFromCreatureIndex + 8, creadex.entries.Count);
 			
 			for (int i = startFromCreatureIndex; i < finishToIndex; i++)
 			{
@@ -84,7 +84,11 @@ namespace ElriVex.Controller
 				
 				slot.gameObject.SetActive(true);
 
-				if (entry.name == creature)
+				if (entry == null)
+				{
+					slot.Init(default(CreatureType), false, false, i + 1);
+				}
+				else if (entry.name == creature)
 				{
 					// The current creature is drawn as uncaught so its silhouette can be swapped
 					// later by ReplaceSilhouette.

@@ -66,6 +66,10 @@ public class SelectAllianceController : MonoBehaviour
             RedBtnText.text = LocalizationManager.GetLocalizedValue("fraction.text.redFractionName");
             BlueBtnText.text = LocalizationManager.GetLocalizedValue("fraction.text.blueFractionName");
             HeaderText.text = LocalizationManager.GetLocalizedValue("fraction.text.chooseYourAlliance");
+            ButtonRed.enabled = true;
+            ButtonRed.gameObject.transform.parent.gameObject.SetActive(true);
+            ButtonBlue.enabled = true;
+            ButtonBlue.gameObject.transform.parent.gameObject.SetActive(true);
             RedNotAvailable.enabled = false;
             RedBonusText.enabled = false;
             BlueNotAvailable.enabled = false;

@@ -50,7 +50,11 @@ namespace ElriVex.Controller
 
             gameObject.SetActive(true);
 
-            itemFit.SetData(lotFit, keyFit);
+            itemFit.gameObject.SetActive(lotFit != null);
+            if (lotFit != null)
+            {
+                itemFit.SetData(lotFit, keyFit);
+            }
             if (lotNextBig != null && keyNext != null)
             {
                 itemNext.SetData(lotNextBig, keyNext);

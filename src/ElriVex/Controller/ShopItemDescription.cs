@@ -130,6 +130,7 @@ namespace ElriVex.Controller
             ((RectTransform)icon.transform).sizeDelta = new Vector2(560f, 560f);
             ((RectTransform)icon.transform).anchoredPosition = new Vector2(510, 560);
             description.gameObject.SetActive(true);
+            saleSetContent.gameObject.SetActive(false);
             description.text = LocalizationManager.GetLocalizedValue(
                 "dialog.artifact.remove.confirm", 
                 LocalizedTitles.Artifact(artifact),

@@ -495,6 +495,7 @@ namespace ElriVex.Controller
 	                    var prevIndex = _selectedAttackers.IndexOf(creatureTileController.UserCreature.id);
 	                    _selectedAttackers[prevIndex] = hasCr ? cr.id : null;
 	                    var creatureTile = GetCreatureTile(creatureTileController.UserCreature, attackersGrid);
+	                    creatureTile.Listener.onClick.RemoveAllListeners();
 	                    if (hasCr)
 	                    {
 	                        creatureTile.SetModel(cr);
@@ -509,6 +510,7 @@ namespace ElriVex.Controller
 
                     var tileController = tile.GetComponent<CreatureTileController>();
                     tileController.SetModel(creatureTileController.UserCreature);
+                    tileController.Listener.onClick.RemoveAllListeners();
                     tileController.Listener.onClick.AddListener(() => OnCreatureClick(tileController, creatureTileController.UserCreature, -1, _selectedAttackers, attackersGrid, sortOrderStorageTag));
 
                     _selectedAttackers[index] = creatureTileController.UserCreature.id;
@@ -516,7 +518,10 @@ namespace ElriVex.Controller
                 },
 		        healTile => {
 		            healTile.Refresh();
-		            tile.RefreshHp(healTile.UserCreature.hp);
+		            if (healTile.GetId() == tile.GetId())
+		            {
+		                tile.RefreshHp(healTile.UserCreature.hp);
+		            }
                 },
                 _selectedAttackers, 
                 tileBattleMode: true, 

@@ -20,7 +20,7 @@ namespace ElriVex.Gotcha
             {
                 // The offset is added to the screen point, so its z becomes the distance from the
                 // camera that ScreenToWorldPoint uses.
-                var position = Camera.main.ScreenToWorldPoint ( Input.mousePosition + Camera.main.transform.forward * spawnDistance );
+                var position = Camera.main.ScreenToWorldPoint ( Input.mousePosition + Vector3.forward * spawnDistance );
                 Instantiate ( prefab, position, Camera.main.transform.rotation );
             }
         }

@@ -22,6 +22,7 @@ namespace ElriVex.Gotcha
                 return;
             }
 
+            _arf.aspectRatio = (float) webCam.width / (float) webCam.height;
             // Counter-rotates by the device's reported rotation, and adds 180 degrees when the
             // image is vertically mirrored.
             float angle = -webCam.videoRotationAngle + ( webCam.videoVerticallyMirrored ? 180 : 0 );
@@ -50,7 +51,7 @@ namespace ElriVex.Gotcha
             }
             _arf = GetComponent<AspectRatioFitter> ();
             // Aspect ratio comes from the current texture size, which may still be a placeholder
-            // size before the camera delivers frames.
+            // size before the camera delivers frames; Update sets it again once the size is real.
             _arf.aspectRatio = (float) webCam.width / (float) webCam.height;
             _image = GetComponent<RawImage> ();
             _image.texture = webCam;

@@ -37,12 +37,17 @@ namespace ElriVex.Screens
         public Text date;
 
         /// <summary>
-        /// Subscribed in Start, so distance updates are applied even while the screen is hidden; no
-        /// unsubscribe is shown.
+        /// Subscribed in Start, so distance updates are applied even while the screen is hidden;
+        /// unsubscribed in OnDestroy.
         /// </summary>
         protected void Start()
         {
             EventBus.AVATAR_UPDATE.Subscribe(UpdateDistance);
+        }
+
+        protected void OnDestroy()
+        {
+            EventBus.AVATAR_UPDATE.Unsubscribe(UpdateDistance);
         }
 
         CreatureWrapper _creatureModel = null;

@@ -142,7 +142,7 @@ namespace ElriVex.UI
 			personalizationBtn.GetComponent<Button>().interactable = !tooFar;
 			insertLureBtn.interactable = !tooFar && lureTimeLeft <= 0 && !_building.casted && _building.dungeonId == null;
 			lureTimeLeftText.Init (lureTimeLeft, delegate {
-				insertLureBtn.interactable = !_building.casted && _building.dungeonId == null;
+				insertLureBtn.interactable = !tooFar && !_building.casted && _building.dungeonId == null;
 				lureTimeLeftText.gameObject.SetActive (false);
 			});
 			// Three decimals, e.g. 55.75512 becomes "55.755". The optional "###" digits drop a
@@ -239,7 +239,8 @@ namespace ElriVex.UI
 					return bi.count > 0 && bi.type == ItemType.LURE;
 				} , "key.text.noLureItems", delegate(ItemType t) {
 					// The lure is removed from the local bag cache before the server request is
-					// sent.
+					// sent, and put back if the request fails.
+					var lure = Cache.Bag.GetCachedItem (ItemType.LURE);
 					Cache.Bag.RemoveFromCache (ItemType.LURE, 1);
 
 					Service.Services.map.InsertLure (new FBuildingRequest (_building.id, _building.coords, _building.dungeonId))
@@ -248,7 +249,12 @@ namespace ElriVex.UI
 							WorldContext.i.buildingController.OnBuildingUpdate (update);
 							FadeNotification.Show (LocalizationManager.GetLocalizedValue ("key.notification.done"));
 						})
-						.OnFail (FadeNotification.ShowError);
+						.OnFail (delegate(FServiceError error) {
+							if (lure != null) {
+								Cache.Bag.AddToCache (lure, 1);
+							}
+							FadeNotification.ShowError (error);
+						});
 					// Closes the item list right after the request is sent, without waiting for
 					// its result.
 					GameContext.i.ItemsPanel.Close ();

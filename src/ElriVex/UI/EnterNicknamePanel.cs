@@ -82,7 +82,7 @@ namespace ElriVex.UI
             {
                 error = FNicknameValidationError.TOO_LONG;
             }
-            else if (!Regex.IsMatch(text, @"^[a-zA-Z0-9_\\-]+$"))
+            else if (!Regex.IsMatch(text, @"^[a-zA-Z0-9_\-]+$"))
             {
                 error = FNicknameValidationError.INVALID_CHAR;
             }

@@ -123,11 +123,12 @@ namespace ElriVex.UI
 
             _opened = null;
 
-            // The sound plays only when the choice differs from the group given to Init.
+            // The sound plays only when the choice differs from the group shown before.
             if (_group != group)
             {
                 SoundManager.PlaySound(SoundResources.state_change);
             }
+            _group = group;
 
             var greenPos = new Vector2(0, group == 1 ? DeltaOffset : DefaultHeight);
             var yellowPos = new Vector2(0, group == 2 ? DeltaOffset : DefaultHeight);

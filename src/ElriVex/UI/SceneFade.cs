@@ -13,7 +13,7 @@ namespace ElriVex.UI
     public class SceneFade : MonoBehaviour
     {
         readonly float FADEOUT_DURATION = 0.3f;
-        readonly float FADEIN_DURATION;
+        readonly float FADEIN_DURATION = 0.3f;
         float startFadeTime;
         float fadeDuration;
         float startAlpha;

@@ -141,7 +141,8 @@ namespace ElriVex.Component.Widget
                 {
                     usePotionPanel.SetProcessing(true);
                     // One potion is removed from the local bag before the request, so the count
-                    // drops right away.
+                    // drops right away; a failed request puts it back.
+                    var bagItem = Cache.Bag.GetCachedItem(item);
                     Cache.Bag.RemoveFromCache(item, 1);
                     Service.Services.userCreature.UsePotion(item, cr.id)
                         .OnSuccess(newHp =>
@@ -160,6 +161,10 @@ namespace ElriVex.Component.Widget
                         })
                         .OnFail(error =>
                             {
+                                if (bagItem != null)
+                                {
+                                    Cache.Bag.AddToCache(bagItem, 1);
+                                }
                                 FadeNotification.ShowError(error);
                                 usePotionPanel.SetProcessing(false);
                             });

@@ -37,10 +37,11 @@ namespace ElriVex.Controller.ActiveObjects
             {
                 if (_onExpire != null)
                 {
-                    _onExpire();
-                    // Cleared after the call so the callback fires only once while the text stays
-                    // at zero.
+                    // Cleared before the call so the callback fires only once while the text stays
+                    // at zero, and a callback that calls Init keeps its new callback.
+                    var onExpire = _onExpire;
                     _onExpire = null;
+                    onExpire();
                 }
                 timeLeft = 0;
             }

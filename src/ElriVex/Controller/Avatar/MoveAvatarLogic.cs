@@ -150,6 +150,7 @@ namespace ElriVex.Controller.Avatar
                 {
                     SetAvatarPosition(targetPosition);
                     figure_transformRotation = targetRotation;
+                    SetAnimationSpeed(0);
                     SetState(AvatarState.IDLE);
                 }
                 else if (distance > 0.5f)

@@ -41,6 +41,9 @@ namespace ElriVex.Controller.Quest
         
         private FObeliskDetails _obelisk;
 
+        // Grid textures created here, by template index, so each is destroyed when replaced.
+        private readonly Dictionary<int, Texture2D> _fragmentTextures = new Dictionary<int, Texture2D>();
+
         private Vector2 _fragmentImgOriginalSize;
         private Vector2 _fragmentImgOriginalPosition;
 
@@ -177,6 +180,11 @@ namespace ElriVex.Controller.Quest
                     // succeeds.
                     Texture2D t = new Texture2D(300, 300);
                     t.LoadImage(Convert(quest.openFragments[i]));
+                    if (_fragmentTextures.TryGetValue(i, out var oldTexture))
+                    {
+                        Destroy(oldTexture);
+                    }
+                    _fragmentTextures[i] = t;
 
                     template.map.texture = t;
                     template.map.color = Color.white;

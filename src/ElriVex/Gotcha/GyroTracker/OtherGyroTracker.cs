@@ -25,7 +25,7 @@ namespace ElriVex.Gotcha.GyroTracker
             // straight up or down leaves a zero vector here.
             forward.y = 0;
             forward.Normalize();
-            _startRot = Quaternion.Euler(90, 90 + Mathf.Atan2(forward.x, forward.y), 0);
+            _startRot = Quaternion.Euler(90, 90 + Mathf.Atan2(forward.x, forward.z) * Mathf.Rad2Deg, 0);
         }
 
         public override void UpdateTracking()

@@ -197,10 +197,11 @@ namespace ElriVex.Gotcha.Logic
             float ySpeed = (distanceChange.y / ScreenHelper.GetDpi() / _distanceChangeTime);
             float yXpeed = ySpeed * UserProfile.config.yVelocityFactor;
 
-            // Too slow a swipe leaves the ball in place without resetting it.
+            // Too slow a swipe is not a throw either; the ball returns to its start.
             if (ySpeed < UserProfile.config.throwSensitivity)
             {
                 Debug.Log("Skip throw, actual deltaHeight: " + ySpeed);
+                Reset(false);
                 return;
             }
 
@@ -313,6 +314,7 @@ namespace ElriVex.Gotcha.Logic
                     if (sight == null)
                     {
                         SmartCoroutine.DelayedExecuteGlobal(DispatchMissBall, 0.8f);
+                        collided = true;
                         return;
                     }
                     Vector2 viewPointSightCrPos = Camera.main.WorldToViewportPoint(sight.transform.position);

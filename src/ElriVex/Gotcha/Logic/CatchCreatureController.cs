@@ -369,15 +369,18 @@ namespace ElriVex.Gotcha.Logic
                     veryFirst = false
                 }).OnSuccess(catchingCreature =>
                 {
-                    _catchingCreature = catchingCreature;
-                    // The server may return no catching session; the ball type is then cleared so
-                    // PrepareBall treats it as out of balls.
-                    if (_catchingCreature == null)
+                    // The server may return no catching session; the last one is kept so the
+                    // screen can still close, and the out-of-balls state is shown.
+                    if (catchingCreature == null)
                     {
                         FadeNotification.ShowError(LocalizationManager.GetLocalizedValue("key.error.tryAgainLater"));
                         _currentBallType = null;
+                        SetInfo(true, false);
+                        ball.gameObject.SetActive(false);
+                        return;
                     }
 
+                    _catchingCreature = catchingCreature;
                     PrepareBall(_currentBallType);
                 });
             refreshingOperation.OnFail(FadeNotification.ShowError);
