@@ -17,8 +17,8 @@ namespace ElriVex.Tests
 	public class BattleJobTests
 	{
 		/// <summary>A new account of the blue alliance with two more creatures of the given level, standing at the arena nearest
-		/// the start, which a rival of the red alliance holds with one creature of the given level.</summary>
-		private static Game Enter(out Site arena, int rivalLevel = 1, int myLevel = 10)
+		/// the start, which a rival of the red alliance holds with one creature of the given level; setup runs on the account last.</summary>
+		private static Game Enter(out Site arena, int rivalLevel = 1, int myLevel = 10, Action<Account> setup = null)
 		{
 			var game = new Game();
 			Site site = null;
@@ -38,6 +38,7 @@ namespace ElriVex.Tests
 				place.defenders.Add(new KeyValuePair<Account, FUserCreature>(rival, defender));
 				place.owner = AllianceType.RED;
 				Device.SetFix(site.coords.latitude, site.coords.longitude);
+				if (setup != null) setup(a);
 			});
 			arena = site;
 			return game;
@@ -197,11 +198,35 @@ namespace ElriVex.Tests
 		public void J18_LeavingDuringTheCountdownGoesBackToTheMapWithoutAResult()
 		{
 			Site arena;
-			using (var game = Enter(out arena))
+			using (var game = Enter(out arena, setup: a => a.creatures.Single(c => c.name == CreatureType.MONSTER_WATER_4).hp = 1))
 			{
+				// The rival's creature has no model on the device and none in a bundle: the battle starts with the placeholder.
+				GameContext.i.creaturesInit.defaults.RemoveAll(m => m.name == CreatureType.MONSTER_WIND_7.ToString());
 				OpenArena(game, arena);
 				game.Tap("ArenaPanel(Clone)/Select");
 				Assert.True(game.Until(() => game.Shows("Attackers\n")), game.Screen);
+
+				// An empty slot takes the third creature from its slot; tapped again, it opens the storage once: one opening sound
+				// (the sound switch off and on stops those before). A heal of another creature there leaves the tile's hp alone.
+				game.Tap("Attackers/List/CreatureTile(Clone)[3]");
+				Assert.True(game.Until(() => game.Shows("Storage(Clone)") && Host.Find("Grid/CreatureTile(Clone)[2]") != null), game.Screen);
+				game.Tap("Grid/CreatureTile(Clone)[2]");
+				var tile = Host.Find("Attackers/List/CreatureTile(Clone)[3]").GetComponent<Controller.CreatureTileController>();
+				Assert.True(game.Until(() => !game.Shows("Storage(Clone)") && tile.UserCreature != null && tile.UserCreature.name == CreatureType.MONSTER_FIRE_25), game.Screen);
+				GameContext.i.audioController.SoundEnabled = false;
+				GameContext.i.audioController.SoundEnabled = true;
+				game.Tap("Attackers/List/CreatureTile(Clone)[3]");
+				Assert.True(game.Until(() => game.Shows("Storage(Clone)") && Host.Find("Grid/CreatureTile(Clone)[2]") != null), game.Screen);
+				Assert.Single(GameObject.Find("AudioController").GetComponents<AudioSource>(), s => s.isPlaying && s.clip.name == "screen_open");
+				game.Tap("Grid/CreatureTile(Clone)[1]/Heal");
+				Assert.True(game.Until(() => game.Shows("usePotionPanel")), game.Screen);
+				game.Tap("usePotionPanel/Potions/PotionSlot(Clone)");
+				Assert.True(game.Until(() => game.Read(a => a.creatures.Single(c => c.name == CreatureType.MONSTER_WATER_4).hp) > 1), game.Screen);
+				game.Tap("usePotionPanel/Close");
+				Assert.True(game.Until(() => !game.Shows("usePotionPanel")), game.Screen);
+				Assert.Equal(tile.UserCreature.totalHp, tile.UserCreature.hp);
+				game.Tap("Storage(Clone)/Close");
+				Assert.True(game.Until(() => !game.Shows("Storage(Clone)")), game.Screen);
 				game.Tap("Attackers/Fight");
 				Assert.True(game.Until(() => game.Shows("CountDown \"3\"")), game.Screen);
 				game.Tap("Buttons/Leave");

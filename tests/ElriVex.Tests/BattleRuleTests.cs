@@ -209,6 +209,42 @@ namespace ElriVex.Tests
 			Assert.False(animator.parameters.ContainsKey("Jump"));
 		}
 
+		[Fact]
+		public void ABallSpawnsUnderTheFingerAtItsDistanceBeforeATurnedCamera()
+		{
+			var camera = new GameObject("Camera", typeof(Camera)) { tag = "MainCamera" };
+			camera.transform.position = new Vector3(0, 1, 0);
+			camera.transform.rotation = Quaternion.Euler(0, 90, 0);
+			var spawner = PanelTests.Build<Gotcha.BallSpawner>("BallSpawner");
+			spawner.prefab = new GameObject("Ball");
+			spawner.gameObject.SetActive(true);
+			Host.PointerDown(new Vector2(540, 960));
+			Engine.Frame();
+			Host.PointerUp(new Vector2(540, 960));
+			Engine.Frame();
+			var ball = Host.Find("Ball(Clone)").transform;
+			// The screen's centre, 2.6 m along the camera's view.
+			Assert.Equal(0, Vector3.Distance(new Vector3(2.6f, 1, 0), ball.position), 3);
+		}
+
+		[Fact]
+		public void TheGyroCameraStartsLookingTheSameWayWhicheverWayTheDeviceFaces()
+		{
+			Vector3? first = null;
+			foreach (var heading in new[] { 0f, 45f, 90f, 180f, -60f })
+			{
+				// Held upright (tilted 80 degrees up from flat), turned about the vertical z axis of the gyro's frame.
+				Host.SetGyro(Quaternion.Euler(0, 0, heading) * Quaternion.Euler(80, 0, 0), new Vector3(0, -1, 0));
+				var camera = new GameObject("Camera").transform;
+				var tracker = new Gotcha.GyroTracker.OtherGyroTracker(camera);
+				tracker.StartTracker();
+				for (int i = 0; i < 100; i++) tracker.UpdateTracking();
+				var forward = camera.rotation * Vector3.forward;
+				if (first == null) first = forward;
+				Assert.True(Vector3.Distance(first.Value, forward) < 0.01f, heading + ": " + forward + " against " + first);
+			}
+		}
+
 		private sealed class CatchScene
 		{
 			public CatchBall ball;

@@ -69,9 +69,15 @@ namespace ElriVex.Tests
 				var dice = new Dice();
 				var account = EnterWorld(game, dice);
 				account.bag[ItemType.FOOD_CALM_DOWN] = 1;
+				// The camera reports a placeholder size until its first frames come, then the size it delivers.
+				var webCam = GameContext.i.WebCamTexture;
+				webCam.width = webCam.height = 16;
 				TapCreature(game);
 				// The camera view comes first (a gyroscope, the camera allowed); the switch turns it off.
 				Assert.True(game.Until(() => game.Shows("ArBackground")), game.Screen);
+				webCam.width = 1280;
+				webCam.height = 720;
+				Assert.True(game.Until(() => Host.Find("GotchaScreen(Clone)/ArBackground").GetComponent<UnityEngine.UI.AspectRatioFitter>().aspectRatio == 1280f / 720f, 1));
 				game.Tap("GotchaScreen(Clone)/UI/ArSwitch");
 				Assert.True(game.Until(() => game.Shows("  Environment") && !game.Shows("ArBackground") && game.Shows("Count \"30\"")), game.Screen);
 
@@ -108,6 +114,18 @@ namespace ElriVex.Tests
 
 				game.Tap("GotchaScreen(Clone)/UI/Close");
 				Assert.True(game.Until(() => game.Shows("WorldScreen(Clone)") && !game.Shows("GotchaScreen") && account.session.catching == null), game.Screen);
+
+				// The creature is caught elsewhere while the storage is open: the server has no catch to go on with.
+				account.storageSize = account.creatures.Count;
+				TapCreature(game);
+				Assert.True(game.Until(() => game.Shows("Your creature storage is full")), game.Screen);
+				game.Tap("GotchaScreen(Clone)/UI/Storage");
+				Assert.True(game.Until(() => game.Shows("Storage(Clone)")), game.Screen);
+				lock (game.server.game) { account.done.Add(account.session.catching.wild.id); account.session.catching = null; }
+				game.Tap("Storage(Clone)/Close");
+				Assert.True(game.Until(() => Host.Find("GotchaScreen(Clone)/UI/Shop") != null && game.Shows("Something went wrong, please try again later")), game.Screen);
+				game.Tap("GotchaScreen(Clone)/UI/Close");
+				Assert.True(game.Until(() => game.Shows("WorldScreen(Clone)") && !game.Shows("GotchaScreen")), game.Screen);
 			}
 		}
 

@@ -1,8 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using ElriVex.Command;
 using ElriVex.Component.Audio;
 using ElriVex.Component.Localization;
+using ElriVex.Main;
+using ElriVex.Screens;
 using Gen;
 using UnityEngine;
 using UnityEngine.UI;
@@ -10,7 +14,7 @@ using Xunit;
 
 namespace ElriVex.Tests
 {
-	/// <summary>The components of issue 7 as the game uses them: music, texts, dialogs.</summary>
+	/// <summary>The components of issue 7 as the game uses them: music, texts, dialogs, screen changes.</summary>
 	public class ComponentTests
 	{
 		private static string Text(string path)
@@ -93,6 +97,27 @@ namespace ElriVex.Tests
 				game.Tap("ToastDialog(Clone)/Box/Ok");
 				Assert.DoesNotContain("ToastDialog", game.Screen);
 				Assert.True(game.Until(() => account.licence == 1));
+			}
+		}
+
+		[Fact]
+		public void AScreenChangesOnceTheFaderCoversTheViewAndForgetsEveryScreenItDestroys()
+		{
+			using (var game = ServiceTests.AtLoginScreen())
+			{
+				// Two more hidden screens that may be destroyed besides the shown login screen.
+				var screens = (Dictionary<string, GameObject>) typeof(GameContext).GetField("_screens", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(GameContext.i);
+				foreach (var path in new[] { "Screens/First", "Screens/Second" })
+					screens[path] = new GameObject(path, typeof(EmptyScreen));
+				GameObject shown = null;
+				GameContext.i.ShowScreen(Prefabs.screen.login, screen => shown = screen, screen => { });
+				// The fade-in takes 0.3 s before the change.
+				Engine.RunFor(0.15f);
+				Assert.Null(shown);
+				Engine.RunFor(0.3f);
+				Assert.Equal("LoginScreen(Clone)", shown.name);
+				Assert.DoesNotContain("Screens/First", screens.Keys);
+				Assert.DoesNotContain("Screens/Second", screens.Keys);
 			}
 		}
 

@@ -88,6 +88,8 @@ namespace ElriVex.Tests
 			ElriVex.Controller.ShopController.ProductLotNames.Clear();
 			// The last encounter's time belongs to the old clock too.
 			typeof(ElriVex.Command.FEncounterDetails).GetField("_lastEncounterTime", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0f);
+			// Creature types marked as having no model stay marked for the process.
+			((System.Collections.Generic.HashSet<string>) typeof(ElriVex.Main.Creatures).GetField("MissingModels", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 		}
 
 		/// <summary>Signs a new account up as the player does; setup runs on its server state before the first map update. Waits for

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace ElriVex.Tests
 {
-	/// <summary>The rules the helpers of issue 6 carry: the call queue, the creature cache's edits, the news read.</summary>
+	/// <summary>The rules the helpers of issue 6 carry: the call queue, the creature cache's edits, the news read, the server time.</summary>
 	public class HelperTests
 	{
 		[Fact]
@@ -92,6 +92,20 @@ namespace ElriVex.Tests
 				Assert.Equal(5f, Creature(cache, "c").hp);
 				// A creature the copy does not hold makes it be read again.
 				Assert.True(game.Until(() => server.Calls("UserCreatureService.GetUserCreatures") == 2, 10));
+			}
+		}
+
+		[Fact]
+		public void TheServerTimeCountsOnFromTheConfigsEpochMilliseconds()
+		{
+			using (var game = ServiceTests.AtLoginScreen())
+			{
+				// Handled as the start does with the config EnterGame answers.
+				var config = new FConfig { serverTime = 1700000000123 };
+				config.Handle();
+				Assert.InRange(config.CurrentServerTime(), 1700000000122, 1700000000123);
+				Engine.RunFor(5);
+				Assert.InRange(config.CurrentServerTime(), 1700000005123, 1700000005223);
 			}
 		}
 

@@ -200,6 +200,13 @@ namespace ElriVex.Tests
 				Assert.Contains("Bottom \"Visit obelisks to get map fragments\"", game.Screen);
 				Assert.Null(Host.Find("Daily/Change"));
 				Assert.False(WorldContext.i.worldObjects.activeInHierarchy);
+
+				// The tab refreshes every 5 s; the fragment's texture it replaces is destroyed.
+				var fragment = Host.Find("F0").GetComponent<Controller.Quest.FragmentTemplate>();
+				var shown = fragment.map.texture;
+				game.Wait(6);
+				Assert.True(shown == null);
+				Assert.True(fragment.map.texture != null);
 			}
 		}
 

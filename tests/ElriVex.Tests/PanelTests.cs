@@ -7,6 +7,7 @@ using ElriVex.Command;
 using ElriVex.Controller;
 using ElriVex.Main;
 using ElriVex.UI;
+using Gen;
 using UnityEngine;
 using UnityEngine.UI;
 using Util;
@@ -14,7 +15,7 @@ using Xunit;
 
 namespace ElriVex.Tests
 {
-	/// <summary>The storage's creature list, the chest panel and the back key, on panels built as their prefabs are.</summary>
+	/// <summary>The storage's creature list, the chest panel, the back key, catalogue slots, shop prompts and the encounter panel, on panels built as their prefabs are.</summary>
 	public class PanelTests : IDisposable
 	{
 		private readonly string _data = Path.Combine(Path.GetTempPath(), "elrivex-panels-" + Guid.NewGuid().ToString("N"));
@@ -201,6 +202,55 @@ namespace ElriVex.Tests
 			Assert.True(menu.gameObject.activeSelf);
 			Back();
 			Assert.False(menu.gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void CatalogueSlotsTakeEmptyEntriesAndTheRegisterWindowAShortCatalogue()
+		{
+			// An empty entry, as the catalogue passes it on, shows only its number and does not open.
+			var slot = Build<CreadexSlotController>("Slot");
+			slot.UpdateItem(3, null, new FCreadex { entries = new List<FCreadexEntry> { null } });
+			Assert.Equal("003", slot.indexText.text);
+			Assert.False(slot.creatureImage.gameObject.activeSelf);
+			slot.OnItemClick();
+
+			// A catalogue of fewer than eight entries fills the register screen's window with all of them.
+			using (new Game())
+			{
+				var screen = Build<RegisterCreatureScreen>("RegisterCreatureScreen");
+				var entries = new[] { CreatureType.MONSTER_WATER_1, CreatureType.MONSTER_FIRE_2, CreatureType.MONSTER_FIRE_1 }
+					.Select(c => new FCreadexEntry { name = c, seen = true, caughtQuantity = 1 }).ToList();
+				screen.Prepare(CreatureType.MONSTER_FIRE_2, new FCreadex { entries = entries }, () => { });
+				Assert.Equal(3, screen.creadexGrid.transform.childCount);
+			}
+		}
+
+		[Fact]
+		public void TheShopsPromptsShowOnlyWhatFitsTheCase()
+		{
+			// A price beyond the balance plus the largest pack: the coin prompt opens without a pack.
+			var offer = Build<ShopDontateDescription>("CoinsOffer");
+			var packs = new FShopConfig { coins = new Dictionary<string, ProductLot> { { "coins_100", new ProductLot { qty = 100, price = 1 } } } };
+			offer.Show(packs, UserProfile.avaUpdate.coins + 500);
+			Assert.True(offer.gameObject.activeSelf);
+			Assert.False(offer.itemFit.gameObject.activeSelf);
+
+			// The removal prompt shown after a bundle's hides the bundle's rows.
+			var dialog = Build<ShopItemDescription>("ItemDescription");
+			dialog.Show(ShopItemType.SALE_SET, new SaleSetConfig { price = 100, items = new Dictionary<ItemType, int> { { ItemType.INCENSE, 1 } } }, null, "STARTER SET", () => { });
+			Assert.True(dialog.saleSetContent.activeSelf);
+			UserProfile.config = new FConfig { artifactSellPrice = new Dictionary<ArtifactName, int> { { ArtifactName.ARTIFACT_TELEPATHY_1, 200 } } };
+			dialog.ShowForRemove(ArtifactName.ARTIFACT_TELEPATHY_1, () => { });
+			Assert.False(dialog.saleSetContent.activeSelf);
+			Assert.Equal("200", dialog.price.text);
+		}
+
+		[Fact]
+		public void TheEncounterPanelClosesWithoutAWorld()
+		{
+			var panel = Build<EncounterPanelController>("EncounterPanel");
+			panel.Close();
+			Assert.False(panel.gameObject.activeSelf);
 		}
 	}
 }

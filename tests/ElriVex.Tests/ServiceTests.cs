@@ -25,6 +25,7 @@ namespace ElriVex.Tests
 		internal sealed class Reply
 		{
 			public int status = 200;
+			/// <summary>Serialized as the server does; bytes are sent as they are.</summary>
 			public object body;
 			public string protocol;
 			public bool cookie = true;
@@ -96,9 +97,13 @@ namespace ElriVex.Tests
 			response.StatusCode = reply.status;
 			response.AddHeader("Protocol-Version", reply.protocol ?? SerializerContext.PORTAL.protocolVersion.ToString());
 			if (reply.cookie) response.AppendHeader("Set-Cookie", "JSESSIONID=loopback");
-			var stream = new FOutputStream();
-			if (reply.body != null) stream.WriteDynamicObject(reply.body);
-			var bytes = stream.ToArray();
+			var bytes = reply.body as byte[];
+			if (bytes == null)
+			{
+				var stream = new FOutputStream();
+				if (reply.body != null) stream.WriteDynamicObject(reply.body);
+				bytes = stream.ToArray();
+			}
 			response.ContentLength64 = bytes.Length;
 			response.OutputStream.Write(bytes, 0, bytes.Length);
 			response.Close();
@@ -162,7 +167,10 @@ namespace ElriVex.Tests
 				new { reply = Reply(502), cause = "SERVER_MAINTENANCE", arg = (object) 502L },
 				new { reply = Reply(503), cause = "SERVER_MAINTENANCE", arg = (object) 503L },
 				new { reply = Reply(418, new FServiceError("NOT_ENOUGH_COINS") { args = new object[] { 200 } }), cause = "NOT_ENOUGH_COINS", arg = (object) 200 },
-				new { reply = Reply(400), cause = "RESPONSE_CODE", arg = (object) 400L }
+				new { reply = Reply(400), cause = "RESPONSE_CODE", arg = (object) 400L },
+				// A body that is no answer of the game's server, such as a proxy's page.
+				new { reply = Reply(200, Encoding.ASCII.GetBytes("<html>Welcome</html>")), cause = "RESPONSE_CODE", arg = (object) 200L },
+				new { reply = Reply(403, Encoding.ASCII.GetBytes("<html>Forbidden</html>")), cause = "RESPONSE_CODE", arg = (object) 403L }
 			};
 			using (var game = AtLoginScreen())
 			using (var server = new Loopback())

@@ -234,6 +234,14 @@ namespace ElriVex.Tests
 					Assert.True(building.building.type == BuildingType.ROOST || building.building.coords.toGroundLevel().DistanceToInMeters(here) <= UserProfile.config.buildingsVisionRadius);
 					Assert.Equal(building.building.coords.toGroundLevel().convertCoordinateToVector(0).x, building.transform.localPosition.x, 1);
 				}
+				// An armageddon's hit effect sits among the buildings without a BuildingData; updates and look-ups pass it by.
+				var buildings = WorldContext.i.buildingController;
+				var arena = buildings.GetComponentsInChildren<BuildingData>().First(b => b.building.type == BuildingType.ARENA);
+				new Command.FSpellEffectsUpdate { hitArenas = new[] { arena.building.id }.ToList() }.Handle();
+				Assert.Contains("p_altarArmageddonHit(Clone)", game.Screen);
+				arena.building.Handle();
+				Assert.Same(arena, buildings.GetNearestBuilding(arena.building.coords));
+				Assert.Null(buildings.GetBuildingObject("gone"));
 
 				var daily = Account(game).daily;
 				daily.type = QuestType.CHAIN_OF_STOP;

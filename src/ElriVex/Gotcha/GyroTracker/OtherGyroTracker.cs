@@ -21,11 +21,12 @@ namespace ElriVex.Gotcha.GyroTracker
         public override void StartTracker()
         {
             Vector3 forward = _gyro.attitude * Vector3.forward;
-            // Flattening to the horizontal plane keeps only the heading; a device pointing
-            // straight up or down leaves a zero vector here.
-            forward.y = 0;
+            // Flattening to the horizontal plane (z is up in the gyro's frame) keeps only the
+            // heading, which the start rotation turns back; a device pointing straight up or down
+            // leaves a zero vector here.
+            forward.z = 0;
             forward.Normalize();
-            _startRot = Quaternion.Euler(90, 90 + Mathf.Atan2(forward.x, forward.z) * Mathf.Rad2Deg, 0);
+            _startRot = Quaternion.Euler(90, 90 - Mathf.Atan2(forward.x, forward.y) * Mathf.Rad2Deg, 0);
         }
 
         public override void UpdateTracking()
