@@ -47,7 +47,8 @@ namespace ElriVex.Tests
 		/// <summary>The next service call (the one the following tap makes, once the calls before it are done) is answered so.</summary>
 		private static void Fault(Game game, int status, string cause)
 		{
-			Assert.True(game.Until(Idle), game.Screen);
+			// Right after a periodic map update (every 10 s), so that the next one does not take the fault.
+			Assert.True(game.Until(() => Idle() && Time.realtimeSinceStartup - WorldJobTests.LastRequestTime() < 5), game.Screen);
 			lock (game.server.game) game.server.game.faults.Enqueue(new ServiceError(status, cause));
 		}
 

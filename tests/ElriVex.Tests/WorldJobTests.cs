@@ -74,7 +74,7 @@ namespace ElriVex.Tests
 			WalkTo(game, building.building.coords.latitude, building.building.coords.longitude);
 		}
 
-		private static float LastRequestTime(string field = "_lastRequestTime")
+		internal static float LastRequestTime(string field = "_lastRequestTime")
 		{
 			return (float) typeof(GameController).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(WorldContext.i.GetComponent<GameController>());
 		}
