@@ -14,14 +14,15 @@ namespace ElriVex.Controller {
                     if (!Main.Prefabs.creatures.IsModelLoaded(creature)) {
                         var container = new GameObject();
                         // The container is inactive so the preloaded model never shows in the
-                        // scene; it is destroyed once loading finishes.
+                        // scene; it is destroyed at its first model, even the placeholder: a
+                        // download goes on and caches the model without it, and a model that
+                        // never loads leaves no container behind.
                         container.SetActive(false);
                         Main.Prefabs.creatures.InstantiateCreature(
                             creature,
                             container,
                             (model, loaded) => {
-                                if (loaded)
-                                    Destroy(container);
+                                Destroy(container);
                             });
                         // Only one unloaded model is requested per pass; the rest wait for later
                         // passes.

@@ -126,7 +126,10 @@ namespace ElriVex.Controller {
         }
 
         public void ShowIncubatorSelection() {
-            // Assumes hatching info has arrived; before the first refresh _hatchingInfo is null.
+            // Does nothing until the first hatching info has arrived.
+            if (_hatchingInfo == null) {
+                return;
+            }
             _incubatorSelection.Show(_hatchingInfo.incubators, incubatorId => {
                 _incubatorSelection.Hide();
                 SetEggsClickMode(true, incubatorId);

@@ -334,38 +334,51 @@ namespace ElriVex.Controller {
 
         void UseIncense()
         {
-            // One incense is taken from the cache before the request is sent. On failure only an
-            // error is shown, and the cached count is not restored here.
+            // One incense is taken from the cache before the request is sent, and put back if the
+            // request fails.
+            var incense = Cache.Bag.GetCachedItem(ItemType.INCENSE);
             Cache.Bag.RemoveFromCache(ItemType.INCENSE, 1);
             ShowItems(Cache.Bag.GetCachedValue());
 
             Services.Item.UseIncense()
                 .OnSuccess(u => u.Handle())
-                .OnFail(FadeNotification.ShowError);
+                .OnFail(err => {
+                    if (incense != null) {
+                        Cache.Bag.AddToCache(incense, 1);
+                    }
+                    FadeNotification.ShowError(err);
+                });
 
             CloseWithFadeEffect();
         }
 
         void UseExperienceBooster()
         {
+            var booster = Cache.Bag.GetCachedItem(ItemType.EXPERIENCE_BOOSTER);
             Cache.Bag.RemoveFromCache(ItemType.EXPERIENCE_BOOSTER, 1);
             ShowItems(Cache.Bag.GetCachedValue());
 
             Services.Item.UseExperienceBooster()
                 .OnSuccess(u => u.Handle())
-                .OnFail(FadeNotification.ShowError);
+                .OnFail(err => {
+                    if (booster != null) {
+                        Cache.Bag.AddToCache(booster, 1);
+                    }
+                    FadeNotification.ShowError(err);
+                });
 
             CloseWithFadeEffect();
         }
 
         void UseShovel()
         {
-            // The shovel leaves the cached bag before the GPS check. When GPS is unavailable no
-            // request is sent, yet the cached count stays reduced until the bag is refreshed.
-            Cache.Bag.RemoveFromCache(ItemType.SHOVEL, 1);
-            ShowItems(Cache.Bag.GetCachedValue());
-
+            // The shovel leaves the cached bag only when a request is sent, and comes back if it
+            // fails.
             if (WorldContext.i.IsGpsAvailable()) {
+                var shovel = Cache.Bag.GetCachedItem(ItemType.SHOVEL);
+                Cache.Bag.RemoveFromCache(ItemType.SHOVEL, 1);
+                ShowItems(Cache.Bag.GetCachedValue());
+
                 Services.Item.UseShovel(FClientRequest.CurrentLocation())
                     .OnSuccess(u => {
                         u.OnServerUpdate();
@@ -375,7 +388,12 @@ namespace ElriVex.Controller {
                             FadeNotification.ShowError(LocalizationManager.GetLocalizedValue("key.error.noTreasureHere"));
                         }
                     })
-                    .OnFail(FadeNotification.ShowError);
+                    .OnFail(err => {
+                        if (shovel != null) {
+                            Cache.Bag.AddToCache(shovel, 1);
+                        }
+                        FadeNotification.ShowError(err);
+                    });
             }
             else {
                 FadeNotification.ShowError(LocalizationManager.GetLocalizedValue("key.error.gps.signal.notFound"));

@@ -37,6 +37,7 @@ namespace ElriVex.Controller
 
         private List<FWildCreature> _creatures = new List<FWildCreature>();
         private CreatureType? _selectedCreatureType;
+        private Coroutine _slideDown;
 
         public void UpdateCreaturesOnRadar(List<FWildCreature> creatures)
         {
@@ -160,6 +161,14 @@ namespace ElriVex.Controller
 
             transform.SetAsLastSibling();
 
+            // A slide down still running is stopped, so it cannot hide the reopened list.
+            if (_slideDown != null)
+            {
+                StopCoroutine(_slideDown);
+                _slideDown = null;
+                detailedPannelBg.gameObject.SetActive(false);
+            }
+
             if (!detailedPannelBg.gameObject.activeSelf)
             {
                 detailedPannelBg.gameObject.SetActive(true);
@@ -201,7 +210,7 @@ namespace ElriVex.Controller
         public void CloseDetailedPannelClick()
         {
             // The close sound plays at once, while the slide runs.
-            SmartCoroutine.Start(this, SmoothMove(false));
+            _slideDown = SmartCoroutine.Start(this, SmoothMove(false));
 
             PlayOnCloseSound();
         }

@@ -92,12 +92,11 @@ namespace ElriVex.Controller
 				{
 					// The current creature is drawn as uncaught so its silhouette can be swapped
 					// later by ReplaceSilhouette.
-					slot.Init(entry.name, entry.seen, false, i);
+					slot.Init(entry.name, entry.seen, false, i + 1);
 					_currentItem = slot;
 				}
 				else
 				{
-					// Other slots get i + 1 while the current one gets i.
 					slot.Init(entry.name, entry.seen, entry.caughtQuantity > 0, i + 1);
 				}
 			}

@@ -118,7 +118,8 @@ namespace ElriVex.Controller
 	        arenaCreatureUi.Move(0);
             _additionalCreatureUi.Move(-1);
 	        _data = details;
-	        UpdateForm(details, isTooFar());
+	        prevIsTooFar = isTooFar();
+	        UpdateForm(details, prevIsTooFar);
 	        gameObject.SetActive(true);
             if (details.allianceChooseRequest != null)
             {

@@ -32,6 +32,7 @@ namespace ElriVex.Controller.Avatar
         private float               _slugExpirationTime = 0f;
         private int _prevLevelShown = -1;
         private int _nextLevelUp;
+        private Coroutine _lvlUpHide;
         private int _avatarAppearanceDetails;
         private GameObject _incenseEffect;
 
@@ -195,8 +196,9 @@ namespace ElriVex.Controller.Avatar
             
             
             // The global delay keeps hiding the effect after 8 seconds even if this object's
-            // coroutines stop.
-            SmartCoroutine.DelayedExecuteGlobal(() =>
+            // coroutines stop; a newer level-up replaces the older one's hide.
+            SmartCoroutine.StopGlobal(_lvlUpHide);
+            _lvlUpHide = SmartCoroutine.DelayedExecuteGlobal(() =>
             {
                 lvlUp.gameObject.SetActive(false);
             }, 8);

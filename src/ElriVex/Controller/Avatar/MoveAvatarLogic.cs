@@ -171,6 +171,7 @@ namespace ElriVex.Controller.Avatar
 
                     if (state == AvatarState.WALKING)
                     {
+                        startAnimationSpeed = getAnimationSpeed();
                         SetState(AvatarState.STOPPING);                        
                     }
                     else
@@ -232,6 +233,7 @@ namespace ElriVex.Controller.Avatar
                     moveDuration = SLOWDOWN_TIME;
                     moveTill = now + moveDuration;
                     lastPosition = transform_position;
+                    startAnimationSpeed = getAnimationSpeed();
                     SetState(AvatarState.STOPPING);
                 }
 
@@ -258,6 +260,7 @@ namespace ElriVex.Controller.Avatar
                     // The stop glides on a tenth of the last move vector, so the avatar slows down
                     // instead of halting on the spot.
                     targetPosition = transform_position + 0.1f * targetDirection;
+                    startAnimationSpeed = getAnimationSpeed();
                     SetState(AvatarState.STOPPING);
                 }
 
@@ -267,8 +270,9 @@ namespace ElriVex.Controller.Avatar
                 if (progress < 1)
                 {
                     SetAvatarPosition(Vector3.Lerp(lastPosition, targetPosition, progress));
-                    // The animation fades out but keeps a floor of 0.02 until the stop ends.
-                    SetAnimationSpeed(Math.Max(0.02f, animationSpeed * (1 - progress)));
+                    // The animation fades out from its speed at the stop's start but keeps a floor
+                    // of 0.02 until the stop ends.
+                    SetAnimationSpeed(Math.Max(0.02f, startAnimationSpeed * (1 - progress)));
                     lastMoveAt = now;
                 }
                 else
