@@ -10,8 +10,8 @@ namespace ElriVex.Command
         public override void Handle()
         {
             // One dispatch per event, in list order. An empty list dispatches nothing.
-            foreach(InAppEventInfo errorResponse in events) {
-                EventBus.IN_APP_EVENT.Dispatch(errorResponse);
+            foreach(InAppEventInfo eventInfo in events) {
+                EventBus.IN_APP_EVENT.Dispatch(eventInfo);
             }
         }
     }
