@@ -52,7 +52,7 @@ namespace ElriVex.Command
         /// </summary>
         public bool hasActiveBuff(BuffType type)
         {
-            long now = (long) ((Time.realtimeSinceStartup - UserProfile.avaUpdateTime) * 1000L);
+            long now = (long) ((Time.realtimeSinceStartup - UserProfile.avaUpdateTime) * Dhms.s);
             foreach (FBuff buff in buffs) {
                 if (buff.buffType == type && buff.timeLeft > now && buff.timeToActivation <= now) {
                     return true;
