@@ -16,9 +16,9 @@ public class BattleCanvasVSController : MonoBehaviour
 	public IEnumerator ShowVS(FFightUpdate wizardFight)
 	{
 		gameObject.SetActive(true);
-		Animator ani = this.GetComponent<Animator> ();
-		if (ani != null) {
-			ani.SetTrigger ("Show");
+		Animator animator = this.GetComponent<Animator> ();
+		if (animator != null) {
+			animator.SetTrigger ("Show");
 		}
 		this.AttackerName.text = UserProfile.userInfo.nickname;
 		this.DefenderName.text = wizardFight.defenderNickname;
