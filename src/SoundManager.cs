@@ -43,8 +43,7 @@ public class SoundManager
 			// The integer Range excludes its upper bound, so any index is valid. The array must
 			// hold at least one entry.
 			int i = UnityEngine.Random.Range (0, reslist.Length);
-			SoundResources res = reslist [i];
-			PlaySound (res);
+			PlaySound (reslist [i]);
 		}
 	}
 

@@ -496,9 +496,7 @@ namespace GoShared
         public static int GetZoomLevel(Coordinates coords)
         {
             // Zoom comes from the tile row at zoom 15, plus one.
-            int defaultZoom = Tile.calcZoom((int)coords.tileCoordinates(15).y) + 1;
-
-            return defaultZoom;
+            return Tile.calcZoom((int)coords.tileCoordinates(15).y) + 1;
         }
 
         public bool isFartherThanActivationRadius(Coordinates coords)
@@ -568,8 +566,7 @@ namespace GoShared
         {
             try
             {
-                var gyroAttitude = Input.gyro.attitude;
-                return gyroAttitude.eulerAngles;
+                return Input.gyro.attitude.eulerAngles;
             }
             catch
             {

@@ -14,9 +14,7 @@ namespace Service.Location
         /// </summary>
         public static BackgroundLocationService GetService()
         {
-            BackgroundLocationService service = null;
-            service = new AndroidBackgroundLocationService();
-            return service;
+            return new AndroidBackgroundLocationService();
         }
     }
 }

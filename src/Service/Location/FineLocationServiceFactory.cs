@@ -13,9 +13,7 @@ namespace Service.Location
         /// </summary>
         public static FineLocationService GetService()
         {
-            FineLocationService service = null;
-            service = new AndroidFineLocationService();
-            return service;
+            return new AndroidFineLocationService();
         }
     }
 }
