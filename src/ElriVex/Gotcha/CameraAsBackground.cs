@@ -8,7 +8,7 @@ namespace ElriVex.Gotcha
     public class CameraAsBackground : MonoBehaviour
     {
         RawImage _image;
-        AspectRatioFitter _arf;
+        AspectRatioFitter _aspectRatioFitter;
         private bool _started;
 
         protected void Update ()
@@ -17,12 +17,12 @@ namespace ElriVex.Gotcha
 
             // Before the first real frames a webcam may report a placeholder size such as 16x16;
             // width under 100 is treated as not ready yet.
-            if ( webCam == null || !webCam.isPlaying || webCam.width < 100 || _image == null || _arf == null )
+            if ( webCam == null || !webCam.isPlaying || webCam.width < 100 || _image == null || _aspectRatioFitter == null )
             {
                 return;
             }
 
-            _arf.aspectRatio = (float) webCam.width / (float) webCam.height;
+            _aspectRatioFitter.aspectRatio = (float) webCam.width / (float) webCam.height;
             // Counter-rotates by the device's reported rotation, and adds 180 degrees when the
             // image is vertically mirrored.
             float angle = -webCam.videoRotationAngle + ( webCam.videoVerticallyMirrored ? 180 : 0 );
@@ -49,10 +49,10 @@ namespace ElriVex.Gotcha
             {
                 return false;
             }
-            _arf = GetComponent<AspectRatioFitter> ();
+            _aspectRatioFitter = GetComponent<AspectRatioFitter> ();
             // Aspect ratio comes from the current texture size, which may still be a placeholder
             // size before the camera delivers frames; Update sets it again once the size is real.
-            _arf.aspectRatio = (float) webCam.width / (float) webCam.height;
+            _aspectRatioFitter.aspectRatio = (float) webCam.width / (float) webCam.height;
             _image = GetComponent<RawImage> ();
             _image.texture = webCam;
             // Stop before Play restarts the camera even when it was paused or already playing.

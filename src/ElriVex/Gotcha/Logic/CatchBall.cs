@@ -195,7 +195,7 @@ namespace ElriVex.Gotcha.Logic
             // speed does not depend on screen density.
             float xSpeed = (distanceChange.x / ScreenHelper.GetDpi() / _distanceChangeTime) * xFactor;
             float ySpeed = (distanceChange.y / ScreenHelper.GetDpi() / _distanceChangeTime);
-            float yXpeed = ySpeed * UserProfile.config.yVelocityFactor;
+            float scaledYSpeed = ySpeed * UserProfile.config.yVelocityFactor;
 
             // Too slow a swipe is not a throw either; the ball returns to its start.
             if (ySpeed < UserProfile.config.throwSensitivity)
@@ -208,11 +208,11 @@ namespace ElriVex.Gotcha.Logic
             float tMax = _config.flyTime;
             float yMax = _config.maxHeight;
             float dip = 0.1f;
-            float timeFactor = powerCurveTime.Evaluate(yXpeed);
-            float distance = powerCurveDistance.Evaluate(yXpeed);
-            float weakCrHeight = powerCurveCreatureHeight.Evaluate(yXpeed);
-            float maxHeight = powerCurveMaxHeight.Evaluate(yXpeed);
-            float extremum = powerCurveExtremum.Evaluate(yXpeed);
+            float timeFactor = powerCurveTime.Evaluate(scaledYSpeed);
+            float distance = powerCurveDistance.Evaluate(scaledYSpeed);
+            float weakCrHeight = powerCurveCreatureHeight.Evaluate(scaledYSpeed);
+            float maxHeight = powerCurveMaxHeight.Evaluate(scaledYSpeed);
+            float extremum = powerCurveExtremum.Evaluate(scaledYSpeed);
             x2 += (x2 - x1) * distance;
             y2 *= weakCrHeight;
             // The apex is kept at least 10% of the height difference above the higher end, so the
@@ -235,7 +235,7 @@ namespace ElriVex.Gotcha.Logic
             rb.useGravity = true;
             // Swipe direction only splits the fixed forward speed between sideways and forward; it
             // does not change the flight time.
-            Vector2 ySpeedYawPitch = new Vector2(xSpeed, yXpeed).normalized;
+            Vector2 ySpeedYawPitch = new Vector2(xSpeed, scaledYSpeed).normalized;
             Vector3 throwVelocity = new Vector3(xV * ySpeedYawPitch.x, yV, xV * ySpeedYawPitch.y);
             // Rotates the throw by the camera's yaw so it points where the camera faces, including
             // in AR.
@@ -243,11 +243,11 @@ namespace ElriVex.Gotcha.Logic
             isThrown = true;
             thrownTime = Time.realtimeSinceStartup;
             GetSightComponent().SetPause(true);
-            string s = "deltaX:" + distanceChange.x + "\ndeltaY:" + distanceChange.y + "\ntime:" + _distanceChangeTime + "\nySpeed:" + distanceChange.y / _distanceChangeTime + "\nySpeed-dpi:" +
-                       ySpeed + "\ny-speed: " + yXpeed + "\ntimeFactor: " + timeFactor + "\ndistance: " + distance + "\nheight: " + maxHeight + "\nextremum: " + extremum + "\nweakCrHeight: " + weakCrHeight;
+            string powerText = "deltaX:" + distanceChange.x + "\ndeltaY:" + distanceChange.y + "\ntime:" + _distanceChangeTime + "\nySpeed:" + distanceChange.y / _distanceChangeTime + "\nySpeed-dpi:" +
+                       ySpeed + "\ny-speed: " + scaledYSpeed + "\ntimeFactor: " + timeFactor + "\ndistance: " + distance + "\nheight: " + maxHeight + "\nextremum: " + extremum + "\nweakCrHeight: " + weakCrHeight;
             if (powerLabel != null)
             {
-                powerLabel.text = s;
+                powerLabel.text = powerText;
             }
         }
 
@@ -304,13 +304,13 @@ namespace ElriVex.Gotcha.Logic
                 return;
             }
 
-            GameObject cr = GetParentColision(col.gameObject.transform, "Creature");
-            if (cr != null)
+            GameObject creature = GetParentColision(col.gameObject.transform, "Creature");
+            if (creature != null)
             {
-                CreatureBehavior crScript = cr.GetComponent<CreatureBehavior>();
-                if (crScript != null && crScript.CanCatch())
+                CreatureBehavior creatureBehavior = creature.GetComponent<CreatureBehavior>();
+                if (creatureBehavior != null && creatureBehavior.CanCatch())
                 {
-                    SightComponent sight = cr.transform.parent.GetComponentInChildren<SightComponent>();
+                    SightComponent sight = creature.transform.parent.GetComponentInChildren<SightComponent>();
                     if (sight == null)
                     {
                         SmartCoroutine.DelayedExecuteGlobal(DispatchMissBall, 0.8f);

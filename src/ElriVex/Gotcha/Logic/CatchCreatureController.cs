@@ -187,9 +187,9 @@ namespace ElriVex.Gotcha.Logic
             creatureContainer.SetActive(true);
             creatureContainer.ClearChildren();
             var wrapper = Prefabs.creatures.InstantiateCreature(creature, creatureContainer,
-                (o, loaded) =>
+                (model, loaded) =>
                 {
-                    o.AddComponent<CreatureBehavior>().Init(catchingCreature);
+                    model.AddComponent<CreatureBehavior>().Init(catchingCreature);
 
                     var isDragging = false;
                     var isAttacking = false;
@@ -205,7 +205,7 @@ namespace ElriVex.Gotcha.Logic
                     _sight.Dragging = isDragging;
                     _sight.Attacking = isAttacking;
 
-                    o.ScaleColliders(catchingCreature.catching.scaleCollider);
+                    model.ScaleColliders(catchingCreature.catching.scaleCollider);
                 });
             wrapper.SetLayersRecursively("Gotcha");
 
@@ -805,21 +805,21 @@ namespace ElriVex.Gotcha.Logic
             hitting.transform.localPosition = new Vector3(0, 0.2f, 0.2f);
             Destroy(hitting, 3f);
 
-            var sight = Instantiate(Prefabs.particles.creatureOnFeed);
-            sight.SetLayersRecursively("Gotcha");
-            sight.SetParent(creatureContainer);
-            sight.transform.position = _sight.transform.position;
-            var sightParticles = sight.GetComponentsInChildren<ParticleSystem>();
-            foreach (var sightParticle in sightParticles)
+            var feedEffect = Instantiate(Prefabs.particles.creatureOnFeed);
+            feedEffect.SetLayersRecursively("Gotcha");
+            feedEffect.SetParent(creatureContainer);
+            feedEffect.transform.position = _sight.transform.position;
+            var feedParticles = feedEffect.GetComponentsInChildren<ParticleSystem>();
+            foreach (var feedParticle in feedParticles)
             {
-                var mainModule = sightParticle.main;
+                var mainModule = feedParticle.main;
                 var alpha = mainModule.startColor.color.a;
                 // FeedColors holds only the four food types; any other food type would throw here.
                 // Each particle system keeps its own alpha.
                 mainModule.startColor = GameObjectEx.IntToColor(FeedColors[foodType], (byte)(alpha * 255));
             }
 
-            Destroy(sight, 6f);
+            Destroy(feedEffect, 6f);
 
             var react = Instantiate(Prefabs.particles.creatureOnFeedReaction);
             react.SetLayersRecursively("Gotcha");
