@@ -43,9 +43,9 @@ namespace ElriVex.Main
             if (platformBundlesData != null)
             {
                 var monsterBundles = (Dictionary<string, object>) Json.Deserialize(platformBundlesData.text);
-                foreach (var b in monsterBundles)
+                foreach (var entry in monsterBundles)
                 {
-                    _creatureToBundleMapping.Add(b.Key, b.Value.ToString());
+                    _creatureToBundleMapping.Add(entry.Key, entry.Value.ToString());
                 }
             }
             else
@@ -64,10 +64,10 @@ namespace ElriVex.Main
             // LoadFromCacheOrDownload needs the cache to be ready first.
             while (!Caching.ready)
                 yield return null;
-            var wrapper = _loadingBundles[bundle];
+            var bundleData = _loadingBundles[bundle];
             while (true)
             {
-                ++wrapper.triesCount;
+                ++bundleData.triesCount;
                 // The last 32 characters of the bundle name are parsed as its version hash. A name
                 // shorter than 32 characters throws here.
                 var hash = Hash128.Parse(bundle.Substring(bundle.Length - 32));
@@ -77,7 +77,7 @@ namespace ElriVex.Main
                     var assetbundle = www.assetBundle;
                     if (assetbundle != null)
                     {
-                        onLoad(assetbundle, wrapper);
+                        onLoad(assetbundle, bundleData);
                         break;
                     }
 
@@ -102,7 +102,7 @@ namespace ElriVex.Main
                     }
                     // With 5 tries and a 5 s pause, a bundle that keeps failing waits about 20 s
                     // in total before it gives up.
-                    if (wrapper.triesCount >= MaxDownloadTries)
+                    if (bundleData.triesCount >= MaxDownloadTries)
                     {
                         break;
                     }

@@ -101,11 +101,11 @@ namespace ElriVex.Main
                         // usable.
                         assetBundle.Unload(false);
                         
-                        foreach (var obj in loadingBundleData.wrappers)
+                        foreach (var waitingWrapper in loadingBundleData.wrappers)
                         {
                             // The bundle must contain a prefab named after each waiting type, or
                             // the dictionary lookup throws.
-                            obj.ChangeModel(UnityEngine.Object.Instantiate(_models[obj.type.ToString()]), true);
+                            waitingWrapper.ChangeModel(UnityEngine.Object.Instantiate(_models[waitingWrapper.type.ToString()]), true);
                         }
                     }));
                 }
@@ -270,11 +270,11 @@ namespace ElriVex.Main
             var prefMat = instance.GetComponentInChildren<SkinnedMeshRenderer>().sharedMaterial;
             var instanceMat = new Material(prefMat);
 
-            foreach (var i in instance.GetComponentsInChildren<Renderer>())
+            foreach (var renderer in instance.GetComponentsInChildren<Renderer>())
             {
-                if (i.sharedMaterial == prefMat)
+                if (renderer.sharedMaterial == prefMat)
                 {
-                    i.sharedMaterial = instanceMat;
+                    renderer.sharedMaterial = instanceMat;
                 }
             }
 

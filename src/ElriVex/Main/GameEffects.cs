@@ -24,19 +24,19 @@ namespace ElriVex.Main
 
         public GameObject GetAttackEffect(bool charged, ElementType element, SkillQuality quality, int charges)
         {
-            var e = element.ToString().ToLower();
-            var q = quality.ToString().ToLower();
+            var elementName = element.ToString().ToLower();
+            var qualityName = quality.ToString().ToLower();
             // For example, charges 1 gives "long" and 2 gives "middle". Anything else, including 0
             // or 3, gives "short".
-            var c = charges == 1 ? "long" : charges == 2 ? "middle" : "short";
+            var chargeLength = charges == 1 ? "long" : charges == 2 ? "middle" : "short";
             return charged
                 ? GetEffect(
                     "charged_attack",
-                    e + "_" + q + "_" + c,
+                    elementName + "_" + qualityName + "_" + chargeLength,
                     "FightEffects/AttackCharged/p_charged_")
                 : GetEffect(
                     "base_attack",
-                    e + "_" + q,
+                    elementName + "_" + qualityName,
                     "FightEffects/AttackMain/p_shot_");
         }
 

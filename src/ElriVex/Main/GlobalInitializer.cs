@@ -62,14 +62,14 @@ namespace ElriVex.Main
         
         private static IEnumerator LogMemoryUsage()
         {
-            var mfilters = FindObjectsOfType<MeshFilter>();
+            var meshFilters = FindObjectsOfType<MeshFilter>();
             Debug.Log(string.Format("MEMORY: mono heap {0:#.0}Mb / {1:#.0}Mb | allocated {2:#.0}Mb | reserved {3:#.0}Mb (unused: {4:#.0}Mb), meshes {5}",
                 ToMb(UnityEngine.Profiling.Profiler.GetMonoUsedSizeLong()),
                 ToMb(UnityEngine.Profiling.Profiler.GetMonoHeapSizeLong()),
                 ToMb(UnityEngine.Profiling.Profiler.GetTotalAllocatedMemoryLong()),
                 ToMb(UnityEngine.Profiling.Profiler.GetTotalReservedMemoryLong()),
                 ToMb(UnityEngine.Profiling.Profiler.GetTotalUnusedReservedMemoryLong()),
-                mfilters.Length));
+                meshFilters.Length));
             
             yield return null;
         }
