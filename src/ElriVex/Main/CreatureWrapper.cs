@@ -41,8 +41,7 @@ namespace ElriVex.Main
 
         public void TriggerAnimation(string anim)
         {
-            var animator = _modelGameObject.GetComponent<Animator>();
-            animator.SetTrigger(anim);
+            _modelGameObject.GetComponent<Animator>().SetTrigger(anim);
             _anim = anim;
         }
 

@@ -90,8 +90,7 @@ namespace ElriVex.Main
                     _loadingBundles.Add(bundle, new LoadingBundleData());
                     SmartCoroutine.StartGlobal(LoadBundleCouroutine(bundle, (assetBundle, loadingBundleData) =>
                     {
-                        var assets = assetBundle.LoadAllAssets<GameObject>();
-                        foreach (var go in assets)
+                        foreach (var go in assetBundle.LoadAllAssets<GameObject>())
                         {
                             // Every prefab in the bundle is cached under its own name, so one
                             // bundle can serve several creature types.

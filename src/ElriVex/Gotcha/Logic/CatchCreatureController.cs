@@ -362,8 +362,7 @@ namespace ElriVex.Gotcha.Logic
 
         private void RefreshCatching()
         {
-            var refreshingOperation = 
-                Service.Services.gamePlay.StartCatchingCreature(new FCreatureRequest
+            Service.Services.gamePlay.StartCatchingCreature(new FCreatureRequest
                 {
                     id = _catchingCreature.id,
                     veryFirst = false
@@ -382,8 +381,7 @@ namespace ElriVex.Gotcha.Logic
 
                     _catchingCreature = catchingCreature;
                     PrepareBall(_currentBallType);
-                });
-            refreshingOperation.OnFail(FadeNotification.ShowError);
+                }).OnFail(FadeNotification.ShowError);
         }
 
         // ReSharper disable once UnusedMember.Global
@@ -809,8 +807,7 @@ namespace ElriVex.Gotcha.Logic
             feedEffect.SetLayersRecursively("Gotcha");
             feedEffect.SetParent(creatureContainer);
             feedEffect.transform.position = _sight.transform.position;
-            var feedParticles = feedEffect.GetComponentsInChildren<ParticleSystem>();
-            foreach (var feedParticle in feedParticles)
+            foreach (var feedParticle in feedEffect.GetComponentsInChildren<ParticleSystem>())
             {
                 var mainModule = feedParticle.main;
                 var alpha = mainModule.startColor.color.a;
@@ -870,8 +867,7 @@ namespace ElriVex.Gotcha.Logic
                 return;
             }
 
-            var rotation = gyroCameraTracker.gameObject.transform.rotation;
-            var y = rotation.eulerAngles.y;
+            var y = gyroCameraTracker.gameObject.transform.rotation.eulerAngles.y;
             // The arrows show which way to turn toward the creature: yaw 30 to 180 degrees shows
             // the left arrows, 180 to 330 the right arrows, and within 30 degrees of forward shows
             // none.
