@@ -21,7 +21,7 @@ namespace ElriVex.Main
         private void Awake()
         {
             // Keeps the screen from dimming while the game runs.
-            Screen.sleepTimeout = (int) SleepTimeout.NeverSleep;
+            Screen.sleepTimeout = SleepTimeout.NeverSleep;
         }
 
         private void Start()
