@@ -508,22 +508,22 @@ namespace ElriVex
                 {
                     return _webCamTexture;
                 }
-                string darkSide = null;
+                string rearCameraName = null;
                 foreach ( var device in WebCamTexture.devices )
                 {
                     if ( !device.isFrontFacing )
                     {
-                        darkSide = device.name;
+                        rearCameraName = device.name;
                         break;
                     }
                 }
-                if ( darkSide == null )
+                if ( rearCameraName == null )
                 {
                     return null;
                 }
                 // Screen size is passed as the requested resolution; the device may deliver a
                 // different one.
-                _webCamTexture = new WebCamTexture ( darkSide, Screen.width, Screen.height );
+                _webCamTexture = new WebCamTexture ( rearCameraName, Screen.width, Screen.height );
                 return _webCamTexture;
             }
         }

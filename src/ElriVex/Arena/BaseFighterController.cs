@@ -249,22 +249,22 @@ namespace ElriVex.Arena {
 
             var castTime = charged ? GetChargedSkillCastTime() : fighter.mainSkillSpeed;
 
-            var originalAnimationSpeed = _attackAnimationSpeed;
+            var animationSpeed = _attackAnimationSpeed;
 
             // A cast shorter than the clip speeds the animator up so the clip fits. For example, a
             // 1.2 s clip with a 0.6 s cast plays at speed 2.
             if (castTime < _attackAnimationDuration && !Prefabs.creatures.IsModelMissing(fighter.name)) {
-                originalAnimationSpeed = _attackAnimationDuration/castTime;
+                animationSpeed = _attackAnimationDuration/castTime;
             }
 
-            animator.speed = originalAnimationSpeed;
+            animator.speed = animationSpeed;
             animator.Play(_attackAnimationName);
 
 
             // Any speed other than 1 is set back to 1 once the sped-up clip has finished.
             if (Math.Abs(animator.speed - 1) > 0.01) {
                 SmartCoroutine.DelayedExecute(_fighterAnimator, () => { animator.speed = 1; },
-                    _attackAnimationDuration/originalAnimationSpeed);
+                    _attackAnimationDuration/animationSpeed);
             }
         }
 

@@ -219,12 +219,12 @@ namespace ElriVex.Arena
 		private void PrepapreBattle()
 		{
 			GameObject[] rootGameObjects = SceneManager.GetActiveScene().GetRootGameObjects();
-			foreach (GameObject gameObject in rootGameObjects)
+			foreach (GameObject rootObject in rootGameObjects)
 			{
-				if (gameObject.name.StartsWith("MONSTER_"))
+				if (rootObject.name.StartsWith("MONSTER_"))
 				{
-					Debug.LogWarning("Removed root creature: " + gameObject.name);
-					UnityEngine.Object.Destroy(gameObject);
+					Debug.LogWarning("Removed root creature: " + rootObject.name);
+					UnityEngine.Object.Destroy(rootObject);
 				}
 			}
 		}
@@ -377,10 +377,10 @@ namespace ElriVex.Arena
 				_pauseStarted = Time.realtimeSinceStartup;
 				return;
 			}
-			float num = Time.realtimeSinceStartup - _pauseStarted;
-			if (num > UserProfile.config.maxClientPauseDuration)
+			float pauseDuration = Time.realtimeSinceStartup - _pauseStarted;
+			if (pauseDuration > UserProfile.config.maxClientPauseDuration)
 			{
-				Debug.Log("Pause was too long (" + num + " s). Leaving battle.");
+				Debug.Log("Pause was too long (" + pauseDuration + " s). Leaving battle.");
 				DoLeave(false, true);
 			}
 		}
@@ -402,16 +402,16 @@ namespace ElriVex.Arena
 			FFightCreature creature = _battle.GetCurrentAttacker();
 			// The callback may run later, so the old creature is cleared inside it, once the new
 			// model exists.
-			_attackerGo = Prefabs.creatures.InstantiateCreature(creature.name, attackerPos, delegate(GameObject o, bool loaded)
+			_attackerGo = Prefabs.creatures.InstantiateCreature(creature.name, attackerPos, delegate(GameObject model, bool loaded)
 			{
                 ClearAttacker();
                 if (_attackerController == null)
 				{
-					_attackerController = new AttackerController(o);
+					_attackerController = new AttackerController(model);
 				}
 				else
 				{
-					_attackerController.SetCreatureObject(o);
+					_attackerController.SetCreatureObject(model);
 				}
 				_attackerController.Init(attackerUi, creature, OnHitMyCreature, OnEnemyCreatureHitPrepare, loaded);
 				attackerInputController.attacker = _attackerController;
@@ -468,16 +468,16 @@ namespace ElriVex.Arena
 		internal void UpdateDefender()
 		{
 			FFightCreature creature = _battle.GetCurrentDefender();
-			_defenderGo = Prefabs.creatures.InstantiateCreature(creature.name, defenderPos, delegate(GameObject o, bool loaded)
+			_defenderGo = Prefabs.creatures.InstantiateCreature(creature.name, defenderPos, delegate(GameObject model, bool loaded)
 			{
                 ClearDefender();
                 if (_defenderController == null)
 				{
-					_defenderController = new DefenderController(o);
+					_defenderController = new DefenderController(model);
 				}
 				else
 				{
-					_defenderController.SetCreatureObject(o);
+					_defenderController.SetCreatureObject(model);
 				}
 				_defenderController.Init(defenderUi, creature, actionInfoDefender, OnHitEnemyCreature, loaded);
 				defenderInputController.defender = _defenderController;
@@ -565,15 +565,15 @@ namespace ElriVex.Arena
 			AttackersList.ClearChildren();
 			_battle.ForEachAttacker(delegate(FFightCreature attacker)
 			{
-				GameObject gameObject = UnityEngine.Object.Instantiate((GameObject)Prefabs.ui.items.creatureTile);
-				gameObject.SetParent(AttackersList);
-				gameObject.SetActive(true);
-				CreatureTileController component = gameObject.GetComponent<CreatureTileController>();
-				component.Configure(false, false);
-				component.SetModel(attacker);
+				GameObject tile = UnityEngine.Object.Instantiate((GameObject)Prefabs.ui.items.creatureTile);
+				tile.SetParent(AttackersList);
+				tile.SetActive(true);
+				CreatureTileController tileController = tile.GetComponent<CreatureTileController>();
+				tileController.Configure(false, false);
+				tileController.SetModel(attacker);
 				// The current and dead attackers are shown but cannot be picked.
-				component.Listener.interactable = (!attacker.IsDead() && (object)attacker != (object)_battle.GetCurrentAttacker());
-				component.Listener.onClick.AddListener(delegate
+				tileController.Listener.interactable = (!attacker.IsDead() && (object)attacker != (object)_battle.GetCurrentAttacker());
+				tileController.Listener.onClick.AddListener(delegate
 				{
 					// Closing with a selection reruns the countdown before the new attacker
 					// fights.
@@ -669,23 +669,23 @@ namespace ElriVex.Arena
 			}
 			else
 			{
-				FFightCreature fFightCreature = battle.GetCurrentAttacker();
-				FFightCreature fFightCreature2 = battle.GetCurrentDefender();
+				FFightCreature attacker = battle.GetCurrentAttacker();
+				FFightCreature defender = battle.GetCurrentDefender();
 				// The first matching type rule wins; the strong hit is checked before the weak
 				// one.
-				if (!forAttacker && fFightCreature.increasedDmgTo == fFightCreature2.type)
+				if (!forAttacker && attacker.increasedDmgTo == defender.type)
 				{
 					actionInfoDefender.ShowActResult(LocalizationManager.GetLocalizedValue("key.battlePopup.strongHit", new object[0]));
 				}
-				else if (!forAttacker && fFightCreature.decreasedDmgTo == fFightCreature2.type)
+				else if (!forAttacker && attacker.decreasedDmgTo == defender.type)
 				{
 					actionInfoDefender.ShowActResult(LocalizationManager.GetLocalizedValue("key.battlePopup.weakHit", new object[0]));
 				}
-				else if (forAttacker && fFightCreature2.increasedDmgTo == fFightCreature.type)
+				else if (forAttacker && defender.increasedDmgTo == attacker.type)
 				{
 					actionInfoAttacker.ShowActResult(LocalizationManager.GetLocalizedValue("key.battlePopup.strongHit", new object[0]));
 				}
-				else if (forAttacker && fFightCreature2.decreasedDmgTo == fFightCreature.type)
+				else if (forAttacker && defender.decreasedDmgTo == attacker.type)
 				{
 					actionInfoAttacker.ShowActResult(LocalizationManager.GetLocalizedValue("key.battlePopup.weakHit", new object[0]));
 				}
@@ -694,12 +694,12 @@ namespace ElriVex.Arena
 
 		private void PlayDeathFx(GameObject container)
 		{
-			SightPlaceholder componentInChildren = container.GetComponentInChildren<SightPlaceholder>();
+			SightPlaceholder sight = container.GetComponentInChildren<SightPlaceholder>();
 			// Falls back to this screen's position when the creature has no SightPlaceholder.
-			Vector3 position = (!(componentInChildren != null)) ? base.transform.position : componentInChildren.transform.position;
-			GameObject gameObject = UnityEngine.Object.Instantiate(deathFx);
-			gameObject.transform.position = position;
-			UnityEngine.Object.Destroy(gameObject, 2f);
+			Vector3 position = (!(sight != null)) ? base.transform.position : sight.transform.position;
+			GameObject fx = UnityEngine.Object.Instantiate(deathFx);
+			fx.transform.position = position;
+			UnityEngine.Object.Destroy(fx, 2f);
 		}
 
 		public override bool IsDestroyable()

@@ -30,15 +30,15 @@ namespace ElriVex.Arena
 		{
 			// The bar shows only while updates keep coming; it hides 0.1 s of real time after the
 			// last one, or when the value is zero.
-			bool flag = _value > 0f && _lastUpdate + 0.1f > Time.realtimeSinceStartup;
-			barObj.SetActive(flag);
-			if (flag)
+			bool visible = _value > 0f && _lastUpdate + 0.1f > Time.realtimeSinceStartup;
+			barObj.SetActive(visible);
+			if (visible)
 			{
-				float num = _value / _total;
-				filler.fillAmount = num;
+				float fill = _value / _total;
+				filler.fillAmount = fill;
 				// The end mark follows the fill clockwise from the top on a 40-unit circle; a
 				// quarter fill puts it at (40, 0).
-				this.endMark.anchoredPosition = new Vector2(Mathf.Sin(6.28318548f * num) * Radius, Mathf.Cos(6.28318548f * num) * Radius);
+				this.endMark.anchoredPosition = new Vector2(Mathf.Sin(6.28318548f * fill) * Radius, Mathf.Cos(6.28318548f * fill) * Radius);
 			}
 		}
 	}

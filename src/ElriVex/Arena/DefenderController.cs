@@ -52,8 +52,8 @@ namespace ElriVex.Arena
 				Util.SmartCoroutine.DelayedExecute(base._fighterAnimator, new Action(Think), 1f);
 				return;
 			}
-			bool flag = ThinkChargedAttack();
-			if (flag)
+			bool charged = ThinkChargedAttack();
+			if (charged)
 			{
 				StartChargedAttack();
 				_actInfo.ShowActResult(LocalizationManager.GetLocalizedValue("key.battlePopup.chargedAttack", fighter.GetDisplayName(), LocalizationManager.GetLocalizedValue("skill.charge." + fighter.chargedSkill, new object[0])), true);
@@ -63,7 +63,7 @@ namespace ElriVex.Arena
 				StartBaseAttack();
 			}
 			// The next decision waits one second plus the length of the attack just started.
-			Util.SmartCoroutine.DelayedExecute(base._fighterAnimator, new Action(Think), 1f + ((!flag) ? fighter.mainSkillSpeed : GetChargedSkillCastTime()));
+			Util.SmartCoroutine.DelayedExecute(base._fighterAnimator, new Action(Think), 1f + ((!charged) ? fighter.mainSkillSpeed : GetChargedSkillCastTime()));
 		}
 
 		private bool ThinkChargedAttack()

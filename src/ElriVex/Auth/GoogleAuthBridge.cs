@@ -47,15 +47,15 @@ namespace ElriVex.Auth
         public void GoogleAuthCallback(string data)
         {
             Debug.Log("GoogleAuthCallback received");
-            var indexOf = data.IndexOf(":", System.StringComparison.Ordinal);
-            if (indexOf >= 0 && data.Substring(0, indexOf) == "true")
+            var colonIndex = data.IndexOf(":", System.StringComparison.Ordinal);
+            if (colonIndex >= 0 && data.Substring(0, colonIndex) == "true")
             {
                 _result.UserCanceled = true;
                 return;
             }
 
-            // Without a colon, indexOf is -1, so the whole string is parsed as the payload.
-            var authData = ParseAuthData(data.Substring(indexOf + 1));
+            // Without a colon, colonIndex is -1, so the whole string is parsed as the payload.
+            var authData = ParseAuthData(data.Substring(colonIndex + 1));
             if (authData != null)
             {
                 Debug.Log("Client is authorized with Google: " + authData.profileId);

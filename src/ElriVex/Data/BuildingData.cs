@@ -33,13 +33,13 @@ namespace ElriVex.Data
             validBuildingRequests.Add(fBuildingRequest);
             GameContext.CameraMoving = true;
             Services.map.TryUseBuilding(FClientRequest.CurrentLocation(), fBuildingRequest)
-                .OnSuccess(u =>
+                .OnSuccess(update =>
                 {
                     GameContext.CameraMoving = false;
                     if (validBuildingRequests.Contains(fBuildingRequest))
                     {
                         validBuildingRequests.Clear();
-                        u.OnServerUpdate();
+                        update.OnServerUpdate();
                     }
                 })
                 .OnFail(error =>

@@ -27,9 +27,9 @@ namespace ElriVex.Data
         public IEnumerator StartZoomIn()
         {
             Vector3 avatarPos = WorldContext.i.avatar.transform.position;
-            Vector2 dirAvatarCreature = transform.position.ToVector2xz() - avatarPos.ToVector2xz();
+            Vector2 dirAvatarChest = transform.position.ToVector2xz() - avatarPos.ToVector2xz();
 
-            Vector2 maxDir = dirAvatarCreature.normalized * 40f;
+            Vector2 maxDir = dirAvatarChest.normalized * 40f;
             Vector3 endCamPos = transform.position -  maxDir.ToVector3xz(-20f);
 
             Vector3 lookAt = transform.position + Vector3.up * 15f;

@@ -65,8 +65,8 @@ namespace ElriVex.Data
 
         public void ProceedEggOpening()
         {
-            float eggCooldownMs = 6f;
-            if (_openedTime + eggCooldownMs > Time.realtimeSinceStartup)
+            float eggCooldownSeconds = 6f;
+            if (_openedTime + eggCooldownSeconds > Time.realtimeSinceStartup)
             {
                 return;
             }
@@ -130,7 +130,7 @@ namespace ElriVex.Data
                         hatchUpdate.avaUpdate.Handle();
                     })
                     .OnFail(err => { gameObject.SetActive(false); });
-            }, eggCooldownMs);
+            }, eggCooldownSeconds);
         }
 
         private void PlayEggAnim(string animName)

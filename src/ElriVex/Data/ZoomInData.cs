@@ -30,12 +30,12 @@ namespace ElriVex.Data
 		protected IEnumerator ZoomIn (Vector3 lookAt, Vector3 endCamPos)
 		{
 			GameContext.CameraMoving = true;
-			var startPos = gameObject.transform.rotation;
+			var startRotation = gameObject.transform.rotation;
 			// LookAt is used only to compute the target rotation; the original rotation is put
 			// back on the next lines so the slerp starts from it.
 			gameObject.transform.LookAt (Main.WorldContext.i.avatar.transform);
-			var endPos = gameObject.transform.rotation;
-			gameObject.transform.rotation = startPos;
+			var endRotation = gameObject.transform.rotation;
+			gameObject.transform.rotation = startRotation;
 			var startCamPos = Camera.main.transform.position;
 			var avatarPos = Main.WorldContext.i.avatar.transform.position;
 
@@ -48,7 +48,7 @@ namespace ElriVex.Data
 			// Timed on real time, so the 1.5 s flight is unaffected by Time.timeScale.
 			while ((deltaTime = Time.realtimeSinceStartup - startTime) <= flyTime) {
 				float percent = deltaTime / flyTime;
-				gameObject.transform.rotation = Quaternion.Slerp (startPos, endPos, percent);
+				gameObject.transform.rotation = Quaternion.Slerp (startRotation, endRotation, percent);
 				// Two nested lerps form a quadratic Bezier curve bent through the avatar position;
 				// at percent 0.5 the camera is at a quarter start, half avatar, quarter end.
 				var firstLerp = Vector3.Lerp (startCamPos, avatarPos, percent);
