@@ -217,7 +217,7 @@ namespace ElriVex.Arena {
             // The attacking flag blocks new base attacks for mainSkillSpeed seconds, whatever the
             // length of the clip.
             SmartCoroutine.DelayedExecute(_fighterAnimator, () => { _attackingMain = false; },
-                (float) fighter.mainSkillSpeed);
+                fighter.mainSkillSpeed);
         }
 
         private void PlayBaseAttack() {

@@ -572,7 +572,7 @@ namespace ElriVex.Arena
 				tileController.Configure(false, false);
 				tileController.SetModel(attacker);
 				// The current and dead attackers are shown but cannot be picked.
-				tileController.Listener.interactable = (!attacker.IsDead() && (object)attacker != (object)_battle.GetCurrentAttacker());
+				tileController.Listener.interactable = (!attacker.IsDead() && attacker != _battle.GetCurrentAttacker());
 				tileController.Listener.onClick.AddListener(delegate
 				{
 					// Closing with a selection reruns the countdown before the new attacker

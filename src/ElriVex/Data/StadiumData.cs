@@ -21,7 +21,7 @@ namespace ElriVex.Data
         /// <summary>
         /// Fallback colour for arenas with no alliance or an alliance other than BLUE or RED.
         /// </summary>
-        static readonly Color Neutral = (Color) GameObjectEx.IntToColor (0xFFCF00);
+        static readonly Color Neutral = GameObjectEx.IntToColor (0xFFCF00);
         public Renderer[] stadiumRenderers;
         public Material stadiumMaterial;
         public Renderer rayHighRenderer;
