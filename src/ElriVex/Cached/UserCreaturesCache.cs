@@ -49,16 +49,14 @@ namespace ElriVex.Cached {
         /// Appends without checking for an existing id.
         /// </summary>
         public void AddNewCreature(FUserCreature creature) {
-            FUserCreaturesList value = GetCachedValue();
-            value.userCreatures.Add(creature);
+            GetCachedValue().userCreatures.Add(creature);
         }
 
         /// <summary>
         /// Ids that are not cached are ignored. An empty list removes nothing.
         /// </summary>
         public void RemoveCreature(List<String> creatureIds) {
-            FUserCreaturesList value = GetCachedValue();
-            value.userCreatures.RemoveAll(creature => creatureIds.Contains(creature.id));
+            GetCachedValue().userCreatures.RemoveAll(creature => creatureIds.Contains(creature.id));
         }
 
         /// <summary>

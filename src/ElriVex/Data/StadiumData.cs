@@ -38,8 +38,7 @@ namespace ElriVex.Data
         /// </summary>
         public override void OnPointerClick (PointerEventData eventData)
         {
-            var request = new FBuildingRequest (building.id, building.coords, building.dungeonId);
-            TryUseBuilding (request);
+            TryUseBuilding (new FBuildingRequest (building.id, building.coords, building.dungeonId));
         }
 
         protected override void UpdateState (FBuilding newBuilding)
