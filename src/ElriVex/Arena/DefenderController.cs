@@ -31,7 +31,7 @@ namespace ElriVex.Arena
 			if (!_thinking)
 			{
 				_thinking = true;
-				Util.SmartCoroutine.DelayedExecute(base._fighterAnimator, new Action(Think), 1f);
+				Util.SmartCoroutine.DelayedExecute(base._fighterAnimator, new Action(Think), ThinkTime);
 			}
 		}
 
@@ -49,7 +49,7 @@ namespace ElriVex.Arena
 		{
 			if (fighter.IsDead() || IsPaused() || dodging || IsAttacking())
 			{
-				Util.SmartCoroutine.DelayedExecute(base._fighterAnimator, new Action(Think), 1f);
+				Util.SmartCoroutine.DelayedExecute(base._fighterAnimator, new Action(Think), ThinkTime);
 				return;
 			}
 			bool charged = ThinkChargedAttack();
@@ -63,7 +63,7 @@ namespace ElriVex.Arena
 				StartBaseAttack();
 			}
 			// The next decision waits one second plus the length of the attack just started.
-			Util.SmartCoroutine.DelayedExecute(base._fighterAnimator, new Action(Think), 1f + ((!charged) ? fighter.mainSkillSpeed : GetChargedSkillCastTime()));
+			Util.SmartCoroutine.DelayedExecute(base._fighterAnimator, new Action(Think), ThinkTime + ((!charged) ? fighter.mainSkillSpeed : GetChargedSkillCastTime()));
 		}
 
 		private bool ThinkChargedAttack()
