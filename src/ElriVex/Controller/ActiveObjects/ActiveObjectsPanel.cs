@@ -84,9 +84,9 @@ namespace ElriVex.Controller.ActiveObjects
                 .OnFail(FadeNotification.ShowError);
         }
 
-        private void OnServerUpdate(FActiveObjectsUpdate obj)
+        private void OnServerUpdate(FActiveObjectsUpdate update)
         {
-            UserProfile.activeObjects = obj;
+            UserProfile.activeObjects = update;
             loadingText.gameObject.SetActive(false);
             topPanel.SetActive(true);
             scrollRect.SetActive(true);
@@ -97,38 +97,38 @@ namespace ElriVex.Controller.ActiveObjects
             remasterButton.SetActive(_canRemaster);
             remasterTimer.SetActive(!_canRemaster);
 
-            libraryCount.text = obj.libraryQuantity.ToString();
-            arenaCount.text = obj.arenaQuantity.ToString();
-            libraryCross.color = libraryCount.color = obj.libraryQuantity > 0 ? GameObjectEx.ActiveText : GameObjectEx.InactiveText;
-            arenaCross.color = arenaCount.color = obj.arenaQuantity > 0 ? GameObjectEx.ActiveText : GameObjectEx.InactiveText;
+            libraryCount.text = update.libraryQuantity.ToString();
+            arenaCount.text = update.arenaQuantity.ToString();
+            libraryCross.color = libraryCount.color = update.libraryQuantity > 0 ? GameObjectEx.ActiveText : GameObjectEx.InactiveText;
+            arenaCross.color = arenaCount.color = update.arenaQuantity > 0 ? GameObjectEx.ActiveText : GameObjectEx.InactiveText;
 
-            arenaDescription.SetActive(obj.arenaQuantity == 0);
-            arenaResources.SetActive(obj.arenaQuantity > 0);
+            arenaDescription.SetActive(update.arenaQuantity == 0);
+            arenaResources.SetActive(update.arenaQuantity > 0);
 
-            libraryTitle.alignment = obj.libraryQuantity == 0 ? TextAnchor.MiddleLeft : TextAnchor.LowerLeft;
-            libraryTotalTimerObj.SetActive(obj.libraryWaitCooldown > 0);
-            libraryTimerObj.SetActive(obj.libraryWaitCooldown == 0);
+            libraryTitle.alignment = update.libraryQuantity == 0 ? TextAnchor.MiddleLeft : TextAnchor.LowerLeft;
+            libraryTotalTimerObj.SetActive(update.libraryWaitCooldown > 0);
+            libraryTimerObj.SetActive(update.libraryWaitCooldown == 0);
             // The plain description shows only when there are no libraries and no cooldown; during
             // a cooldown the blocked description replaces it.
-            libraryDescr.SetActive(obj.libraryQuantity == 0 && obj.libraryWaitCooldown == 0);
-            libraryDescrBlocked.SetActive(obj.libraryWaitCooldown > 0);
-            libraryImage.color = obj.libraryWaitCooldown > 0 ? Transparent : Color.white;
-            libraryQuantityObj.SetActive(obj.libraryWaitCooldown == 0);
+            libraryDescr.SetActive(update.libraryQuantity == 0 && update.libraryWaitCooldown == 0);
+            libraryDescrBlocked.SetActive(update.libraryWaitCooldown > 0);
+            libraryImage.color = update.libraryWaitCooldown > 0 ? Transparent : Color.white;
+            libraryQuantityObj.SetActive(update.libraryWaitCooldown == 0);
 
-            if (obj.libraryWaitCooldown > 0)
+            if (update.libraryWaitCooldown > 0)
             {
                 // When the cooldown ends the panel reloads from the server instead of switching
                 // its state locally.
-                libraryTotalTimer.Init(obj.libraryWaitCooldown, obj.libraryTotalCooldown, Refresh);
+                libraryTotalTimer.Init(update.libraryWaitCooldown, update.libraryTotalCooldown, Refresh);
             }
             else
             {
                 // The timer runs libraryQuantity times faster, so owning more libraries fills the
                 // points sooner; at zero libraries it never advances.
-                libraryTimer.SetSpeed(obj.libraryQuantity);
+                libraryTimer.SetSpeed(update.libraryQuantity);
                 // Counts down the remaining points, for example required 100 and points 40 gives
                 // 60.
-                libraryTimer.Init(obj.libraryRequired - obj.libraryPoints, obj.libraryRequired, () =>
+                libraryTimer.Init(update.libraryRequired - update.libraryPoints, update.libraryRequired, () =>
                 {
                     _canRemaster = true;
                     remasterButton.SetActive(_canRemaster);
@@ -136,18 +136,18 @@ namespace ElriVex.Controller.ActiveObjects
                 });
             }
             
-            tributeDust.text = obj.dust.ToString();
-            tributeCoins.text = obj.coins.ToString();
+            tributeDust.text = update.dust.ToString();
+            tributeCoins.text = update.coins.ToString();
             // Tribute amounts turn green when the all-arenas tax artifact is worn.
             tributeCoins.color = tributeDust.color = UserProfile.avaUpdate.wearArtifacts.Contains(
                 ArtifactName.ARTIFACT_TAX_ALL_ARENAS_1)
                 ? TextColorGreen
                 : TextColorGray;
-            if (obj.timeToNextTributeCollection > 0)
+            if (update.timeToNextTributeCollection > 0)
             {
                 tributeButtonText.gameObject.SetActive(false);
                 tributeTimerObj.SetActive(true);
-                tributeButtonTimer.Init(obj.timeToNextTributeCollection, obj.tributeCooldown, Refresh);
+                tributeButtonTimer.Init(update.timeToNextTributeCollection, update.tributeCooldown, Refresh);
             }
             else
             {
@@ -156,12 +156,12 @@ namespace ElriVex.Controller.ActiveObjects
             }
             // Matches the checks in CollectTribute: no collecting while on cooldown or when both
             // dust and coins are zero.
-            tributeButton.interactable = !(obj.timeToNextTributeCollection > 0 || (obj.dust == 0 && obj.coins == 0));
+            tributeButton.interactable = !(update.timeToNextTributeCollection > 0 || (update.dust == 0 && update.coins == 0));
 
             // Rows are rebuilt from scratch on every server update so none pile up across
             // refreshes.
             arenaList.ClearChildren();
-            foreach (var activeObject in obj.objectList)
+            foreach (var activeObject in update.objectList)
             {
                 ActiveItemLiveArena item;
                 if (activeObject.lost)
