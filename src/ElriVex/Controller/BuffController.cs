@@ -144,9 +144,9 @@ namespace ElriVex.Controller {
     bool UpdateBuffProgressbars(BuffType value, long remainingTimeMs, long durationMs, string tooltipText, long timeToActivation) {
       // Elapsed time is converted to ms before truncation. For example, 2.7 s elapsed subtracts
       // 2700.
-      var buildingLeftTime = timeToActivation - (long) ((Time.realtimeSinceStartup - UserProfile.avaUpdateTime) * 1000);
+      var activationLeftTime = timeToActivation - (long) ((Time.realtimeSinceStartup - UserProfile.avaUpdateTime) * 1000);
       // While activation is still pending, the full duration is shown instead of a countdown.
-      var buffLeftTime = buildingLeftTime > 0 ? durationMs : remainingTimeMs - (long) ((Time.realtimeSinceStartup - UserProfile.avaUpdateTime) * 1000);
+      var buffLeftTime = activationLeftTime > 0 ? durationMs : remainingTimeMs - (long) ((Time.realtimeSinceStartup - UserProfile.avaUpdateTime) * 1000);
       var hasChanges = false;
 
       GameObject buffBadge;
@@ -166,7 +166,7 @@ namespace ElriVex.Controller {
         var bt = buffBadge.GetComponent<BuffTemplate>();
         // This is long division, so the progress value is 0 until the time left reaches the
         // duration.
-        bt.UpdateProgress(timerStr, buffLeftTime / durationMs, buildingLeftTime > 0);
+        bt.UpdateProgress(timerStr, buffLeftTime / durationMs, activationLeftTime > 0);
       } else {
         if (buffBadge != null) {
           buffPanels.Remove(value);

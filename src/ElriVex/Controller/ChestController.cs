@@ -120,12 +120,12 @@ namespace ElriVex.Controller
 
         private void ShowChests(FChestUpdate update)
         {
-            bool invalidatedPoll = false;
+            bool hasNewChest = false;
             foreach (var chest in update.chests)
             {
                 if (chest.skip) continue; // Already created
 
-                invalidatedPoll = true;
+                hasNewChest = true;
                 GameObject chestObject = Instantiate(chestPrefab);
                 chestObject.transform.RotateAround(Vector3.zero, Vector3.up, Random.Range(-180, 180));
                 UpdatePosition(chestObject, chest);
@@ -139,7 +139,7 @@ namespace ElriVex.Controller
             }
 
             // Vibrates once per batch, and only if at least one new chest appeared.
-            if (invalidatedPoll && GameContext.i.audioController.IsVibration)
+            if (hasNewChest && GameContext.i.audioController.IsVibration)
             {
                 Handheld.Vibrate();
             }

@@ -120,7 +120,7 @@ namespace ElriVex.Controller {
         /// nothing, so the panel cannot close and call the close handler in the middle of a
         /// request.
         /// </summary>
-        private bool _evolving;
+        private bool _requestPending;
 
         [HideInInspector]
         public SightPlaceholder sightPlaceholder;
@@ -298,7 +298,7 @@ namespace ElriVex.Controller {
             }
 
             // Any refresh clears the busy flag, including the one made inside a success callback.
-            _evolving = false;
+            _requestPending = false;
         }
 
         /// <summary>
@@ -415,7 +415,7 @@ namespace ElriVex.Controller {
         }
 
         public void OnCloseClick() {
-            if (_evolving)
+            if (_requestPending)
                 return;
 
             // A rename dialog that is still open is cancelled, so it cannot act on a creature that
@@ -465,10 +465,10 @@ namespace ElriVex.Controller {
                 () => {
                     // Set before the request, so the panel cannot be closed while it is pending.
                     // Both the success and the failure callbacks clear it.
-                    _evolving = true;
+                    _requestPending = true;
 
                     Service.Services.userCreature.EnhanceCreature(_creature.id).OnSuccess(u => {
-                        _evolving = false;
+                        _requestPending = false;
                         u.avaUpdate.Handle();
                         GameContext.i.lootController.ShowGroupedDelayedLootResult(u.loot);
                         // The panel refreshes from the returned creature before the caches and
@@ -479,7 +479,7 @@ namespace ElriVex.Controller {
                         Cache.UserCreatures.UpdateCreature(u.creature);
                         GameContext.i.Storage.UpdateCreature(u);
                     }).OnFail(error => {
-                        _evolving = false;
+                        _requestPending = false;
                         FadeNotification.ShowError(error);
                     });
                 });
@@ -514,9 +514,9 @@ namespace ElriVex.Controller {
 
             ModalDialog.Show(LocalizationManager.GetLocalizedValue("key.modal.doYouWantToEvolveThisCreature"),
                 () => {
-                    _evolving = true;
+                    _requestPending = true;
                     Service.Services.userCreature.EvolveCreature(_creature.id, nextEvolution.Key).OnSuccess(u => {
-                        _evolving = false;
+                        _requestPending = false;
                         u.avaUpdate.Handle();
                         GameContext.i.lootController.ShowGroupedDelayedLootResult(u.loot);
                         UpdateStats(u.creature);
@@ -533,7 +533,7 @@ namespace ElriVex.Controller {
                             Cache.Creadex.IncrementCaughtCount(u.creature);
                         }
                     }).OnFail(error => {
-                        _evolving = false;
+                        _requestPending = false;
                         FadeNotification.ShowError(error);
                     });
                 });

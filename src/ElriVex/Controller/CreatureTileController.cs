@@ -283,7 +283,7 @@ namespace ElriVex.Controller
         /// Waits 0.5 s, animates the fill linearly over 2 s of real time, snaps to the target,
         /// waits 1.5 s, then reports; about 4 s in total.
         /// </summary>
-        private IEnumerator HealProgress(float currentHp, float newHp, Action onHealed)
+        private IEnumerator HealProgress(float startFill, float targetFill, Action onHealed)
         {
             yield return new WaitForSeconds(0.5f);
             // Real time keeps the animation running when timeScale is 0, though the WaitForSeconds
@@ -293,11 +293,11 @@ namespace ElriVex.Controller
             for (float delta; (delta = Time.realtimeSinceStartup - start) < totalTime;)
             {
                 var percent = delta / totalTime;
-                hpFiller.fillAmount = currentHp + (newHp - currentHp) * percent;
+                hpFiller.fillAmount = startFill + (targetFill - startFill) * percent;
                 yield return null;
             }
             // Sets the exact end value, since the last loop frame stops short of percent 1.
-            hpFiller.fillAmount = currentHp + (newHp - currentHp);
+            hpFiller.fillAmount = startFill + (targetFill - startFill);
             yield return new WaitForSeconds(1.5f);
             onHealed.Invoke();
             _healCoroutine = null;
