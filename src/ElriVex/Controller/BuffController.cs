@@ -33,16 +33,16 @@ namespace ElriVex.Controller {
       var panel = Instantiate(buffTemplate, container);
       panel.SetActive(true);
       
-      var bt = panel.GetComponent<BuffTemplate>();
-      bt.SetData(iconTexture);
+      var template = panel.GetComponent<BuffTemplate>();
+      template.SetData(iconTexture);
 
       if (buffType == BuffType.SYSTEM_MAINTENANCE) {
-        bt.background.color = SystemColor;
+        template.background.color = SystemColor;
       }
       
       panel.SetParent(container.gameObject);
       panel.GetComponentInChildren<Button>().onClick.AddListener(() => {
-        panel.GetComponentInChildren<Tooltip>(true).Show(bt.freezeOverlay.activeSelf ? LocalizationManager.GetLocalizedValue("key.buff.tooltip.frozen") : tooltipText);
+        panel.GetComponentInChildren<Tooltip>(true).Show(template.freezeOverlay.activeSelf ? LocalizationManager.GetLocalizedValue("key.buff.tooltip.frozen") : tooltipText);
       });
 
       return panel;
@@ -110,9 +110,9 @@ namespace ElriVex.Controller {
           // never shown as frozen.
           hasChanges = UpdateBuffProgressbars(BuffType.INCENCE, avaUpdate.incenseLeftTime, avaUpdate.incenseDuration, text, avaUpdate.incenseLeftTime - avaUpdate.incenseDuration) || hasChanges;
         } else {
-          FBuff w;
-          if ((w = FindBuff(buff)) != null) {
-            hasChanges = UpdateBuffProgressbars(buff, w.timeLeft, w.duration, text, w.timeToActivation) || hasChanges;
+          FBuff activeBuff;
+          if ((activeBuff = FindBuff(buff)) != null) {
+            hasChanges = UpdateBuffProgressbars(buff, activeBuff.timeLeft, activeBuff.duration, text, activeBuff.timeToActivation) || hasChanges;
           } else {
             // Buffs that are absent are passed 0 left and 1 duration, so any existing badge is
             // removed.
@@ -163,10 +163,10 @@ namespace ElriVex.Controller {
         }
 
         var timerStr = TimeSpanEx.formatTimer(buffLeftTime);
-        var bt = buffBadge.GetComponent<BuffTemplate>();
+        var template = buffBadge.GetComponent<BuffTemplate>();
         // This is long division, so the progress value is 0 until the time left reaches the
         // duration.
-        bt.UpdateProgress(timerStr, buffLeftTime / durationMs, activationLeftTime > 0);
+        template.UpdateProgress(timerStr, buffLeftTime / durationMs, activationLeftTime > 0);
       } else {
         if (buffBadge != null) {
           buffPanels.Remove(value);

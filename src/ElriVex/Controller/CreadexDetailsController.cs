@@ -58,11 +58,11 @@ namespace ElriVex.Controller
             }
 
 
-            CreatureWrapper wrapper = Prefabs.creatures.InstantiateCreature(creature, creatureContainer, (o, loaded) =>
+            CreatureWrapper wrapper = Prefabs.creatures.InstantiateCreature(creature, creatureContainer, (model, loaded) =>
             {
                 if (loaded)
                 {
-                    _animator = o.GetComponent<Animator>();
+                    _animator = model.GetComponent<Animator>();
                 }
             });
 
@@ -74,7 +74,7 @@ namespace ElriVex.Controller
             chainContainer.gameObject.ClearChildren();
             // A chain of one creature is only the creature itself, so the evolution UI is hidden.
             bool chainPresent = entry.chain != null && entry.chain.Count > 1;
-            evolutionObjects.ForEach(i => i.SetActive(chainPresent));
+            evolutionObjects.ForEach(evolutionObject => evolutionObject.SetActive(chainPresent));
 
             if (chainPresent)
             {

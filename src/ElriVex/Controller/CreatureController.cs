@@ -195,15 +195,15 @@ namespace ElriVex.Controller {
                 return;
             }
                 
-            CreatureWrapper creatureContainer = Main.Prefabs.creatures.InstantiateCreature(wild.name, gameObject, (o, loaded) => {
+            CreatureWrapper creatureContainer = Main.Prefabs.creatures.InstantiateCreature(wild.name, gameObject, (model, loaded) => {
                 if (loaded) {
-                    Instantiate(creatureCircleEffect, o.transform);
-                    GameObject birthEffect = Instantiate(monsterMapBirthEffect, o.transform);
+                    Instantiate(creatureCircleEffect, model.transform);
+                    GameObject birthEffect = Instantiate(monsterMapBirthEffect, model.transform);
                     Destroy(birthEffect, 2);
                     onCreate();
                 }
                 // Colliders are scaled whether or not the model finished loading.
-                o.ScaleColliders(wild.scaleCollider);
+                model.ScaleColliders(wild.scaleCollider);
             });
 
 

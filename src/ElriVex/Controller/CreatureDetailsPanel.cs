@@ -241,9 +241,9 @@ namespace ElriVex.Controller {
                 creatureContainer.transform.localScale = Vector3.one;
 
                 _creatureModel = Prefabs.creatures.InstantiateCreature(creature.name, creatureContainer.gameObject,
-                    (o, loaded) => {
+                    (model, loaded) => {
                         if (loaded) {
-                            sightPlaceholder = o.GetComponentInChildren<SightPlaceholder>();
+                            sightPlaceholder = model.GetComponentInChildren<SightPlaceholder>();
 
                             // Placement is looked up by the type's string name, so each creature
                             // type needs its own entry to be framed properly.

@@ -40,10 +40,10 @@ namespace ElriVex.Controller.Avatar
         {
             // Every avatar update drops the long-tap handler before possibly re-adding it, so the
             // handler is never registered twice and goes away once scout charges reach zero.
-            Util.EventBus.AVATAR_UPDATE.Subscribe(a =>
+            Util.EventBus.AVATAR_UPDATE.Subscribe(ava =>
             {
                 Util.EventBus.MAP_LONG_TAP.Unsubscribe(UseScoutCharge);
-                if (a.scoutChargesLeft > 0)
+                if (ava.scoutChargesLeft > 0)
                 {
                     Util.EventBus.MAP_LONG_TAP.Subscribe(UseScoutCharge);
                 }
