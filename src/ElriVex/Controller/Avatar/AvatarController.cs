@@ -116,8 +116,8 @@ namespace ElriVex.Controller.Avatar
             // instance.
             if (type != _currentAvatar)
             {
-                CreateAvatarByType((AvatarAppearType) type);
-                _currentAvatar = (AvatarAppearType) type;
+                CreateAvatarByType(type);
+                _currentAvatar = type;
             }
 
             return _character;
