@@ -144,9 +144,9 @@ namespace ElriVex.Controller {
     bool UpdateBuffProgressbars(BuffType value, long remainingTimeMs, long durationMs, string tooltipText, long timeToActivation) {
       // Elapsed time is converted to ms before truncation. For example, 2.7 s elapsed subtracts
       // 2700.
-      var activationLeftTime = timeToActivation - (long) ((Time.realtimeSinceStartup - UserProfile.avaUpdateTime) * 1000);
+      var activationLeftTime = timeToActivation - (long) ((Time.realtimeSinceStartup - UserProfile.avaUpdateTime) * Dhms.s);
       // While activation is still pending, the full duration is shown instead of a countdown.
-      var buffLeftTime = activationLeftTime > 0 ? durationMs : remainingTimeMs - (long) ((Time.realtimeSinceStartup - UserProfile.avaUpdateTime) * 1000);
+      var buffLeftTime = activationLeftTime > 0 ? durationMs : remainingTimeMs - (long) ((Time.realtimeSinceStartup - UserProfile.avaUpdateTime) * Dhms.s);
       var hasChanges = false;
 
       GameObject buffBadge;
