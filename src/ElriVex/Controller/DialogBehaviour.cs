@@ -141,10 +141,10 @@ namespace ElriVex.Controller
             var startTime = Time.realtimeSinceStartup;
             for (float deltaTime; (deltaTime = Time.realtimeSinceStartup - startTime) < time;)
             {
-                var alpha = deltaTime / time;
+                var progress = deltaTime / time;
                 // Slides down by its own height and fades out as the progress value goes from 0 to 1.
-                rect.anchoredPosition = new Vector2(0, -rect.rect.height * alpha);
-                gameObject.SetAlpha(1 - alpha);
+                rect.anchoredPosition = new Vector2(0, -rect.rect.height * progress);
+                gameObject.SetAlpha(1 - progress);
                 yield return null;
             }
 

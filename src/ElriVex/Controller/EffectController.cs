@@ -19,10 +19,10 @@ namespace ElriVex.Controller
         {
             EventBus.MAP_TAP.Subscribe((c) =>
             {
-                var obj = Instantiate(MapTapPrefab, transform);
-                obj.transform.localPosition = c.convertCoordinateToVector();
-                obj.GetComponent<Animator>().Play("mapTap");
-                Destroy(obj, 1);
+                var mapTap = Instantiate(MapTapPrefab, transform);
+                mapTap.transform.localPosition = c.convertCoordinateToVector();
+                mapTap.GetComponent<Animator>().Play("mapTap");
+                Destroy(mapTap, 1);
             });
         }
 

@@ -33,9 +33,9 @@ namespace ElriVex.Controller {
                 // Incubators placed in a building are skipped, though they stay in the sorted
                 // list.
                 if (!string.IsNullOrEmpty(inc.roostBuildingId)) return;
-                var i = Instantiate((GameObject) Main.Prefabs.ui.items.incubator).GetComponent<IncubatorItemController>(); 
-                i.gameObject.SetParent(list);
-                i.Init(inc, onSelect);
+                var item = Instantiate((GameObject) Main.Prefabs.ui.items.incubator).GetComponent<IncubatorItemController>(); 
+                item.gameObject.SetParent(list);
+                item.Init(inc, onSelect);
             });
 
         }

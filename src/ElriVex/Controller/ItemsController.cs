@@ -195,11 +195,11 @@ namespace ElriVex.Controller {
                 var inProgress = 0;
                 var localCount = count;
 
-                CreaturesHealMain storage = GameContext.i.CreaturesHeal;
+                CreaturesHealMain healScreen = GameContext.i.CreaturesHeal;
                 // The creature list is cleared before showing, so tiles from an earlier filter do
                 // not linger.
-                storage.GetCreatureList().UpdateCreaturesList(new FUserCreaturesList { userCreatures = new List<FUserCreature>() });
-                storage.Show(creature => creature.IsDamaged(), (creatureTile) => {
+                healScreen.GetCreatureList().UpdateCreaturesList(new FUserCreaturesList { userCreatures = new List<FUserCreature>() });
+                healScreen.Show(creature => creature.IsDamaged(), (creatureTile) => {
                     if (localCount == 0) {
                         FadeNotification.ShowError(LocalizationManager.GetLocalizedValue("key.error.noHealPotion"));
                         return;
@@ -218,7 +218,7 @@ namespace ElriVex.Controller {
                             localCount -= 1;
                             SoundManager.PlaySound(SoundResources.monster_healed);
                             creatureTile.PlayHealAnim(type, result >= creatureTile.UserCreature.totalHp, result, () => { });
-                            storage.GetCreatureList().SetupHealTitle(type, localCount);
+                            healScreen.GetCreatureList().SetupHealTitle(type, localCount);
 
                             Cache.UserCreatures.SetHp(creatureTile.UserCreature.id, result);
                         }
@@ -234,17 +234,17 @@ namespace ElriVex.Controller {
                         FadeNotification.ShowError(error);
                     });
                 }, CreaturePanel.CREATURE_LIST_SORT_PERSIST_TAG_USE_ITEM);
-                storage.GetCreatureList().SetupHealTitle(type, count);
+                healScreen.GetCreatureList().SetupHealTitle(type, count);
             }
             else if (type.IsResurrection()) {
                 // Same single-request guard and local counter as healing, but offered only to dead
                 // creatures.
                 var inProgress = 0;
 
-                CreaturesHealMain storage = GameContext.i.CreaturesHeal;
+                CreaturesHealMain healScreen = GameContext.i.CreaturesHeal;
                 var localCount = count;
-                storage.GetCreatureList().UpdateCreaturesList(new FUserCreaturesList { userCreatures = new List<FUserCreature>() });
-                storage.Show(creature => creature.IsDead(), (creatureTile) => {
+                healScreen.GetCreatureList().UpdateCreaturesList(new FUserCreaturesList { userCreatures = new List<FUserCreature>() });
+                healScreen.Show(creature => creature.IsDead(), (creatureTile) => {
                     if (localCount == 0) {
                         FadeNotification.ShowError(LocalizationManager.GetLocalizedValue("key.error.noResurrectionPotion"));
                         return;
@@ -262,7 +262,7 @@ namespace ElriVex.Controller {
                             localCount -= 1;
                             SoundManager.PlaySound(SoundResources.monster_ressurected);
                             creatureTile.PlayHealAnim(type, true, result, () => { });
-                            storage.GetCreatureList().SetupHealTitle(type, localCount);
+                            healScreen.GetCreatureList().SetupHealTitle(type, localCount);
                             Cache.UserCreatures.SetHp(creatureTile.UserCreature.id, result);
                         }
                         else {
@@ -275,7 +275,7 @@ namespace ElriVex.Controller {
                         FadeNotification.ShowError(error);
                     });
                 }, CreaturePanel.CREATURE_LIST_SORT_PERSIST_TAG_USE_ITEM);
-                storage.GetCreatureList().SetupHealTitle(type, count);
+                healScreen.GetCreatureList().SetupHealTitle(type, count);
             }
             else if (type == ItemType.SUPER_VISION) {
                 useItemPanel.Show(type, () => {

@@ -251,10 +251,10 @@ namespace ElriVex.Controller {
 			foreach (var itemPair in loot_items) {
 				AddLootItemToUI(itemPair.Key, "+" + itemPair.Value, Main.Prefabs.sprites.GetItemByName(itemPair.Key));
 			}
-			var stutStats = GetStringMap(record, LogDetailsType.LOOT_INSTANT_USE_ITEMS);
-			foreach (var stutStat in stutStats) {
+			var instantUseItems = GetStringMap(record, LogDetailsType.LOOT_INSTANT_USE_ITEMS);
+			foreach (var instantUseItem in instantUseItems) {
 				// Instant-use items were consumed, so they show with a minus sign.
-				AddLootItemToUI(stutStat.Key, "-" + stutStat.Value.ToUserString(), Main.Prefabs.sprites.GetInstantUseItem(stutStat.Key));
+				AddLootItemToUI(instantUseItem.Key, "-" + instantUseItem.Value.ToUserString(), Main.Prefabs.sprites.GetInstantUseItem(instantUseItem.Key));
 			}
 
 			var loot_recipes = GetStrings(record, LogDetailsType.LOOT_RECIPE);

@@ -167,64 +167,64 @@ namespace ElriVex.Controller
         {
             if (lootItem is FLootItemItem)
             {
-                var i = (FLootItemItem)lootItem;
-                return new LootItemViewData(LocalizedTitles.Item(i.item), i.qty, i, i.isStreak);
+                var itemLoot = (FLootItemItem)lootItem;
+                return new LootItemViewData(LocalizedTitles.Item(itemLoot.item), itemLoot.qty, itemLoot, itemLoot.isStreak);
             }
             if (lootItem is FLootItemArtifact)
             {
-                var a = (FLootItemArtifact)lootItem;
-                return new LootItemViewData(LocalizedTitles.Artifact(a.artifact), a.qty, a, false);
+                var artifactLoot = (FLootItemArtifact)lootItem;
+                return new LootItemViewData(LocalizedTitles.Artifact(artifactLoot.artifact), artifactLoot.qty, artifactLoot, false);
             }
             if (lootItem is FLootItemBuff)
             {
-                var b = (FLootItemBuff)lootItem;
-                return new LootItemViewData(LocalizedTitles.Buff(b.buff.type), b.qty, b, false);
+                var buffLoot = (FLootItemBuff)lootItem;
+                return new LootItemViewData(LocalizedTitles.Buff(buffLoot.buff.type), buffLoot.qty, buffLoot, false);
             }
             if (lootItem is FLootItemInstantUseItem)
             {
-                var b = (FLootItemInstantUseItem)lootItem;
-                return new LootItemViewData(LocalizedTitles.InstantUseItem(b.item, TimeSpanEx.ToUserString(b.qty)), "-" + TimeSpanEx.ToUserString(b.qty), b, false);
+                var instantUseLoot = (FLootItemInstantUseItem)lootItem;
+                return new LootItemViewData(LocalizedTitles.InstantUseItem(instantUseLoot.item, TimeSpanEx.ToUserString(instantUseLoot.qty)), "-" + TimeSpanEx.ToUserString(instantUseLoot.qty), instantUseLoot, false);
             }
             if (lootItem is FLootItemDust)
             {
-                var d = (FLootItemDust)lootItem;
-                return new LootItemViewData(LocalizationManager.GetLocalizedValue("key.loot.result.dust"), d.qty, d, d.isStreak);
+                var dustLoot = (FLootItemDust)lootItem;
+                return new LootItemViewData(LocalizationManager.GetLocalizedValue("key.loot.result.dust"), dustLoot.qty, dustLoot, dustLoot.isStreak);
             }            
             if (lootItem is FLootItemExp)
             {
-                var d = (FLootItemExp)lootItem;
-                return new LootItemViewData(LocalizationManager.GetLocalizedValue("key.loot.result.exp"), d.qty, d, false);
+                var expLoot = (FLootItemExp)lootItem;
+                return new LootItemViewData(LocalizationManager.GetLocalizedValue("key.loot.result.exp"), expLoot.qty, expLoot, false);
             }
             if (lootItem is FLootItemCoins)
             {
-                var d = (FLootItemCoins)lootItem;
-                return new LootItemViewData(LocalizationManager.GetLocalizedValue("key.loot.result.coin"), d.qty, d, false);
+                var coinsLoot = (FLootItemCoins)lootItem;
+                return new LootItemViewData(LocalizationManager.GetLocalizedValue("key.loot.result.coin"), coinsLoot.qty, coinsLoot, false);
             }
             if (lootItem is FLootItemCandy)
             {
-                var d = (FLootItemCandy)lootItem;
-                return new LootItemViewData(LocalizationManager.GetLocalizedValue("key.loot.result.candy"), d.qty, d, false);
+                var candyLoot = (FLootItemCandy)lootItem;
+                return new LootItemViewData(LocalizationManager.GetLocalizedValue("key.loot.result.candy"), candyLoot.qty, candyLoot, false);
             }
             if (lootItem is FLootItemRecipe)
             {
-                var d = (FLootItemRecipe)lootItem;
-                return new LootItemViewData(LocalizedTitles.Recipe(d.recipe), d.qty, d, false);
+                var recipeLoot = (FLootItemRecipe)lootItem;
+                return new LootItemViewData(LocalizedTitles.Recipe(recipeLoot.recipe), recipeLoot.qty, recipeLoot, false);
             }
             return null;
         }
 
         GameObject AddUIitem(LootItemViewData viewData)
         {
-            GameObject obj = Instantiate(lootItemTmpl);
-            obj.SetParent(container);
+            GameObject itemView = Instantiate(lootItemTmpl);
+            itemView.SetParent(container);
 
-            LootItemSlot slot = obj.GetComponent<LootItemSlot>();
+            LootItemSlot slot = itemView.GetComponent<LootItemSlot>();
 
             slot.SetData(viewData);
 
-            obj.SetActive(true);
+            itemView.SetActive(true);
 
-            return obj;
+            return itemView;
         }
 
         private void UpdateTransparent()

@@ -93,14 +93,14 @@ namespace ElriVex.Controller
             // The ray is stretched along its z axis to the segment length and turned from forward
             // toward the end point. It is placed at the start, raised to y = 3.
             Quaternion quaternion = Quaternion.FromToRotation(Vector3.forward, end - start);
-            Vector3 averagePos = start;
-            averagePos.y = 3f;
+            Vector3 position = start;
+            position.y = 3f;
             
             GameObject line = Instantiate(ConnectRay); 
             line.name = "connect-line";
             line.transform.localScale = new Vector3(5, 5, Vector3.Distance(start, end));
             line.transform.localRotation *= quaternion;
-            line.transform.localPosition = averagePos;
+            line.transform.localPosition = position;
             // Assigning parent keeps the world position, so the position set above is effectively
             // in world space.
             line.transform.parent = transform;

@@ -69,11 +69,11 @@ namespace ElriVex.Controller
                 if (otherCreatures)
                 {
                     int minDist = int.MaxValue;
-                    FWildCreature mClosestCreature = null;
+                    FWildCreature closestCreature = null;
                     Vector3 userPos = GameContext.i.locationManager.currentLocation.convertCoordinateToVector();
-                    foreach (FWildCreature obj in _creatures)
+                    foreach (FWildCreature creature in _creatures)
                     {
-                        Vector3 crPos = new Coordinates(obj.coords.latitude, obj.coords.longitude, 0)
+                        Vector3 crPos = new Coordinates(creature.coords.latitude, creature.coords.longitude, 0)
                             .convertCoordinateToVector();
                         // Squared distance is enough for picking the minimum. Times 100 and
                         // truncated, 0.5 units gives 25. Ties keep the earlier creature.
@@ -81,11 +81,11 @@ namespace ElriVex.Controller
                         if (dist < minDist)
                         {
                             minDist = dist;
-                            mClosestCreature = obj;
+                            closestCreature = creature;
                         }
                     }
 
-                    UpdateRadarIcon(mClosestCreature);
+                    UpdateRadarIcon(closestCreature);
                 }
             }
 
@@ -251,11 +251,11 @@ namespace ElriVex.Controller
                     break;
                 }
 
-                RadarItemController to = Instantiate(itemTemplate);
-                to.gameObject.SetParent(gridPanel);
+                RadarItemController item = Instantiate(itemTemplate);
+                item.gameObject.SetParent(gridPanel);
 
                 FWildCreature creature = _creatures[i];
-                to.SetupItem(creature, wc =>
+                item.SetupItem(creature, wc =>
                 {
                     BuildingData building =
                         WorldContext.i.buildingController.GetNearestBuilding(wc.coords);

@@ -34,13 +34,13 @@ namespace ElriVex.Controller
                 
                 foreach (RecipeType recipeType in recipes)
                 {
-                    AltarRecipeRowView smt = Instantiate(rowPrefab);
-                    smt.SetData(recipeType);
-                    smt.gameObject.SetParent(recipesList);
+                    AltarRecipeRowView row = Instantiate(rowPrefab);
+                    row.SetData(recipeType);
+                    row.gameObject.SetParent(recipesList);
 
                     // Rows dispatch the altar selection event by default. SelectionMode swaps in
                     // its callback on existing rows until the next enable rebuilds them.
-                    smt.SetOnClick(EventBus.ALTAR_RECIPE_SELECTED.Dispatch);
+                    row.SetOnClick(EventBus.ALTAR_RECIPE_SELECTED.Dispatch);
                 }
             }
 

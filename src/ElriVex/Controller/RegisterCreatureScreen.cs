@@ -55,25 +55,25 @@ namespace ElriVex.Controller
 			}
 			
 			creatureContainer.ClearChildren();
-			Prefabs.creatures.InstantiateCreature(creature, creatureContainer , (game, res) =>{
-				game.SetLayersRecursively("CreatureDetails");
+			Prefabs.creatures.InstantiateCreature(creature, creatureContainer , (model, res) =>{
+				model.SetLayersRecursively("CreatureDetails");
 			});
 
 			// Stays -1 when the creature is not in the catalogue; the window then starts at 0.
-			int creatureForSeccondItemGridIndex = -1;
+			int creatureIndex = -1;
 			
 			for (int i = 0; i < creadex.entries.Count; i++)
 			{
 				if (creadex.entries[i] != null && creadex.entries[i].name == creature)
 				{
-					creatureForSeccondItemGridIndex = i;
+					creatureIndex = i;
 				}
 			}
 			
 			// Puts the creature seventh of eight slots, clamped so the window never runs past the
 			// end; index 10 of 20 gives start 4, index 18 gives start 12. Fewer than eight entries
 			// start at 0 and show them all.
-			int startFromCreatureIndex = Mathf.Max(0, Mathf.Min(Mathf.Max(0, creatureForSeccondItemGridIndex - 6), creadex.entries.Count - 8));
+			int startFromCreatureIndex = Mathf.Max(0, Mathf.Min(Mathf.Max(0, creatureIndex - 6), creadex.entries.Count - 8));
 			int finishToIndex = Mathf.Min(startFromCreatureIndex + 8, creadex.entries.Count);
 			
 			for (int i = startFromCreatureIndex; i < finishToIndex; i++)

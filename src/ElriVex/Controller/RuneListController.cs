@@ -111,13 +111,13 @@ namespace ElriVex.Controller
         public void UpdateRunes(FBagUpdate bagUpdate)
         {
             // Existing rows are reused by type so repeated updates do not duplicate rows.
-            List<AltarRuneRowView> participations = new List<AltarRuneRowView>(runesList.GetComponentsInChildren<AltarRuneRowView>());
+            List<AltarRuneRowView> existingRows = new List<AltarRuneRowView>(runesList.GetComponentsInChildren<AltarRuneRowView>());
 
             foreach (ItemType itemType in Enum.GetValues(typeof(ItemType)).Cast<ItemType>())
             {
                 if (!itemType.IsRune())
                     continue;
-                AltarRuneRowView altarRuneRow = participations.Find(r => r.Type == itemType);
+                AltarRuneRowView altarRuneRow = existingRows.Find(r => r.Type == itemType);
                 if (altarRuneRow == null)
                 {
                     altarRuneRow = Instantiate(rowPrefab);

@@ -161,16 +161,16 @@ namespace ElriVex.Controller
             arenaExperience.text = details.currentExp + " / " + details.nextLevelExp;
             arenaExperience.gameObject.SetActive(details.level > 0);
 
-            List<bool> ownerNames = new List<bool>();
+            List<bool> isOwnDefender = new List<bool>();
 	        foreach (var defender in details.defenders)
 	        {
-                ownerNames.Add(defender.ownerName == UserProfile.userInfo.nickname);
+                isOwnDefender.Add(defender.ownerName == UserProfile.userInfo.nickname);
             }
 	        // Start on the player's own defender if there is one. IndexOf returns -1 when there is
 	        // none, and Math.Max turns that into 0. With no defenders this is still 0 and OnSwipe
 	        // bails out early.
-	        _currentIndex = Math.Max(ownerNames.IndexOf(true), 0);
-	        interfaceMarkers.Init(ownerNames, _currentIndex);
+	        _currentIndex = Math.Max(isOwnDefender.IndexOf(true), 0);
+	        interfaceMarkers.Init(isOwnDefender, _currentIndex);
 
             OnSwipe(0, mainPodium, arenaCreatureUi);
 

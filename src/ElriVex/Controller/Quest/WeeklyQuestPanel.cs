@@ -178,15 +178,15 @@ namespace ElriVex.Controller.Quest
                 {
                     // The initial size is replaced by the decoded image's size once LoadImage
                     // succeeds.
-                    Texture2D t = new Texture2D(300, 300);
-                    t.LoadImage(Convert(quest.openFragments[i]));
+                    Texture2D texture = new Texture2D(300, 300);
+                    texture.LoadImage(Convert(quest.openFragments[i]));
                     if (_fragmentTextures.TryGetValue(i, out var oldTexture))
                     {
                         Destroy(oldTexture);
                     }
-                    _fragmentTextures[i] = t;
+                    _fragmentTextures[i] = texture;
 
-                    template.map.texture = t;
+                    template.map.texture = texture;
                     template.map.color = Color.white;
 
                     bool digged = quest.digFragments.Contains(i);
@@ -202,9 +202,9 @@ namespace ElriVex.Controller.Quest
             }
             
             // The timer is shown for any quest, but only started when time remains.
-            var cd = quest != null;
-            cooldown.gameObject.SetActive(cd);
-            if (cd && quest.nextWeeklyQuestIn > 0)
+            var hasQuest = quest != null;
+            cooldown.gameObject.SetActive(hasQuest);
+            if (hasQuest && quest.nextWeeklyQuestIn > 0)
             {
                 cooldown.Init(quest.nextWeeklyQuestIn, () => { });
             }
@@ -255,9 +255,9 @@ namespace ElriVex.Controller.Quest
         /// </summary>
         private static byte[] Convert(sbyte[] data)
         {
-            byte[] r = new byte[data.Length];
-            Buffer.BlockCopy(data, 0, r, 0, data.Length);
-            return r;
+            byte[] bytes = new byte[data.Length];
+            Buffer.BlockCopy(data, 0, bytes, 0, data.Length);
+            return bytes;
         }
 
         public void OpenWeeklyQuestFragment()
@@ -341,9 +341,9 @@ namespace ElriVex.Controller.Quest
                 fragmentImg.gameObject.SetActive(true);
 
                 // Same as the grid: LoadImage resizes the texture to the decoded image.
-                Texture2D t = new Texture2D(920, 920);
-                t.LoadImage(Convert(fragment.data));
-                fragmentImg.texture = t;
+                Texture2D texture = new Texture2D(920, 920);
+                texture.LoadImage(Convert(fragment.data));
+                fragmentImg.texture = texture;
 
                 SmartCoroutine.Start(this, AnimateFragment(fragmentImg.rectTransform, fragment.fragmentNumber));
             }
