@@ -94,8 +94,7 @@ namespace ElriVex.Controller {
             }
 
             var tilesCache = new Dictionary<FTile, long>();
-            LRUCache<FTile, FTileState> bcache = Main.WorldContext.i.buildingController.BuildingsCache;
-            foreach (var kv in bcache.Nodes()) {
+            foreach (var kv in Main.WorldContext.i.buildingController.BuildingsCache.Nodes()) {
                 if (UserProfile.avaUpdate.dungeonId != kv.key.dungeonId) {
                     continue;
                 }

@@ -41,8 +41,7 @@ namespace ElriVex.Controller {
         }
 
         public void OpenShop() {
-            var shopController = GameContext.i.ShopPanel;
-            shopController.Show();
+            GameContext.i.ShopPanel.Show();
         }
 
     }

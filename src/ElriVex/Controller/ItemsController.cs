@@ -114,7 +114,7 @@ namespace ElriVex.Controller {
 
         void AddItemSlot(FBagItem item, int count)
         {
-            var slot = (GameObject)Instantiate(itemPrefab);
+            var slot = Instantiate(itemPrefab);
             var bagItemSlot = slot.GetComponent<BagItemSlot>();
             bagItemSlot.SetData(item, count);
             slot.SetParent(itemsList);

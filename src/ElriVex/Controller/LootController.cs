@@ -218,9 +218,7 @@ namespace ElriVex.Controller
             GameObject itemView = Instantiate(lootItemTmpl);
             itemView.SetParent(container);
 
-            LootItemSlot slot = itemView.GetComponent<LootItemSlot>();
-
-            slot.SetData(viewData);
+            itemView.GetComponent<LootItemSlot>().SetData(viewData);
 
             itemView.SetActive(true);
 

@@ -67,8 +67,7 @@ namespace ElriVex.Controller
 		
 		private void EnableDialogComponents(bool enable)
 		{
-			Selectable[] components = this.GetComponentsInChildren<Selectable>(false);
-			foreach (var component in components)
+			foreach (var component in this.GetComponentsInChildren<Selectable>(false))
 			{
 				component.interactable = enable;
 			}

@@ -111,8 +111,7 @@ namespace ElriVex.Controller
         public void HighlightBuilding(IdAndCoords idAndCoords)
         {
             Coordinates coordinates = new Coordinates(idAndCoords.coords.latitude, idAndCoords.coords.longitude, 0);
-            Vector3 coordsVector = coordinates.convertCoordinateToVector(5f);
-            DrawHighlight(coordsVector);
+            DrawHighlight(coordinates.convertCoordinateToVector(5f));
         }
 
         private void DrawHighlight(Vector3 pos)

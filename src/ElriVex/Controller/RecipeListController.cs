@@ -52,8 +52,7 @@ namespace ElriVex.Controller
         {
             foreach (Transform child in recipesList.transform)
             {
-                AltarRecipeRowView comp = child.GetComponent<AltarRecipeRowView>();
-                comp.SetOnClick(onSelect);
+                child.GetComponent<AltarRecipeRowView>().SetOnClick(onSelect);
             }
         }
     }

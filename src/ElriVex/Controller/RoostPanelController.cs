@@ -109,8 +109,7 @@ namespace ElriVex.Controller
 			for (int i = 0; i < 3; i++)
 			{
 				GameObject egg = Instantiate(Prefabs.ui.items.egg);
-				EggItemController script = egg.GetComponent<EggItemController>();
-				script.makeEmptySlot();
+				egg.GetComponent<EggItemController>().makeEmptySlot();
 				_slots.Add(egg);
 				egg.SetParent(eggsInRoostList);
 				// Slots are still created while the player is too far, only hidden, so later
@@ -155,8 +154,7 @@ namespace ElriVex.Controller
 					if (checkFn(egg))
 					{
 						GameObject eggGo = Instantiate(Prefabs.ui.items.egg);
-						EggItemController script = eggGo.GetComponent<EggItemController>();
-						script.FillItem(egg);
+						eggGo.GetComponent<EggItemController>().FillItem(egg);
 						eggGo.SetParent(myEggsList);
 						eggGo.GetComponent<Button>().onClick.AddListener(() =>
 						{
@@ -180,8 +178,7 @@ namespace ElriVex.Controller
 					if (incubator != null)
 					{
 						GameObject eggGo = _slots[incubator.slotIndex];
-						EggItemController script = eggGo.GetComponent<EggItemController>();
-						script.FillItem(egg);
+						eggGo.GetComponent<EggItemController>().FillItem(egg);
 
 						// freeze button
 						eggGo.GetComponent<Button>().onClick.RemoveAllListeners();
@@ -198,8 +195,7 @@ namespace ElriVex.Controller
 				if (inc.usagesLeft <= 0 && inc.roostBuildingId == _thisBuilding.id)
 				{
 					GameObject eggGo = _slots[inc.slotIndex];
-					EggItemController script = eggGo.GetComponent<EggItemController>();
-					script.MakeBroken();
+					eggGo.GetComponent<EggItemController>().MakeBroken();
 
 					// freeze button
 					eggGo.GetComponent<Button>().onClick.RemoveAllListeners();

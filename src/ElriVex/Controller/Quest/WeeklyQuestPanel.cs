@@ -189,8 +189,7 @@ namespace ElriVex.Controller.Quest
                     template.map.texture = texture;
                     template.map.color = Color.white;
 
-                    bool digged = quest.digFragments.Contains(i);
-                    template.digged.SetActive(digged);
+                    template.digged.SetActive(quest.digFragments.Contains(i));
                     template.current.SetActive(quest.currentFragment == i);
                 }
                 else
