@@ -72,11 +72,11 @@ namespace ElriVex.Component
             _originalPosition = transform.position;
             _originalRotation = transform.rotation;
 
-            Vector3 relativePos = target.transform.position;
+            Vector3 abovePosition = target.transform.position;
             // Looking straight down from directly above makes LookAt use the default up vector in
             // a degenerate case, so the resulting roll follows Unity's handling of that.
-            relativePos.y += 300;
-            transform.position = relativePos;
+            abovePosition.y += 300;
+            transform.position = abovePosition;
 
             transform.LookAt(target.transform.position);
             var targetRot = transform.rotation;
@@ -84,7 +84,7 @@ namespace ElriVex.Component
             transform.position = _originalPosition;
             transform.rotation = _originalRotation;
 
-            yield return MoveCameraTo(relativePos, targetRot, zoomTime);
+            yield return MoveCameraTo(abovePosition, targetRot, zoomTime);
             yield return new WaitForSeconds(1.5f);
             yield return ExitZoom(zoomTime);
             GameContext.CameraMoving = false;
@@ -110,12 +110,12 @@ namespace ElriVex.Component
             var startPos = transform.position;
             var startRot = transform.rotation;
 
-            float deltaTime;
+            float elapsed;
             // A zoomTime of zero or less skips the loop and snaps straight to the target.
-            while ((deltaTime = Time.realtimeSinceStartup - startTime) < zoomTime)
+            while ((elapsed = Time.realtimeSinceStartup - startTime) < zoomTime)
             {
                 // Linear progress: with zoomTime 0.6, a frame 0.3 seconds in gives alpha 0.5.
-                var alpha = deltaTime / zoomTime;
+                var alpha = elapsed / zoomTime;
                 transform.position = Vector3.Lerp(startPos, targetPos, alpha);
                 transform.rotation = Quaternion.Lerp(startRot, targetRotation, alpha);
                 yield return new WaitForEndOfFrame();

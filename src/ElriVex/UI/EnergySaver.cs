@@ -99,8 +99,8 @@ namespace ElriVex.UI
 
             // A 0..1 fraction of the fade. It is compared with 1.0 seconds, which works because
             // the fade base duration is 1.
-            float passedTime = (Time.realtimeSinceStartup - _startTime) / _durationSeconds;
-            if (passedTime >= LockScreenFadeDurationSeconds)
+            float progress = (Time.realtimeSinceStartup - _startTime) / _durationSeconds;
+            if (progress >= LockScreenFadeDurationSeconds)
             {
                 SetLockScreenAlpha(_toAlpha);
 
@@ -116,9 +116,9 @@ namespace ElriVex.UI
             }
 
             if (_fadeMode == FadeMode.FADE_IN)
-                SetLockScreenAlpha(Mathf.Lerp(_fromAlpha, _toAlpha, passedTime));
+                SetLockScreenAlpha(Mathf.Lerp(_fromAlpha, _toAlpha, progress));
             else
-                SetLockScreenAlpha(Mathf.Lerp(_toAlpha, _fromAlpha, LockScreenFadeDurationSeconds - passedTime));
+                SetLockScreenAlpha(Mathf.Lerp(_toAlpha, _fromAlpha, LockScreenFadeDurationSeconds - progress));
         }
 
         private void SetLockScreenAlpha(float a)

@@ -88,12 +88,12 @@ namespace ElriVex.UI
             }
 
             // True means no error; it drives both the error label and the submit button.
-            var hasError = error == null;
-            this.error.gameObject.SetActive(!hasError);
+            var valid = error == null;
+            this.error.gameObject.SetActive(!valid);
             this.error.text = LocalizationManager.GetLocalizedValue("error.nickname.validation." + error);
-            submit.interactable = hasError;
+            submit.interactable = valid;
 
-            return hasError;
+            return valid;
         }
     }
 }

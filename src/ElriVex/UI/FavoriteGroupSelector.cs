@@ -33,10 +33,10 @@ namespace ElriVex.UI
         /// gray -303. When closed, the chosen slot sits at 56 and the others are parked at 328.
         /// </summary>
         private const int DefaultOffset = 90;
-        private const int DeltaOffset = 56;
-        private const int DefaultHeight = 328;
+        private const int ChosenOffset = 56;
+        private const int ParkedOffset = 328;
         private const int DeltaHeight = 131;
-        private const float Time = 0.2f;
+        private const float Duration = 0.2f;
 
         /// <summary>
         /// null means an animation is running and clicks are ignored; false means closed; true
@@ -62,10 +62,10 @@ namespace ElriVex.UI
             _attacker = attacker;
             _group = group;
 
-            green.anchoredPosition = new Vector2(0, group == 1 ? DeltaOffset : DefaultHeight);
-            yellow.anchoredPosition = new Vector2(0, group == 2 ? DeltaOffset : DefaultHeight);
-            red.anchoredPosition = new Vector2(0, group == 3 ? DeltaOffset : DefaultHeight);
-            gray.anchoredPosition = new Vector2(0, group == 0 ? DeltaOffset : DefaultHeight);
+            green.anchoredPosition = new Vector2(0, group == 1 ? ChosenOffset : ParkedOffset);
+            yellow.anchoredPosition = new Vector2(0, group == 2 ? ChosenOffset : ParkedOffset);
+            red.anchoredPosition = new Vector2(0, group == 3 ? ChosenOffset : ParkedOffset);
+            gray.anchoredPosition = new Vector2(0, group == 0 ? ChosenOffset : ParkedOffset);
 
             UpdateImages(group);
         }
@@ -97,12 +97,12 @@ namespace ElriVex.UI
             var startTime = UnityEngine.Time.realtimeSinceStartup;
             // Timed on real time, so the animation is not affected by Time.timeScale. The final
             // positions are then set exactly, because the last frame may stop short of t = 1.
-            for (float alpha; (alpha = UnityEngine.Time.realtimeSinceStartup - startTime) <= Time; )
+            for (float elapsed; (elapsed = UnityEngine.Time.realtimeSinceStartup - startTime) <= Duration; )
             {
-                green.anchoredPosition = Vector2.Lerp(startGreen, greenPos, alpha / Time);
-                yellow.anchoredPosition = Vector2.Lerp(startYellow, yellowPos, alpha / Time);
-                red.anchoredPosition = Vector2.Lerp(startRed, redPos, alpha / Time);
-                gray.anchoredPosition = Vector2.Lerp(startGray, grayPos, alpha / Time);
+                green.anchoredPosition = Vector2.Lerp(startGreen, greenPos, elapsed / Duration);
+                yellow.anchoredPosition = Vector2.Lerp(startYellow, yellowPos, elapsed / Duration);
+                red.anchoredPosition = Vector2.Lerp(startRed, redPos, elapsed / Duration);
+                gray.anchoredPosition = Vector2.Lerp(startGray, grayPos, elapsed / Duration);
                 yield return null;
             }
 
@@ -130,10 +130,10 @@ namespace ElriVex.UI
             }
             _group = group;
 
-            var greenPos = new Vector2(0, group == 1 ? DeltaOffset : DefaultHeight);
-            var yellowPos = new Vector2(0, group == 2 ? DeltaOffset : DefaultHeight);
-            var redPos = new Vector2(0, group == 3 ? DeltaOffset : DefaultHeight);
-            var grayPos = new Vector2(0, group == 0 ? DeltaOffset : DefaultHeight);
+            var greenPos = new Vector2(0, group == 1 ? ChosenOffset : ParkedOffset);
+            var yellowPos = new Vector2(0, group == 2 ? ChosenOffset : ParkedOffset);
+            var redPos = new Vector2(0, group == 3 ? ChosenOffset : ParkedOffset);
+            var grayPos = new Vector2(0, group == 0 ? ChosenOffset : ParkedOffset);
 
             var startGreen = green.anchoredPosition;
             var startYellow = yellow.anchoredPosition;
@@ -141,12 +141,12 @@ namespace ElriVex.UI
             var startGray = gray.anchoredPosition;
 
             var startTime = UnityEngine.Time.realtimeSinceStartup;
-            for (float alpha; (alpha = UnityEngine.Time.realtimeSinceStartup - startTime) <= Time; )
+            for (float elapsed; (elapsed = UnityEngine.Time.realtimeSinceStartup - startTime) <= Duration; )
             {
-                green.anchoredPosition = Vector2.Lerp(startGreen, greenPos, alpha / Time);
-                yellow.anchoredPosition = Vector2.Lerp(startYellow, yellowPos, alpha / Time);
-                red.anchoredPosition = Vector2.Lerp(startRed, redPos, alpha / Time);
-                gray.anchoredPosition = Vector2.Lerp(startGray, grayPos, alpha / Time);
+                green.anchoredPosition = Vector2.Lerp(startGreen, greenPos, elapsed / Duration);
+                yellow.anchoredPosition = Vector2.Lerp(startYellow, yellowPos, elapsed / Duration);
+                red.anchoredPosition = Vector2.Lerp(startRed, redPos, elapsed / Duration);
+                gray.anchoredPosition = Vector2.Lerp(startGray, grayPos, elapsed / Duration);
                 yield return null;
             }
 

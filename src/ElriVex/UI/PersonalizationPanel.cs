@@ -57,11 +57,11 @@ namespace ElriVex.UI {
       // Once a point is specialised, all apply buttons are disabled and only the current kind gets
       // a cancel button, which stays interactable.
       if (building.pitstop.personalized != null) {
-        ballsItem.WhiteImage();
-        healsItem.WhiteImage();
-        resusrectionsItem.WhiteImage();
-        eggsItem.WhiteImage();
-        foodItem.WhiteImage();
+        ballsItem.DisableApply();
+        healsItem.DisableApply();
+        resusrectionsItem.DisableApply();
+        eggsItem.DisableApply();
+        foodItem.DisableApply();
 
         if (building.pitstop.personalized == PersonalizedStop.BALLS) {
           ballsItem.SetCancel();

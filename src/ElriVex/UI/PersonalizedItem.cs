@@ -29,9 +29,9 @@ namespace ElriVex.UI {
     }
 
     /// <summary>
-    /// Disables applying; despite the name, no image is changed here.
+    /// Disables applying.
     /// </summary>
-    public void WhiteImage() {
+    public void DisableApply() {
       applyButton.interactable = false;
     }
   }
