@@ -223,20 +223,20 @@ namespace ElriVex.Screens
 
             for (var i = 0; i < creatures.userCreatures.Count; i++)
             {
-                var cr = creatures.userCreatures[i];
+                var creature = creatures.userCreatures[i];
                 var creatureItem = Object.Instantiate(Prefabs.ui.items.creatureTile);
                 creatureItem.SetParent(attackersGrid);
                 creatureItem.SetActive(true);
                 
                 var tileController = creatureItem.GetComponent<CreatureTileController>();
                 tileController.Configure(true, true);
-                tileController.SetModel(cr);
+                tileController.SetModel(creature);
                 
                 tileController.Listener.onClick.RemoveAllListeners();
                 // Copied per iteration so each click handler keeps its own cell index instead of
                 // the loop variable's final value.
                 var index = i;
-                tileController.Listener.onClick.AddListener(() => OnCreatureClick(tileController, cr, index));
+                tileController.Listener.onClick.AddListener(() => OnCreatureClick(tileController, creature, index));
                 
                 tileController.healBtn.onClick.RemoveAllListeners();
                 tileController.healBtn.onClick.AddListener(() =>
@@ -248,7 +248,7 @@ namespace ElriVex.Screens
                 
                 // Every listed creature starts out selected, so matchmaking without any clicks
                 // sends all of them.
-                _selectedAttackers.Add(cr.id);
+                _selectedAttackers.Add(creature.id);
             }
 
             // With no creatures the panel stays hidden, yet the six empty tiles below are still
@@ -282,11 +282,11 @@ namespace ElriVex.Screens
             }
         }
 
-        private void OnCreatureClick(CreatureTileController tile, FUserCreature cr, int cellIndex)
+        private void OnCreatureClick(CreatureTileController tile, FUserCreature creature, int cellIndex)
         {
             // Selection changes go straight into _selectedAttackers, the list that StartBattle
             // sends.
-            StadiumPanelController.OnCreatureClick(tile, cr, cellIndex, _selectedAttackers, attackersGrid, CreaturePanel.CREATURE_LIST_SORT_PERSIST_TAG_WIZARDS_BATTLE);
+            StadiumPanelController.OnCreatureClick(tile, creature, cellIndex, _selectedAttackers, attackersGrid, CreaturePanel.CREATURE_LIST_SORT_PERSIST_TAG_WIZARDS_BATTLE);
         }
 
         public override bool IsDestroyable()

@@ -45,17 +45,17 @@ namespace ElriVex.UI
             // would add its slots to the old ones.
             allArtifactsGrid.ClearChildren();
 
-            List<Gen.ArtifactName> isWorn = new List<Gen.ArtifactName>();
+            List<Gen.ArtifactName> markedWorn = new List<Gen.ArtifactName>();
 
             foreach (var artifact in update.artifacts)
             {
                 // Only the first copy of each name found in putOn is marked worn. For example,
                 // artifacts [A, A] with putOn [A] gives the first A as worn and the second as not
                 // worn.
-                bool wearing = update.putOn.Contains(artifact) && !isWorn.Contains(artifact);
+                bool wearing = update.putOn.Contains(artifact) && !markedWorn.Contains(artifact);
                 if (wearing)
                 {
-                    isWorn.Add(artifact);
+                    markedWorn.Add(artifact);
                 }
                 CreateArtifactListElement(artifact, allArtifactsGrid, wearing, true, art =>
                 {
@@ -68,10 +68,10 @@ namespace ElriVex.UI
 
         private void RemoveArtifact(Gen.ArtifactName art)
         {
-            var ap = artifactsPanel.GetComponent<ArtifactsPanel>();
+            var panel = artifactsPanel.GetComponent<ArtifactsPanel>();
 
             // The artifact is removed only after the player confirms in the sell panel.
-            ap.sellArtifactPanel.ShowForRemove(art, () => {
+            panel.sellArtifactPanel.ShowForRemove(art, () => {
                 Services.player.RemoveArtifact(art)
                             .OnSuccess(artifactsUpdate =>
                                         {
@@ -80,8 +80,8 @@ namespace ElriVex.UI
                                             // failure, the error is shown and the panel stays
                                             // open.
                                             UpdateBag(artifactsUpdate);
-                                            ap.UpdateModel(artifactsUpdate);
-											ap.sellArtifactPanel.Close();
+                                            panel.UpdateModel(artifactsUpdate);
+											panel.sellArtifactPanel.Close();
                                         })
                                        .OnFail(showError);
             });
@@ -97,10 +97,10 @@ namespace ElriVex.UI
             artifactSlot.SetParent(parent);
             artifactSlot.SetActive(true);
 
-            ArtifactListSlot ais = artifactSlot.GetComponent<ArtifactListSlot>();
+            ArtifactListSlot slot = artifactSlot.GetComponent<ArtifactListSlot>();
 
-            ais.SetData(artifactName, wearing, showDeleteBtn, onClick, onRemove);
-            return ais;
+            slot.SetData(artifactName, wearing, showDeleteBtn, onClick, onRemove);
+            return slot;
         }
     }
 }

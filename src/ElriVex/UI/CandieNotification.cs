@@ -32,35 +32,35 @@ namespace ElriVex.UI
 
         public static void Show(CreatureType candyType, float startFadeInSeconds, float destroyInSeconds)
         {
-            CandieNotification n = Instance();
+            CandieNotification notification = Instance();
             // This stops coroutines left over from an earlier Show, so an older pending hide can't
             // cut this notice short.
-            n.StopAllCoroutines();
+            notification.StopAllCoroutines();
 
             var buddy = UserProfile.avaUpdate.buddy;
 
             string name = LocalizedTitles.Creature(buddy.alias, buddy.creature.ToString());
 
-            n.Label.text = LocalizationManager.GetLocalizedValue("key.loot.result.candyFromBuddy", new object[] { name }).ToUpper();
+            notification.Label.text = LocalizationManager.GetLocalizedValue("key.loot.result.candyFromBuddy", new object[] { name }).ToUpper();
 
-            n.icon.texture = Prefabs.sprites.GetCandyByName(candyType);
+            notification.icon.texture = Prefabs.sprites.GetCandyByName(candyType);
 
             // Real time is used, so the fade ignores Time.timeScale. For example, start 2 and
             // destroy 5 gives a fade over 3 s. If destroy is not greater than start, there is no
             // fade and the notice just disappears.
-            n._startFadeAt = Time.realtimeSinceStartup + startFadeInSeconds;
-            n._fadeDuration = destroyInSeconds - startFadeInSeconds;
+            notification._startFadeAt = Time.realtimeSinceStartup + startFadeInSeconds;
+            notification._fadeDuration = destroyInSeconds - startFadeInSeconds;
             
             // A previous fade may have left alpha at 0.
-            n.gameObject.SetAlpha(1f);
-            n.gameObject.SetActive(true);
-            n.transform.SetAsLastSibling();
+            notification.gameObject.SetAlpha(1f);
+            notification.gameObject.SetActive(true);
+            notification.transform.SetAsLastSibling();
 
             if (GameContext.i.audioController.IsVibration)
             {
                 Handheld.Vibrate();
             }
-            n.DelayedExecute(() => n.gameObject.SetActive(false), destroyInSeconds);
+            notification.DelayedExecute(() => notification.gameObject.SetActive(false), destroyInSeconds);
         }
 
         public bool IsShown()

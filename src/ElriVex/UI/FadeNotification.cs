@@ -40,32 +40,32 @@ namespace ElriVex.UI {
 		}
 
 		private static void Show(string text, Color color, float startFadeInSeconds, float destroyInSeconds) {
-			FadeNotification script = Instance();
+			FadeNotification notification = Instance();
 			// Cancels the pending hide from an earlier message, so it can't close this one early.
-			script.StopAllCoroutines();
-			script.GetComponent<Image>().color = color;
-			script.Label.text = text;
+			notification.StopAllCoroutines();
+			notification.GetComponent<Image>().color = color;
+			notification.Label.text = text;
 
-			script.UpdateWidth(text);
+			notification.UpdateWidth(text);
 
-			script._startFadeAt = Time.realtimeSinceStartup + startFadeInSeconds;
+			notification._startFadeAt = Time.realtimeSinceStartup + startFadeInSeconds;
 			// The fade fills the gap before hiding. For example, 3.5 - 2.5 gives a 1 s fade, and
 			// quick messages get 0.4 s.
-			script._fadeDuration = destroyInSeconds - startFadeInSeconds;
+			notification._fadeDuration = destroyInSeconds - startFadeInSeconds;
 			// Restores full opacity, since a previous fade may have left the banner partly
 			// transparent.
-			GameObjectEx.SetAlpha(script.gameObject, 1);
-			script.gameObject.SetActive(true);
-			script.transform.SetAsLastSibling();
-			SmartCoroutine.DelayedExecute(script, () => {
-				script.gameObject.SetActive(false);
+			GameObjectEx.SetAlpha(notification.gameObject, 1);
+			notification.gameObject.SetActive(true);
+			notification.transform.SetAsLastSibling();
+			SmartCoroutine.DelayedExecute(notification, () => {
+				notification.gameObject.SetActive(false);
 			}, destroyInSeconds);
 
 		}
 
 		public bool IsShown() {
-			FadeNotification script = Instance();
-			return script.gameObject.activeSelf;
+			FadeNotification notification = Instance();
+			return notification.gameObject.activeSelf;
 		}
 
 		private float _startFadeAt;

@@ -24,27 +24,27 @@ namespace ElriVex.UI
         }
         public static void Show(string title, string text, string button, UnityEngine.Events.UnityAction callback)
         {
-            var p = Instance();
+            var dialog = Instance();
 
             // Only a null title hides the heading; an empty string still shows it.
-            p.title.gameObject.SetActive(title != null);
-            p.title.text = title;
-            p.label.text = text;
-            p.buttonText.text = button ?? LocalizationManager.GetLocalizedValue("key.button.ok");
+            dialog.title.gameObject.SetActive(title != null);
+            dialog.title.text = title;
+            dialog.label.text = text;
+            dialog.buttonText.text = button ?? LocalizationManager.GetLocalizedValue("key.button.ok");
             // The panel instance is reused, so earlier callbacks are cleared.
-            p.buttonOk.onClick.RemoveAllListeners();
+            dialog.buttonOk.onClick.RemoveAllListeners();
             // Closing is added before the caller's callback so the dialog is hidden first; a
             // callback that shows another toast reopens it instead of being closed.
-            p.buttonOk.onClick.AddListener(CloseInstance);
-            p.buttonOk.onClick.AddListener(callback);
-            p.gameObject.SetActive(true);
-            p.transform.SetAsLastSibling();
+            dialog.buttonOk.onClick.AddListener(CloseInstance);
+            dialog.buttonOk.onClick.AddListener(callback);
+            dialog.gameObject.SetActive(true);
+            dialog.transform.SetAsLastSibling();
 
-            var g = p.GetComponentInChildren<VerticalLayoutGroup>();
-            g.enabled = false;
+            var layout = dialog.GetComponentInChildren<VerticalLayoutGroup>();
+            layout.enabled = false;
             // Forces layout now so the size fits the new text.
-            LayoutRebuilder.ForceRebuildLayoutImmediate(g.transform as RectTransform);
-            g.enabled = true;
+            LayoutRebuilder.ForceRebuildLayoutImmediate(layout.transform as RectTransform);
+            layout.enabled = true;
         }
         public void Close()
         {

@@ -96,16 +96,16 @@ namespace ElriVex.Component.Widget
             bgDungeon.SetActive(userCreature.elementType == ElementType.DUNGEON);
         }
 
-        public static void ShowUsePotionDialog(FUserCreature cr, GameObject panelContainer, Action onPanelClose)
+        public static void ShowUsePotionDialog(FUserCreature creature, GameObject panelContainer, Action onPanelClose)
         {
-            ShowUsePotionDialog(cr, panelContainer, onPanelClose, null);
+            ShowUsePotionDialog(creature, panelContainer, onPanelClose, null);
         }
 
-        public static void ShowUsePotionDialog(FUserCreature cr, GameObject panelContainer, Action onPanelClose, Action<UsePotionPanel> onShown)
+        public static void ShowUsePotionDialog(FUserCreature creature, GameObject panelContainer, Action onPanelClose, Action<UsePotionPanel> onShown)
         {
-            Cache.Bag.Update(bu =>
+            Cache.Bag.Update(bagUpdate =>
             {
-                var panel = ShowPotions(bu, cr, panelContainer, onPanelClose);
+                var panel = ShowPotions(bagUpdate, creature, panelContainer, onPanelClose);
                 if (panel != null && onShown != null)
                 {
                     onShown(panel);
@@ -113,7 +113,7 @@ namespace ElriVex.Component.Widget
             });
         }
         
-        private static UsePotionPanel ShowPotions(FBagUpdate bagUpdate, FUserCreature cr, GameObject panelContainer, Action onPanelClose)
+        private static UsePotionPanel ShowPotions(FBagUpdate bagUpdate, FUserCreature creature, GameObject panelContainer, Action onPanelClose)
         {
             // Only one panel per container: if one is already open, nothing is created and null is
             // returned.
@@ -129,11 +129,11 @@ namespace ElriVex.Component.Widget
             // Kept inactive until ShowWithFadeEffect, so it does not flash before the fade starts.
             usePotionPanel.gameObject.SetActive(false);
 
-            usePotionPanel.Show(cr, bagUpdate.items, (item) =>
+            usePotionPanel.Show(creature, bagUpdate.items, (item) =>
             {
                 // Checks the creature's cached hp, so a healthy creature gets a message and no
                 // potion is spent.
-                if (!cr.IsDamaged())
+                if (!creature.IsDamaged())
                 {
                     FadeNotification.Show(LocalizationManager.GetLocalizedValue("key.error.cantHealHealthyCreature"));
                 }
@@ -144,7 +144,7 @@ namespace ElriVex.Component.Widget
                     // drops right away; a failed request puts it back.
                     var bagItem = Cache.Bag.GetCachedItem(item);
                     Cache.Bag.RemoveFromCache(item, 1);
-                    Service.Services.userCreature.UsePotion(item, cr.id)
+                    Service.Services.userCreature.UsePotion(item, creature.id)
                         .OnSuccess(newHp =>
                         {
                             usePotionPanel.SetProcessing(false);
@@ -152,10 +152,10 @@ namespace ElriVex.Component.Widget
                             // the shown counts match the server.
                             if (newHp > 0)
                             {
-                                Cache.Bag.Update(bu =>
+                                Cache.Bag.Update(updatedBag =>
                                 {
-                                    cr.hp = newHp;
-                                    dialog.GetComponent<UsePotionPanel>().UpdateData(cr, bu.items);
+                                    creature.hp = newHp;
+                                    dialog.GetComponent<UsePotionPanel>().UpdateData(creature, updatedBag.items);
                                 });
                             }
                         })

@@ -30,10 +30,10 @@ namespace ElriVex.UI.Magic {
       // Cleared first so repeated SetData calls do not stack rune icons.
       grid.ClearChildren();
       foreach (var rune in runes) {
-        var image = new GameObject();
-        var img = image.AddComponent<RawImage>();
-        img.texture = Prefabs.sprites.GetItemByName(rune.ToString());
-        image.SetParent(grid);
+        var runeIcon = new GameObject();
+        var image = runeIcon.AddComponent<RawImage>();
+        image.texture = Prefabs.sprites.GetItemByName(rune.ToString());
+        runeIcon.SetParent(grid);
       }
     }
 

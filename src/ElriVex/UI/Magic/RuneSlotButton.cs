@@ -56,9 +56,9 @@ namespace ElriVex.UI.Magic {
     }
 
     public void PutOrTakeRune() {
-      string rOwner;
+      string runeOwner;
       // bag-rune to place on altar
-      if (!_altarDetails.runeOwners.TryGetValue(_slot, out rOwner)) {
+      if (!_altarDetails.runeOwners.TryGetValue(_slot, out runeOwner)) {
         Services.magic.PutRune(
           new FBuildingRequest(_altarDetails.buildingId, _altarDetails.coords, null),
           _altarPasswordHash, _slot)
@@ -77,7 +77,7 @@ namespace ElriVex.UI.Magic {
         return;
       }
       // altar-rune to remove from altar
-      if (rOwner != UserProfile.userInfo.userId) {
+      if (runeOwner != UserProfile.userInfo.userId) {
         FadeNotification.ShowError(LocalizationManager
             .GetLocalizedValue("key.error.cantTakeAnotherUsersRune"));
         return;
