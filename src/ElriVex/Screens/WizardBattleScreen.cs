@@ -102,8 +102,7 @@ namespace ElriVex.Screens
             var avatarDetails = UserProfile.userInfo.avatarAppearanceDetails;
             
             var avatar = Prefabs.creatures.InstantiateAvatarByType(FUserInfo.GetAvatarAppearType(avatarDetails), avatarContainer.transform);
-            var avatarSetup = avatar.GetComponentInChildren<AvatarItemSetup>();
-            avatarSetup.UpdateStyle(avatarDetails);
+            avatar.GetComponentInChildren<AvatarItemSetup>().UpdateStyle(avatarDetails);
 
             // Applies the CreatureDetails layer to the avatar and all of its children.
             avatar.SetLayersRecursively("CreatureDetails");

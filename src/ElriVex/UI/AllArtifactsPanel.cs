@@ -32,9 +32,7 @@ namespace ElriVex.UI
         {
             update.avaUpdate.Handle();
 
-            var ap = artifactsPanel.GetComponent<ArtifactsPanel>();
-
-            ap.UpdateModel(update);
+            artifactsPanel.GetComponent<ArtifactsPanel>().UpdateModel(update);
         }
 
         public void UpdateBag(FArtifactsUpdate update) 

@@ -65,8 +65,7 @@ namespace ElriVex.UI
 
         public bool IsShown()
         {
-            var panel = Instance();
-            return panel.gameObject.activeSelf;
+            return Instance().gameObject.activeSelf;
         }
 
         public void Update()

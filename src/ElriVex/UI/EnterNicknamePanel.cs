@@ -30,10 +30,9 @@ namespace ElriVex.UI
 
         public void UpdateUserInfo(Command.FUpdateNicknameResult result)
         {
-            var nicknameValidationResult = result.validationResult;
             // A server-side rejection shows a localized message keyed by the error, with the
             // suggested nickname as its argument.
-            if (nicknameValidationResult.error != null)
+            if (result.validationResult.error != null)
             {
                 error.gameObject.SetActive(true);
                 error.text =

@@ -64,8 +64,7 @@ namespace ElriVex.UI {
 		}
 
 		public bool IsShown() {
-			FadeNotification notification = Instance();
-			return notification.gameObject.activeSelf;
+			return Instance().gameObject.activeSelf;
 		}
 
 		private float _startFadeAt;

@@ -179,8 +179,7 @@ namespace ElriVex.Component.Widget
         /// </summary>
         private void SetProcessing(bool value)
         {
-            var itemButtons = PotionsList.gameObject.GetComponentsInChildren<Button>();
-            foreach (var button in itemButtons)
+            foreach (var button in PotionsList.gameObject.GetComponentsInChildren<Button>())
             {
                 button.interactable = !value;
             }

@@ -54,8 +54,7 @@ namespace ElriVex.UI.Magic {
 
     private void ServerUpdate(FBagUpdate update) {
       // Needs a RuneListController among the parents to refresh the counts.
-      var ctrl = gameObject.GetComponentInParent<RuneListController>();
-      ctrl.UpdateRunes(update);
+      gameObject.GetComponentInParent<RuneListController>().UpdateRunes(update);
       FadeNotification.Show(LocalizationManager.GetLocalizedValue("key.notification.done"));
     }
   }
