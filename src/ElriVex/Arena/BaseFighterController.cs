@@ -24,7 +24,7 @@ namespace ElriVex.Arena {
         public FFightCreature fighter;
         protected int pauseCounter;
         private bool _attackingMain = false;
-        private bool _attackingChanged;
+        private bool _attackingCharged;
 
         public bool dodging;
         private float _dodgeAnimDuration = 0.4f;
@@ -62,7 +62,7 @@ namespace ElriVex.Arena {
         public void Init(FighterInterface ui, FFightCreature creature, Action<bool, bool> onHitReceived,
             Action<bool> onHitPrepare, bool loaded) {
             _attackingMain = false;
-            _attackingChanged = false;
+            _attackingCharged = false;
             dodging = false;
 
             fighter = creature;
@@ -135,7 +135,7 @@ namespace ElriVex.Arena {
         }
 
         public bool IsAttacking() {
-            return _attackingMain || _attackingChanged;
+            return _attackingMain || _attackingCharged;
         }
 
         public bool IsAttackingMain() {
@@ -143,7 +143,7 @@ namespace ElriVex.Arena {
         }
 
         public bool IsAttackingCharged() {
-            return _attackingChanged;
+            return _attackingCharged;
         }
 
         public FFightCreature GetFighter() {
@@ -159,9 +159,9 @@ namespace ElriVex.Arena {
                 _onHitPrepare.Invoke(true);
             }
 
-            _attackingChanged = true;
+            _attackingCharged = true;
 
-            SmartCoroutine.DelayedExecute(_fighterAnimator, () => { _attackingChanged = false; },
+            SmartCoroutine.DelayedExecute(_fighterAnimator, () => { _attackingCharged = false; },
                 GetChargedSkillCastTime());
         }
 

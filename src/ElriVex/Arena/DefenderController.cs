@@ -10,7 +10,7 @@ namespace ElriVex.Arena
 
 		private ActResultInfoComponent _actInfo;
 
-		private int _segmentsForChangedAttack;
+		private int _segmentsForChargedAttack;
 
 		private int _baseAttackLeftBeforeCharged;
 
@@ -25,7 +25,7 @@ namespace ElriVex.Arena
 		{
 			Init(ui, creature, onHitReceived, null, loaded);
 			_actInfo = actInfo;
-			ThinkAboutChangedAttack();
+			ThinkAboutChargedAttack();
 			// The first decision comes one second after the first setup, and Think then reschedules
 			// itself for good, also for the defenders placed later.
 			if (!_thinking)
@@ -70,11 +70,11 @@ namespace ElriVex.Arena
 		{
 			// Holds off until energy reaches the random segment target; for example 2 segments of
 			// 25 means waiting for 50 energy.
-			if ((float)fighter.GetEnergy() < fighter.GetEnergyInSegment() * (float)_segmentsForChangedAttack)
+			if ((float)fighter.GetEnergy() < fighter.GetEnergyInSegment() * (float)_segmentsForChargedAttack)
 			{
 				return false;
 			}
-			_segmentsForChangedAttack = 0;
+			_segmentsForChargedAttack = 0;
 			if (_baseAttackLeftBeforeCharged > 0)
 			{
 				_baseAttackLeftBeforeCharged--;
@@ -82,18 +82,18 @@ namespace ElriVex.Arena
 			}
 			if (!fighter.IsEnoughEnergyForChargedAttack())
 			{
-				ThinkAboutChangedAttack();
+				ThinkAboutChargedAttack();
 				return false;
 			}
 			return true;
 		}
 
-		private void ThinkAboutChangedAttack()
+		private void ThinkAboutChargedAttack()
 		{
 			// Random.Range with ints excludes the max, so the +1 makes both bounds reachable.
-			_segmentsForChangedAttack = UnityEngine.Random.Range(1, fighter.energySegments + 1);
+			_segmentsForChargedAttack = UnityEngine.Random.Range(1, fighter.energySegments + 1);
 			_baseAttackLeftBeforeCharged = UnityEngine.Random.Range(UserProfile.config.defenderBaseAttackBeforeChargedMin, UserProfile.config.defenderBaseAttackBeforeChargedMax + 1);
-			Util.Log.DebugMobile("Defender think about changed attack: wait_segments={0}, baseAttackBeforeCharged={1}", _segmentsForChangedAttack, _baseAttackLeftBeforeCharged);
+			Util.Log.DebugMobile("Defender think about changed attack: wait_segments={0}, baseAttackBeforeCharged={1}", _segmentsForChargedAttack, _baseAttackLeftBeforeCharged);
 		}
 
 		public void TryDodgeChargedAttack(float chargedSkillSpeed)
