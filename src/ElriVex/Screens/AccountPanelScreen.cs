@@ -58,7 +58,7 @@ namespace ElriVex.Screens
         /// </summary>
         public void Prepare(bool silent)
         {
-            FAvaUpdate content = UserProfile.avaUpdate;
+            FAvaUpdate avaUpdate = UserProfile.avaUpdate;
 
             avatarContainer.ClearChildren();
             AvatarAppearType type = FUserInfo.GetAvatarAppearType(
@@ -82,7 +82,7 @@ namespace ElriVex.Screens
             rb.constraints = RigidbodyConstraints.FreezePositionX | RigidbodyConstraints.FreezePositionY |
                              RigidbodyConstraints.FreezeRotationX;
 
-            var buddy = content.buddy;
+            var buddy = avaUpdate.buddy;
             if (buddy == null)
             {
                 buddyConainer.ClearChildren();
@@ -117,25 +117,25 @@ namespace ElriVex.Screens
             }
 
 
-            progressFiller.fillAmount = content.exp;
+            progressFiller.fillAmount = avaUpdate.exp;
             userName.text = UserProfile.userInfo.nickname;
             userLevel.text = LocalizationManager.GetLocalizedValue(
-                "key.account.userLevel", content.level
+                "key.account.userLevel", avaUpdate.level
             );
             // The XP text is hidden when the next-level threshold is zero or less, for example at
             // maximum level.
-            progressValue.gameObject.SetActive(content.nextLevelExperience > 0);
+            progressValue.gameObject.SetActive(avaUpdate.nextLevelExperience > 0);
             if (progressValue.gameObject.activeSelf)
             {
                 progressValue.text =
-                    content.currentExperience + " / " + content.nextLevelExperience + " XP";
+                    avaUpdate.currentExperience + " / " + avaUpdate.nextLevelExperience + " XP";
             }
 
             date.text =
                 LocalizationManager.GetLocalizedValue(
-                    "key.acount.registerDate", content.registerDate.MilisecondsToDatetime().ToDateString()
+                    "key.acount.registerDate", avaUpdate.registerDate.MilisecondsToDatetime().ToDateString()
                 );
-            UpdateDistance(content);
+            UpdateDistance(avaUpdate);
 
             if (!silent)
             {
