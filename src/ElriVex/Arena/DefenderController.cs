@@ -70,7 +70,7 @@ namespace ElriVex.Arena
 		{
 			// Holds off until energy reaches the random segment target; for example 2 segments of
 			// 25 means waiting for 50 energy.
-			if ((float)fighter.GetEnergy() < fighter.GetEnergyInSegment() * (float)_segmentsForChargedAttack)
+			if (fighter.GetEnergy() < fighter.GetEnergyInSegment() * (float)_segmentsForChargedAttack)
 			{
 				return false;
 			}

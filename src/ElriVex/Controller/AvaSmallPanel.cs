@@ -7,7 +7,6 @@ using Service;
 using ElriVex.UI;
 using Gen;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace ElriVex.Controller
@@ -152,7 +151,7 @@ namespace ElriVex.Controller
                 GameContext.i.ShowScreen(Prefabs.screen.account, screen =>
                 {
                     screen.GetComponent<AccountPanelScreen>().Prepare(false);
-                }, (UnityAction<GameObject>) (screen => { }));
+                }, screen => { });
             }
         }
     }

@@ -92,7 +92,7 @@ namespace ElriVex.Screens
             var loadingTime = Mathf.Clamp((Time.realtimeSinceStartup - _startLoadingTime)/_fakeTime, 0f, 1f);
 
             var part = loadingTime < 1f / 3f ? 0 : (loadingTime < 2f / 3f ? 1 : 2);
-            var partLoadingTime = (loadingTime - (float) part/3f)*3f;
+            var partLoadingTime = (loadingTime - part/3f)*3f;
 
             var fakePercent = Mathf.Lerp(_fakeParts[part], _fakeParts[part + 1], partLoadingTime);
             // The larger of real and fake progress is shown, so real tile loading can move the bar
