@@ -135,8 +135,10 @@ namespace ElriVex
         public void ShowWorldScreen (bool fadeIn)
         {
             SoundManager.PlayMusic (MusicResources.music_common);
+            // The news check waits until the world screen is shown, as the answer is dropped while
+            // another screen is up.
             if (fadeIn)
-                ShowScreen (Prefabs.screen.world, delegate { }, delegate { });
+                ShowScreen (Prefabs.screen.world, delegate { TriggerCheckNews(); }, delegate { });
             else
                 ShowScreen (Prefabs.screen.world);
             // The world screen can be shown before the world has loaded; the loading screen is
@@ -145,7 +147,8 @@ namespace ElriVex
             {
                 ShowLoadingScreenOnTop ();
             }
-            TriggerCheckNews();
+            if (!fadeIn)
+                TriggerCheckNews();
         }
 
         public void ShowWorldScreen(UnityAction<GameObject> onFadeIn)

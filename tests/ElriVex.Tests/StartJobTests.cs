@@ -138,6 +138,14 @@ namespace ElriVex.Tests
 						game.Wait(1);
 					}
 				}
+				// After the interval, coming back to the world screen through the fade shows an unseen article.
+				PlayerPrefs.DeleteKey("Gogame.seenNews");
+				UserProfile.config.newsCheckIntervalSeconds = 0;
+				game.Tap("AvaSmallPanel(Clone)/Avatar");
+				Assert.True(game.Until(() => game.Shows("AccountScreen(Clone)")), game.Screen);
+				game.Wait(1); // the account screen's own fade ends first, as a fade started during another one is skipped
+				game.Tap("AccountScreen(Clone)/Close");
+				Assert.True(game.Until(() => game.Shows("Title \"Welcome\"")), game.Screen);
 			}
 		}
 
